@@ -1,0 +1,510 @@
+/*
+ * Classifies each Unit into a UnitType and from that a UnitFamily, and gives each unit a factor to
+ * its kind's base unit plus a short code and a display name. ParseUnit and StringKey map between
+ * units and their short codes in opposite directions. ConvertToBase and ConvertToSmallest turn a
+ * Measure into its base unit or into a whole amount of a smaller unit. All of them rely on
+ * GetUnitType, ConversionFactor and FindSmallestUnit agreeing on the same groups of units.
+ */
+using Valnotia.Net.Framework.Enums;
+
+namespace Valnotia.Net.Framework.Extensions;
+
+public static class UnitExtension
+{
+    /// <summary>
+    /// Every Unit value must appear in one arm here; an unlisted value throws, and that exception
+    /// also reaches Units, AllowConversion, BaseUnit and GetUnitFamily. Count-like units fall under
+    /// Letter, and multiples such as Set, Pair and Dozen fall under Group.
+    /// </summary>
+    public static UnitType GetUnitType(this Unit unit)
+    {
+        return unit switch
+        {
+            Unit.Milligram or
+                Unit.Gram or
+                Unit.Hectogram or
+                Unit.Kilogram => UnitType.Mass,
+
+            Unit.Milliliter or
+                Unit.Centiliter or
+                Unit.Deciliter or
+                Unit.Liter or
+                Unit.Decaliter or
+                Unit.Hectoliter => UnitType.Volume,
+
+            Unit.Minute or
+                Unit.Hour or
+                Unit.Day or
+                Unit.Month or
+                Unit.YearOrClosure => UnitType.Time,
+
+            Unit.Centimeter or
+                Unit.Meter or
+                Unit.Kilometer => UnitType.Length,
+
+            Unit.SquareMeter => UnitType.Area,
+
+            Unit.CubicMeter => UnitType.Cubage,
+
+            Unit.Piece or
+                Unit.Each or
+                Unit.Bottle or
+                Unit.Can or
+                Unit.Barrel or
+                Unit.Envelope or
+                Unit.Bag or
+                Unit.Carton or
+                Unit.Case or
+                Unit.Crate or
+                Unit.Cylinder or
+                Unit.Container or
+                Unit.AlcoholUnits or
+                Unit.BigBarrel or
+                Unit.Packet or
+                Unit.Pack or
+                Unit.Pallet or
+                Unit.Roll or
+                Unit.Box or
+                Unit.IronCrate or
+                Unit.Tube => UnitType.Letter,
+
+            Unit.Set or
+                Unit.Pair or
+                Unit.Dozen or
+                Unit.Beam or
+                Unit.Bunch => UnitType.Group,
+
+            _ => throw new ArgumentOutOfRangeException(nameof(unit), unit, null)
+        };
+    }
+
+    /// <summary>
+    /// Only the six measurable kinds can be converted; Letter and Group return false, so
+    /// ConvertToSmallest leaves counts of items untouched.
+    /// </summary>
+    public static bool AllowConversion(this UnitType type)
+    {
+        return type is UnitType.Cubage or
+            UnitType.Area or
+            UnitType.Length or
+            UnitType.Volume or
+            UnitType.Mass or
+            UnitType.Time;
+    }
+
+    public static bool AllowConversion(this Unit unit)
+    {
+        return AllowConversion(unit.GetUnitType());
+    }
+
+    /// <summary>
+    /// Calls GetUnitType on every Unit value, so a value missing from that switch makes this throw.
+    /// ToList evaluates the filter at once, so callers get a finished list rather than a lazy
+    /// query.
+    /// </summary>
+    public static IEnumerable<Unit> Units(this UnitType type)
+    {
+        return Enum
+            .GetValues(typeof(Unit))
+            .Cast<Unit>()
+            .Where(u => u.GetUnitType() == type)
+            .ToList();
+    }
+
+    /// <summary>
+    /// Returns every unit of the same kind, the given unit included; for example Gram gives
+    /// Milligram, Gram, Hectogram and Kilogram.
+    /// </summary>
+    public static IEnumerable<Unit> Units(this Unit unit)
+    {
+        return unit
+            .GetUnitType()
+            .Units();
+    }
+
+    /// <summary>
+    /// Returns null for Letter, and Group also reaches null through the discard arm, so callers
+    /// must treat count units as having no base.
+    /// </summary>
+    public static Unit? BaseUnit(this UnitType type)
+    {
+        return type switch
+        {
+            UnitType.Mass => Unit.Kilogram,
+            UnitType.Volume => Unit.Liter,
+            UnitType.Time => Unit.Day,
+            UnitType.Length => Unit.Meter,
+            UnitType.Area => Unit.SquareMeter,
+            UnitType.Cubage => Unit.CubicMeter,
+            UnitType.Letter => null,
+            _ => null
+        };
+    }
+
+    public static Unit? BaseUnit(this Unit unit)
+    {
+        return unit.GetUnitType().BaseUnit();
+    }
+
+    /// <summary>
+    /// Multiplying a value in this unit by the factor gives the value in the kind's base unit, for
+    /// example 250 g * 0.001 = 0.25 kg. Time uses the day as base, so Minute is 1/1440 and Hour is
+    /// 1/24 (repeating decimals rounded to decimal precision), while Month counts as 30 days and
+    /// YearOrClosure as 365. Count and group units all return 1, which leaves their values
+    /// unchanged.
+    /// </summary>
+    public static decimal ConversionFactor(this Unit unit)
+    {
+        return unit switch
+        {
+            Unit.Milligram => 0.000001M,
+            Unit.Gram => 0.001M,
+            Unit.Hectogram => 0.1M,
+            Unit.Kilogram => 1M,
+
+            Unit.Milliliter => 0.001M,
+            Unit.Centiliter => 0.01M,
+            Unit.Deciliter => 0.1M,
+            Unit.Liter => 1M,
+            Unit.Decaliter => 10M,
+            Unit.Hectoliter => 100M,
+
+            Unit.Minute => 0.0006944444444444444444444444M,
+            Unit.Hour => 0.0416666666666666666666666667M,
+            Unit.Day => 1M,
+            Unit.Month => 30M,
+            Unit.YearOrClosure => 365M,
+
+            Unit.Centimeter => 0.01M,
+            Unit.Meter => 1M,
+            Unit.Kilometer => 1000M,
+
+            Unit.SquareMeter => 1M,
+
+            Unit.CubicMeter => 1M,
+
+            Unit.Set or
+            Unit.Piece or
+            Unit.Each or
+            Unit.Bottle or
+            Unit.Can or
+            Unit.Barrel or
+            Unit.Envelope or
+            Unit.Bag or
+            Unit.Carton or
+            Unit.Case or
+            Unit.Crate or
+            Unit.Cylinder or
+            Unit.Container or
+            Unit.AlcoholUnits or
+            Unit.BigBarrel or
+            Unit.Packet or
+            Unit.Pack or
+            Unit.Pallet or
+            Unit.Roll or
+            Unit.Box or
+            Unit.IronCrate or
+            Unit.Tube or
+            Unit.Pair or
+            Unit.Dozen or
+            Unit.Beam or
+            Unit.Bunch => 1.0M,
+
+            _ => throw new ArgumentOutOfRangeException(nameof(unit), unit, null)
+        };
+    }
+
+    /// <summary>
+    /// Sorts units by their UnitType alone: mass, volume, length, area and cubage give Metric, and
+    /// time, Letter and Group give Imperial.
+    /// </summary>
+    public static UnitFamily GetUnitFamily(this Unit unit)
+    {
+        return unit.GetUnitType() switch
+        {
+            UnitType.Mass or
+            UnitType.Volume or
+            UnitType.Length or
+            UnitType.Area or
+            UnitType.Cubage => UnitFamily.Metric,
+
+            UnitType.Time or
+            UnitType.Letter or
+            UnitType.Group => UnitFamily.Imperial,
+
+            _ => throw new ArgumentOutOfRangeException()
+        };
+    }
+
+    /// <summary>
+    /// Matching is exact and case-sensitive, so "m" is Minute, "M" is Month and "mt" is Meter. Any
+    /// string not listed, including null, returns defaults, or Piece when defaults is null. Both
+    /// "EA" and "CAD" give Each, but StringKey writes "CAD", so "EA" does not come back unchanged
+    /// after a round trip.
+    /// </summary>
+    public static Unit ParseUnit(this string value, Unit? defaults = null)
+    {
+        return value switch
+        {
+            "mg" => Unit.Milligram,
+            "g" => Unit.Gram,
+            "hg" => Unit.Hectogram,
+            "kg" => Unit.Kilogram,
+
+            "ml" => Unit.Milliliter,
+            "cl" => Unit.Centiliter,
+            "dl" => Unit.Deciliter,
+            "l" => Unit.Liter,
+            "dal" => Unit.Decaliter,
+            "hl" => Unit.Hectoliter,
+
+            "m" => Unit.Minute,
+            "h" => Unit.Hour,
+            "d" => Unit.Day,
+            "M" => Unit.Month,
+            "Y" => Unit.YearOrClosure,
+
+            "cm" => Unit.Centimeter,
+            "mt" => Unit.Meter,
+            "km" => Unit.Kilometer,
+
+            "mq" => Unit.SquareMeter,
+
+            "mc" => Unit.CubicMeter,
+
+            "PCS" => Unit.Piece,
+            "EA" or
+            "CAD" => Unit.Each,
+            "BO" => Unit.Bottle,
+            "CAN" => Unit.Can,
+            "BA" => Unit.Barrel,
+            "EN" => Unit.Envelope,
+            "BG" => Unit.Bag,
+            "CB" => Unit.Carton,
+            "CS" => Unit.Case,
+            "CR" => Unit.Crate,
+            "CYL" => Unit.Cylinder,
+            "CON" => Unit.Container,
+            "PF" => Unit.AlcoholUnits,
+            "BU" => Unit.BigBarrel,
+            "PA" => Unit.Packet,
+            "PK" => Unit.Pack,
+            "PAL" => Unit.Pallet,
+            "ROL" => Unit.Roll,
+            "BOX" => Unit.Box,
+            "CI" => Unit.IronCrate,
+            "TU" => Unit.Tube,
+            "SET" => Unit.Set,
+            "PAR" => Unit.Pair,
+            "DOZ" => Unit.Dozen,
+            "BE" => Unit.Beam,
+            "BH" => Unit.Bunch,
+
+            _ => defaults ?? Unit.Piece
+        };
+    }
+
+    /// <summary>
+    /// Gives a display name, mostly the enum member name through nameof; a few units return a
+    /// spaced text instead. Unlisted values throw.
+    /// </summary>
+    public static string StringValue(this Unit unit)
+    {
+        return unit switch
+        {
+            Unit.Milligram => nameof(Unit.Milligram),
+            Unit.Gram => nameof(Unit.Gram),
+            Unit.Hectogram => nameof(Unit.Hectogram),
+            Unit.Kilogram => nameof(Unit.Kilogram),
+
+            Unit.Milliliter => nameof(Unit.Milliliter),
+            Unit.Centiliter => nameof(Unit.Centiliter),
+            Unit.Deciliter => nameof(Unit.Deciliter),
+            Unit.Liter => nameof(Unit.Liter),
+            Unit.Decaliter => nameof(Unit.Decaliter),
+            Unit.Hectoliter => nameof(Unit.Hectoliter),
+
+            Unit.Minute => nameof(Unit.Minute),
+            Unit.Hour => nameof(Unit.Hour),
+            Unit.Day => nameof(Unit.Day),
+            Unit.Month => nameof(Unit.Month),
+            Unit.YearOrClosure => nameof(Unit.YearOrClosure),
+
+            Unit.Centimeter => nameof(Unit.Centimeter),
+            Unit.Meter => nameof(Unit.Meter),
+            Unit.Kilometer => nameof(Unit.Kilometer),
+
+            Unit.SquareMeter => "Square Meter",
+
+            Unit.CubicMeter => "Cubic Meter",
+
+            Unit.Piece => nameof(Unit.Piece),
+            Unit.Set => nameof(Unit.Set),
+            Unit.Each => nameof(Unit.Each),
+            Unit.Bottle => nameof(Unit.Bottle),
+            Unit.Can => nameof(Unit.Can),
+            Unit.Barrel => nameof(Unit.Barrel),
+            Unit.Envelope => nameof(Unit.Envelope),
+            Unit.Bag => nameof(Unit.Bag),
+            Unit.Carton => nameof(Unit.Carton),
+            Unit.Case => nameof(Unit.Case),
+            Unit.Crate => nameof(Unit.Crate),
+            Unit.Cylinder => nameof(Unit.Cylinder),
+            Unit.Container => nameof(Unit.Container),
+            Unit.AlcoholUnits => "Alchool units",
+            Unit.BigBarrel => "Big barrel",
+            Unit.Packet => nameof(Unit.Packet),
+            Unit.Pack => nameof(Unit.Pack),
+            Unit.Pallet => nameof(Unit.Pallet),
+            Unit.Roll => nameof(Unit.Roll),
+            Unit.Box => nameof(Unit.Box),
+            Unit.IronCrate => "Iron crate",
+            Unit.Tube => nameof(Unit.Tube),
+            Unit.Pair => nameof(Unit.Pair),
+            Unit.Dozen => nameof(Unit.Dozen),
+            Unit.Beam => nameof(Unit.Beam),
+            Unit.Bunch => nameof(Unit.Bunch),
+
+            _ => throw new ArgumentOutOfRangeException(nameof(unit), unit, null)
+        };
+    }
+
+    /// <summary>
+    /// Inverse of ParseUnit: for every unit listed here, ParseUnit(StringKey(u)) returns u, so a
+    /// code changed here must be changed there too.
+    /// </summary>
+    public static string StringKey(this Unit unit)
+    {
+        return unit switch
+        {
+            Unit.Milligram => "mg",
+            Unit.Gram => "g",
+            Unit.Hectogram => "hg",
+            Unit.Kilogram => "kg",
+
+            Unit.Milliliter => "ml",
+            Unit.Centiliter => "cl",
+            Unit.Deciliter => "dl",
+            Unit.Liter => "l",
+            Unit.Decaliter => "dal",
+            Unit.Hectoliter => "hl",
+
+            Unit.Minute => "m",
+            Unit.Hour => "h",
+            Unit.Day => "d",
+            Unit.Month => "M",
+            Unit.YearOrClosure => "Y",
+
+            Unit.Centimeter => "cm",
+            Unit.Meter => "mt",
+            Unit.Kilometer => "km",
+
+            Unit.SquareMeter => "mq",
+
+            Unit.CubicMeter => "mc",
+
+            Unit.Piece => "PCS",
+            Unit.Each => "CAD",
+            Unit.Bottle => "BO",
+            Unit.Can => "CAN",
+            Unit.Barrel => "BA",
+            Unit.Envelope => "EN",
+            Unit.Bag => "BG",
+            Unit.Carton => "CB",
+            Unit.Case => "CS",
+            Unit.Crate => "CR",
+            Unit.Cylinder => "CYL",
+            Unit.Container => "CON",
+            Unit.AlcoholUnits => "PF",
+            Unit.BigBarrel => "BU",
+            Unit.Packet => "PA",
+            Unit.Pack => "PK",
+            Unit.Pallet => "PAL",
+            Unit.Roll => "ROL",
+            Unit.Box => "BOX",
+            Unit.IronCrate => "CI",
+            Unit.Tube => "TU",
+            Unit.Set => "SET",
+            Unit.Pair => "PAR",
+            Unit.Dozen => "DOZ",
+            Unit.Beam => "BE",
+            Unit.Bunch => "BH",
+
+            _ => throw new ArgumentOutOfRangeException(nameof(unit), unit, null)
+        };
+    }
+
+    /// <summary>
+    /// Scales the value by the unit's factor and switches to the base unit. For example 3 hl
+    /// becomes 3 * 100 = 300 l. Count units have factor 1 and no base, so they keep both their
+    /// value and their unit.
+    /// </summary>
+    public static Measure ConvertToBase(this Measure measure)
+    {
+        var factor = measure.Unit.ConversionFactor();
+        // When BaseUnit is null the original unit stays, so the result always has a unit.
+        var unit = measure.Unit.BaseUnit() ?? measure.Unit;
+
+        return new Measure(measure.Value * factor, unit);
+    }
+
+    /// <summary>
+    /// Returns the next smaller unit of the same kind, one step down rather than the smallest one.
+    /// Milligram, Milliliter, Minute, Centimeter and every unit without a listed step map to
+    /// themselves, and ConvertToSmallest stops when that happens.
+    /// </summary>
+    public static Unit FindSmallestUnit(this Unit unit)
+    {
+        return unit switch
+        {
+            Unit.Gram => Unit.Milligram,
+            Unit.Hectogram => Unit.Gram,
+            Unit.Kilogram => Unit.Hectogram,
+
+            Unit.Centiliter => Unit.Milliliter,
+            Unit.Deciliter => Unit.Centiliter,
+            Unit.Liter => Unit.Deciliter,
+            Unit.Decaliter => Unit.Liter,
+            Unit.Hectoliter => Unit.Decaliter,
+
+            Unit.Hour => Unit.Minute,
+            Unit.Day => Unit.Hour,
+            Unit.Month => Unit.Day,
+            Unit.YearOrClosure => Unit.Month,
+
+            Unit.Meter => Unit.Centimeter,
+            Unit.Kilometer => Unit.Meter,
+
+            _ => unit
+        };
+    }
+
+    /// <summary>
+    /// Steps down one unit at a time until the value is whole. For example 0.25 kg goes to base
+    /// 0.25 kg, then 0.25 / 0.1 = 2.5 hg; 2.5 is not whole, so 2.5 hg goes to base 0.25 kg, then
+    /// 0.25 / 0.001 = 250 g, which is whole and is returned.
+    /// </summary>
+    public static Measure ConvertToSmallest(this Measure measure)
+    {
+        var smallest = measure.Unit.FindSmallestUnit();
+
+        // Stops the recursion. Whole values, units that cannot be converted, and units with no
+        // smaller step return at once. At the bottom unit a fraction is still left, so the result
+        // takes the measure's IntValue; 0.5 mg, for instance, ends here.
+        if (measure.Value % 1 is 0 || !measure.Unit.AllowConversion() || smallest == measure.Unit)
+        {
+            return measure with { Value = measure.IntValue };
+        }
+
+        // Goes through the base unit because ConversionFactor only relates each unit to the base.
+        // Dividing the base value by the smaller unit's factor gives the value in that smaller
+        // unit.
+        var baseMeasure = measure.ConvertToBase();
+
+        // The with expression keeps any other Measure properties and replaces only Value and Unit.
+        // Each call moves one step closer to the bottom unit, where the stop test above must
+        // succeed.
+        return (baseMeasure with { Value = baseMeasure.Value / smallest.ConversionFactor(), Unit = smallest })
+            .ConvertToSmallest();
+    }
+}

@@ -1,0 +1,12 @@
+/*
+ * Cancellation kinds Card, Mute and Nocard, with no Display labels; Card is 0.
+ */
+using System.ComponentModel.DataAnnotations;
+namespace Valnotia.Net.Pay.Drivers.Base.enums;
+
+public enum CancelType
+{
+    Card,
+    Mute, 
+    Nocard
+}

@@ -1,0 +1,16 @@
+/*
+ * Card-terminal payment kinds with no Display labels; Auto, being 0, is the default.
+ */
+using System.ComponentModel.DataAnnotations;
+namespace Valnotia.Net.Pay.Drivers.Base.enums;
+
+public enum PosPaymentType
+{
+    Auto,
+    Debit,
+    Credit,
+    Other,
+    Alternative,
+    Ticket,
+    ConadCard
+};

@@ -1,0 +1,14 @@
+/*
+ * Kinds of card-terminal transaction; Payment, being 0, is the default.
+ */
+using System.ComponentModel.DataAnnotations;
+
+namespace Valnotia.Net.Pay.Drivers.Base.enums;
+
+public enum PosTransactionType
+{
+    Payment,
+    Refund,
+    Cancel,
+    PreAuthPayment
+}

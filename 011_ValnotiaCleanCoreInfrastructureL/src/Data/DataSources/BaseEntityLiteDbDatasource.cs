@@ -1,0 +1,16 @@
+using Microsoft.Extensions.Logging;
+
+namespace Valnotia.CleanCore.Infrastructure.LiteDb.Data.DataSources;
+
+/// <summary>
+/// Provides a base class for LiteDB data sources, ensuring they are always allocated for individual "entity tables" in the NoSQL database.
+/// </summary>
+/// <param name="logger">The logger instance</param>
+public abstract class BaseEntityLiteDbDatasource(ILogger<BaseEntityLiteDbDatasource> logger)
+{
+    /// <summary>
+    /// Gets the logger instance for the data source.
+    /// This is available to all derived classes.
+    /// </summary>
+    protected readonly ILogger<BaseEntityLiteDbDatasource> Logger = logger;
+}

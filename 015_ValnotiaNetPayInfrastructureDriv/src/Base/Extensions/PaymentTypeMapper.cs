@@ -1,0 +1,32 @@
+/*
+ * Extension that maps a PosPaymentType to the one-character protocol code for the payment mode.
+ */
+using Valnotia.Net.Pay.Drivers.Base.enums;
+
+namespace Valnotia.Net.Pay.Infrastructure.Drivers.Base.Extensions
+{
+    /// <summary>
+    /// PaymentTypeMapper Extension.
+    /// </summary>
+    public static class PaymentTypeMapper
+    {
+        /// <summary>
+        /// To the protocol.
+        /// </summary>
+        /// <param name="paymentType">Tipo di pagamento.</param>
+        /// <returns>ValidRequestType.</returns>
+        public static string ToProtocol(this PosPaymentType paymentType)
+        {
+            // This never throws: any value not listed falls back to "0", the same code as
+            // ProfOnly, so an unexpected enum value is sent as that mode.
+            return paymentType switch
+            {
+                PosPaymentType.ProfOnly => "0",
+                PosPaymentType.Contactless => "1",
+                PosPaymentType.Immediate => "2",
+                PosPaymentType.Electronic => "3",
+                _ => "0"
+            };
+        }
+    }
+}
