@@ -1,0 +1,6 @@
+namespace Valnotia.Net.Pay.Worker;
+
+public static class Program
+{
+    public static int Main(string[] args) => 0;
+}

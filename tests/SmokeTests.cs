@@ -1,0 +1,1 @@
+namespace Valnotia.Net.Pay.Tests;
