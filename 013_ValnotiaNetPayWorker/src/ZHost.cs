@@ -11,6 +11,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using WatsonWebserver.Core;
 using WatsonWebserver.Lite.Extensions.HostBuilderExtension;
+using HostBuilder = WatsonWebserver.Lite.Extensions.HostBuilderExtension.HostBuilder;
 using Valnotia.CleanCore.Server.Lite.Host;
 
 namespace Valnotia.Net.Pay.Worker;

@@ -612,7 +612,7 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
             return host.SchemaGenerator.GenerateSchema(
                 type,
                 host.SchemaRepository,
-                propertyInfo: default,
+                memberInfo: default,
                 parameterInfo: default);
         }
 

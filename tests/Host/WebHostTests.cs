@@ -1,0 +1,84 @@
+using System.Net;
+using ErrorOr;
+using WatsonWebserver.Core;
+using Valnotia.CleanCore.Server.Lite.Attributes;
+using Valnotia.CleanCore.Server.Lite.Controllers;
+using Valnotia.CleanCore.Server.Lite.Host;
+using Valnotia.CleanCore.Server.Lite.Models;
+using Valnotia.Net.Pay.Worker;
+
+namespace Valnotia.Net.Pay.Tests.Host;
+
+/// <summary>Mapped by the program's MapControllers, which scans every loaded assembly.</summary>
+[Route("api/echo/")]
+public class EchoController : ApiController
+{
+    [HttpGet("{name}")]
+    public ActionResult<string> Get([FromRoute] string name, [FromQuery] int times = 1)
+        => Ok(string.Concat(Enumerable.Repeat(name, times)));
+}
+
+public class WebHostTests
+{
+    [Fact]
+    public async Task Serves_mapped_routes_the_openapi_document_and_404_for_unknown_paths()
+    {
+        var client = TestHost.Client;
+
+        var echo = await client.GetAsync("api/echo/ab?times=2");
+        Assert.Equal(HttpStatusCode.OK, echo.StatusCode);
+        Assert.Equal("\"abab\"", await echo.Content.ReadAsStringAsync());
+
+        var badQuery = await client.GetAsync("api/echo/ab?times=x");
+        Assert.Equal(HttpStatusCode.BadRequest, badQuery.StatusCode);
+
+        var document = await client.GetStringAsync("swagger/swagger.json");
+        Assert.Contains("\"openapi\": \"3.", document);
+        Assert.Contains("/api/echo/{name}", document);
+
+        var page = await client.GetAsync("swagger");
+        Assert.Contains("swagger-ui", await page.Content.ReadAsStringAsync());
+
+        var unknown = await client.GetAsync("api/nothing-here");
+        Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
+        Assert.Equal("Not Found", await unknown.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task ZHost_allows_each_transition_once_and_forbids_the_rest()
+    {
+        _ = TestHost.Client;
+        var port = TestHost.FreePort();
+        var client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") };
+        var host = new ZHost(new WebHostBuilder(new WebserverSettings("127.0.0.1", port)));
+        Assert.Equal(ZHostServiceStatus.CREATED, host.Status);
+
+        Assert.Equal(ZHostServiceStatus.RUNNING, host.Run().Value);
+        TestHost.WaitUntilServing(client);
+        AssertForbidden(host.Run(), ZHostErrors.CANNOT_START);
+        AssertForbidden(host.Dispose(), ZHostErrors.CANNOT_DISPOSE);
+
+        Assert.Equal(ZHostServiceStatus.STOPPED, (await host.Stop()).Value);
+        await Assert.ThrowsAsync<HttpRequestException>(() => client.GetAsync("swagger"));
+        AssertForbidden(await host.Stop(), ZHostErrors.CANNOT_STOP);
+
+        Assert.Equal(ZHostServiceStatus.RUNNING, host.Run().Value);
+        TestHost.WaitUntilServing(client);
+        Assert.Equal(ZHostServiceStatus.STOPPED, (await host.Stop()).Value);
+        Assert.Equal(ZHostServiceStatus.DISPOSED, host.Dispose().Value);
+
+        AssertForbidden(host.Run(), ZHostErrors.CANNOT_START);
+        AssertForbidden(await host.Stop(), ZHostErrors.CANNOT_STOP);
+        AssertForbidden(host.Dispose(), ZHostErrors.CANNOT_DISPOSE);
+
+        var unused = new ZHost(new WebHostBuilder(new WebserverSettings("127.0.0.1", port)));
+        Assert.Equal(ZHostServiceStatus.DISPOSED, unused.Dispose().Value);
+    }
+
+    private static void AssertForbidden(ErrorOr<ZHostServiceStatus> result, string code)
+    {
+        Assert.True(result.IsError);
+        Assert.Equal(ErrorType.Forbidden, result.FirstError.Type);
+        Assert.Equal(code, result.FirstError.Code);
+    }
+}

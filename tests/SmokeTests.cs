@@ -1,1 +1,0 @@
-namespace Valnotia.Net.Pay.Tests;
