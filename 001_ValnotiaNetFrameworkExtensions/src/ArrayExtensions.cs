@@ -32,7 +32,7 @@ public static class ArrayExtensions
 
 	public static IEnumerable<IEnumerable<T>> ToChunk<T>(this IEnumerable<T> enumerable, int size)
 	{
-		for (int i = 0; i < enumerable.Count() / size + 1; i++)
+		for (int i = 0; i < (enumerable.Count() + size - 1) / size; i++)
 		{
 			yield return enumerable.Skip(i * size).Take(size);
 		}

@@ -186,7 +186,7 @@ public static class DateTimeExtensions
 	}
 
 	public static DateTimeOffset ToItalianTime(this DateTimeOffset dateTimeOffset)=>
-		 TimeZoneInfo.ConvertTime(dateTimeOffset, ItalianTimeZone).DateTime;
+		 TimeZoneInfo.ConvertTime(dateTimeOffset, ItalianTimeZone);
 	/// <summary>
 	/// The input is relabelled as UTC whatever its Kind, so callers must pass a UTC value; 10:00
 	/// UTC in winter becomes 11:00.

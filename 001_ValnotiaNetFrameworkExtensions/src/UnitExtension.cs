@@ -14,7 +14,7 @@ public static class UnitExtension
     /// <summary>
     /// Every Unit value must appear in one arm here; an unlisted value throws, and that exception
     /// also reaches Units, AllowConversion, BaseUnit and GetUnitFamily. Count-like units fall under
-    /// Letter, and multiples such as Set, Pair and Dozen fall under Group.
+    /// Unit, and multiples such as Set, Pair and Dozen fall under Serie.
     /// </summary>
     public static UnitType GetUnitType(this Unit unit)
     {
@@ -22,29 +22,29 @@ public static class UnitExtension
         {
             Unit.Milligram or
                 Unit.Gram or
-                Unit.Hectogram or
-                Unit.Kilogram => UnitType.Mass,
+                Unit.Ettogram or
+                Unit.Kilogram => UnitType.Weight,
 
             Unit.Milliliter or
                 Unit.Centiliter or
                 Unit.Deciliter or
                 Unit.Liter or
                 Unit.Decaliter or
-                Unit.Hectoliter => UnitType.Volume,
+                Unit.Ettoliter => UnitType.Volume,
 
             Unit.Minute or
                 Unit.Hour or
                 Unit.Day or
                 Unit.Month or
-                Unit.YearOrClosure => UnitType.Time,
+                Unit.Year => UnitType.Duration,
 
             Unit.Centimeter or
                 Unit.Meter or
                 Unit.Kilometer => UnitType.Length,
 
-            Unit.SquareMeter => UnitType.Area,
+            Unit.Squaremeter => UnitType.Area,
 
-            Unit.CubicMeter => UnitType.Cubage,
+            Unit.Cubemeter => UnitType.Capacity,
 
             Unit.Piece or
                 Unit.Each or
@@ -54,42 +54,42 @@ public static class UnitExtension
                 Unit.Envelope or
                 Unit.Bag or
                 Unit.Carton or
-                Unit.Case or
+                Unit.Casse or
                 Unit.Crate or
                 Unit.Cylinder or
                 Unit.Container or
-                Unit.AlcoholUnits or
-                Unit.BigBarrel or
+                Unit.Alchool or
+                Unit.Bigbarrel or
                 Unit.Packet or
                 Unit.Pack or
                 Unit.Pallet or
                 Unit.Roll or
                 Unit.Box or
-                Unit.IronCrate or
-                Unit.Tube => UnitType.Letter,
+                Unit.Ironcrate or
+                Unit.Tube => UnitType.Unit,
 
             Unit.Set or
                 Unit.Pair or
                 Unit.Dozen or
                 Unit.Beam or
-                Unit.Bunch => UnitType.Group,
+                Unit.Bunch => UnitType.Serie,
 
             _ => throw new ArgumentOutOfRangeException(nameof(unit), unit, null)
         };
     }
 
     /// <summary>
-    /// Only the six measurable kinds can be converted; Letter and Group return false, so
+    /// Only the six measurable kinds can be converted; Unit and Serie return false, so
     /// ConvertToSmallest leaves counts of items untouched.
     /// </summary>
     public static bool AllowConversion(this UnitType type)
     {
-        return type is UnitType.Cubage or
+        return type is UnitType.Capacity or
             UnitType.Area or
             UnitType.Length or
             UnitType.Volume or
-            UnitType.Mass or
-            UnitType.Time;
+            UnitType.Weight or
+            UnitType.Duration;
     }
 
     public static bool AllowConversion(this Unit unit)
@@ -113,7 +113,7 @@ public static class UnitExtension
 
     /// <summary>
     /// Returns every unit of the same kind, the given unit included; for example Gram gives
-    /// Milligram, Gram, Hectogram and Kilogram.
+    /// Milligram, Gram, Ettogram and Kilogram.
     /// </summary>
     public static IEnumerable<Unit> Units(this Unit unit)
     {
@@ -123,20 +123,20 @@ public static class UnitExtension
     }
 
     /// <summary>
-    /// Returns null for Letter, and Group also reaches null through the discard arm, so callers
+    /// Returns null for Unit, and Serie also reaches null through the discard arm, so callers
     /// must treat count units as having no base.
     /// </summary>
     public static Unit? BaseUnit(this UnitType type)
     {
         return type switch
         {
-            UnitType.Mass => Unit.Kilogram,
+            UnitType.Weight => Unit.Kilogram,
             UnitType.Volume => Unit.Liter,
-            UnitType.Time => Unit.Day,
+            UnitType.Duration => Unit.Day,
             UnitType.Length => Unit.Meter,
-            UnitType.Area => Unit.SquareMeter,
-            UnitType.Cubage => Unit.CubicMeter,
-            UnitType.Letter => null,
+            UnitType.Area => Unit.Squaremeter,
+            UnitType.Capacity => Unit.Cubemeter,
+            UnitType.Unit => null,
             _ => null
         };
     }
@@ -150,7 +150,7 @@ public static class UnitExtension
     /// Multiplying a value in this unit by the factor gives the value in the kind's base unit, for
     /// example 250 g * 0.001 = 0.25 kg. Time uses the day as base, so Minute is 1/1440 and Hour is
     /// 1/24 (repeating decimals rounded to decimal precision), while Month counts as 30 days and
-    /// YearOrClosure as 365. Count and group units all return 1, which leaves their values
+    /// Year as 365. Count and group units all return 1, which leaves their values
     /// unchanged.
     /// </summary>
     public static decimal ConversionFactor(this Unit unit)
@@ -159,7 +159,7 @@ public static class UnitExtension
         {
             Unit.Milligram => 0.000001M,
             Unit.Gram => 0.001M,
-            Unit.Hectogram => 0.1M,
+            Unit.Ettogram => 0.1M,
             Unit.Kilogram => 1M,
 
             Unit.Milliliter => 0.001M,
@@ -167,21 +167,21 @@ public static class UnitExtension
             Unit.Deciliter => 0.1M,
             Unit.Liter => 1M,
             Unit.Decaliter => 10M,
-            Unit.Hectoliter => 100M,
+            Unit.Ettoliter => 100M,
 
             Unit.Minute => 0.0006944444444444444444444444M,
             Unit.Hour => 0.0416666666666666666666666667M,
             Unit.Day => 1M,
             Unit.Month => 30M,
-            Unit.YearOrClosure => 365M,
+            Unit.Year => 365M,
 
             Unit.Centimeter => 0.01M,
             Unit.Meter => 1M,
             Unit.Kilometer => 1000M,
 
-            Unit.SquareMeter => 1M,
+            Unit.Squaremeter => 1M,
 
-            Unit.CubicMeter => 1M,
+            Unit.Cubemeter => 1M,
 
             Unit.Set or
             Unit.Piece or
@@ -192,18 +192,18 @@ public static class UnitExtension
             Unit.Envelope or
             Unit.Bag or
             Unit.Carton or
-            Unit.Case or
+            Unit.Casse or
             Unit.Crate or
             Unit.Cylinder or
             Unit.Container or
-            Unit.AlcoholUnits or
-            Unit.BigBarrel or
+            Unit.Alchool or
+            Unit.Bigbarrel or
             Unit.Packet or
             Unit.Pack or
             Unit.Pallet or
             Unit.Roll or
             Unit.Box or
-            Unit.IronCrate or
+            Unit.Ironcrate or
             Unit.Tube or
             Unit.Pair or
             Unit.Dozen or
@@ -216,21 +216,21 @@ public static class UnitExtension
 
     /// <summary>
     /// Sorts units by their UnitType alone: mass, volume, length, area and cubage give Metric, and
-    /// time, Letter and Group give Imperial.
+    /// time, Unit and Serie give Imperial.
     /// </summary>
     public static UnitFamily GetUnitFamily(this Unit unit)
     {
         return unit.GetUnitType() switch
         {
-            UnitType.Mass or
+            UnitType.Weight or
             UnitType.Volume or
             UnitType.Length or
             UnitType.Area or
-            UnitType.Cubage => UnitFamily.Metric,
+            UnitType.Capacity => UnitFamily.Metric,
 
-            UnitType.Time or
-            UnitType.Letter or
-            UnitType.Group => UnitFamily.Imperial,
+            UnitType.Duration or
+            UnitType.Unit or
+            UnitType.Serie => UnitFamily.Imperial,
 
             _ => throw new ArgumentOutOfRangeException()
         };
@@ -248,7 +248,7 @@ public static class UnitExtension
         {
             "mg" => Unit.Milligram,
             "g" => Unit.Gram,
-            "hg" => Unit.Hectogram,
+            "hg" => Unit.Ettogram,
             "kg" => Unit.Kilogram,
 
             "ml" => Unit.Milliliter,
@@ -256,21 +256,21 @@ public static class UnitExtension
             "dl" => Unit.Deciliter,
             "l" => Unit.Liter,
             "dal" => Unit.Decaliter,
-            "hl" => Unit.Hectoliter,
+            "hl" => Unit.Ettoliter,
 
             "m" => Unit.Minute,
             "h" => Unit.Hour,
             "d" => Unit.Day,
             "M" => Unit.Month,
-            "Y" => Unit.YearOrClosure,
+            "Y" => Unit.Year,
 
             "cm" => Unit.Centimeter,
             "mt" => Unit.Meter,
             "km" => Unit.Kilometer,
 
-            "mq" => Unit.SquareMeter,
+            "mq" => Unit.Squaremeter,
 
-            "mc" => Unit.CubicMeter,
+            "mc" => Unit.Cubemeter,
 
             "PCS" => Unit.Piece,
             "EA" or
@@ -281,18 +281,18 @@ public static class UnitExtension
             "EN" => Unit.Envelope,
             "BG" => Unit.Bag,
             "CB" => Unit.Carton,
-            "CS" => Unit.Case,
+            "CS" => Unit.Casse,
             "CR" => Unit.Crate,
             "CYL" => Unit.Cylinder,
             "CON" => Unit.Container,
-            "PF" => Unit.AlcoholUnits,
-            "BU" => Unit.BigBarrel,
+            "PF" => Unit.Alchool,
+            "BU" => Unit.Bigbarrel,
             "PA" => Unit.Packet,
             "PK" => Unit.Pack,
             "PAL" => Unit.Pallet,
             "ROL" => Unit.Roll,
             "BOX" => Unit.Box,
-            "CI" => Unit.IronCrate,
+            "CI" => Unit.Ironcrate,
             "TU" => Unit.Tube,
             "SET" => Unit.Set,
             "PAR" => Unit.Pair,
@@ -314,7 +314,7 @@ public static class UnitExtension
         {
             Unit.Milligram => nameof(Unit.Milligram),
             Unit.Gram => nameof(Unit.Gram),
-            Unit.Hectogram => nameof(Unit.Hectogram),
+            Unit.Ettogram => nameof(Unit.Ettogram),
             Unit.Kilogram => nameof(Unit.Kilogram),
 
             Unit.Milliliter => nameof(Unit.Milliliter),
@@ -322,21 +322,21 @@ public static class UnitExtension
             Unit.Deciliter => nameof(Unit.Deciliter),
             Unit.Liter => nameof(Unit.Liter),
             Unit.Decaliter => nameof(Unit.Decaliter),
-            Unit.Hectoliter => nameof(Unit.Hectoliter),
+            Unit.Ettoliter => nameof(Unit.Ettoliter),
 
             Unit.Minute => nameof(Unit.Minute),
             Unit.Hour => nameof(Unit.Hour),
             Unit.Day => nameof(Unit.Day),
             Unit.Month => nameof(Unit.Month),
-            Unit.YearOrClosure => nameof(Unit.YearOrClosure),
+            Unit.Year => nameof(Unit.Year),
 
             Unit.Centimeter => nameof(Unit.Centimeter),
             Unit.Meter => nameof(Unit.Meter),
             Unit.Kilometer => nameof(Unit.Kilometer),
 
-            Unit.SquareMeter => "Square Meter",
+            Unit.Squaremeter => "Square Meter",
 
-            Unit.CubicMeter => "Cubic Meter",
+            Unit.Cubemeter => "Cubic Meter",
 
             Unit.Piece => nameof(Unit.Piece),
             Unit.Set => nameof(Unit.Set),
@@ -347,18 +347,18 @@ public static class UnitExtension
             Unit.Envelope => nameof(Unit.Envelope),
             Unit.Bag => nameof(Unit.Bag),
             Unit.Carton => nameof(Unit.Carton),
-            Unit.Case => nameof(Unit.Case),
+            Unit.Casse => nameof(Unit.Casse),
             Unit.Crate => nameof(Unit.Crate),
             Unit.Cylinder => nameof(Unit.Cylinder),
             Unit.Container => nameof(Unit.Container),
-            Unit.AlcoholUnits => "Alchool units",
-            Unit.BigBarrel => "Big barrel",
+            Unit.Alchool => "Alchool units",
+            Unit.Bigbarrel => "Big barrel",
             Unit.Packet => nameof(Unit.Packet),
             Unit.Pack => nameof(Unit.Pack),
             Unit.Pallet => nameof(Unit.Pallet),
             Unit.Roll => nameof(Unit.Roll),
             Unit.Box => nameof(Unit.Box),
-            Unit.IronCrate => "Iron crate",
+            Unit.Ironcrate => "Iron crate",
             Unit.Tube => nameof(Unit.Tube),
             Unit.Pair => nameof(Unit.Pair),
             Unit.Dozen => nameof(Unit.Dozen),
@@ -379,7 +379,7 @@ public static class UnitExtension
         {
             Unit.Milligram => "mg",
             Unit.Gram => "g",
-            Unit.Hectogram => "hg",
+            Unit.Ettogram => "hg",
             Unit.Kilogram => "kg",
 
             Unit.Milliliter => "ml",
@@ -387,21 +387,21 @@ public static class UnitExtension
             Unit.Deciliter => "dl",
             Unit.Liter => "l",
             Unit.Decaliter => "dal",
-            Unit.Hectoliter => "hl",
+            Unit.Ettoliter => "hl",
 
             Unit.Minute => "m",
             Unit.Hour => "h",
             Unit.Day => "d",
             Unit.Month => "M",
-            Unit.YearOrClosure => "Y",
+            Unit.Year => "Y",
 
             Unit.Centimeter => "cm",
             Unit.Meter => "mt",
             Unit.Kilometer => "km",
 
-            Unit.SquareMeter => "mq",
+            Unit.Squaremeter => "mq",
 
-            Unit.CubicMeter => "mc",
+            Unit.Cubemeter => "mc",
 
             Unit.Piece => "PCS",
             Unit.Each => "CAD",
@@ -411,18 +411,18 @@ public static class UnitExtension
             Unit.Envelope => "EN",
             Unit.Bag => "BG",
             Unit.Carton => "CB",
-            Unit.Case => "CS",
+            Unit.Casse => "CS",
             Unit.Crate => "CR",
             Unit.Cylinder => "CYL",
             Unit.Container => "CON",
-            Unit.AlcoholUnits => "PF",
-            Unit.BigBarrel => "BU",
+            Unit.Alchool => "PF",
+            Unit.Bigbarrel => "BU",
             Unit.Packet => "PA",
             Unit.Pack => "PK",
             Unit.Pallet => "PAL",
             Unit.Roll => "ROL",
             Unit.Box => "BOX",
-            Unit.IronCrate => "CI",
+            Unit.Ironcrate => "CI",
             Unit.Tube => "TU",
             Unit.Set => "SET",
             Unit.Pair => "PAR",
@@ -458,19 +458,19 @@ public static class UnitExtension
         return unit switch
         {
             Unit.Gram => Unit.Milligram,
-            Unit.Hectogram => Unit.Gram,
-            Unit.Kilogram => Unit.Hectogram,
+            Unit.Ettogram => Unit.Gram,
+            Unit.Kilogram => Unit.Ettogram,
 
             Unit.Centiliter => Unit.Milliliter,
             Unit.Deciliter => Unit.Centiliter,
             Unit.Liter => Unit.Deciliter,
             Unit.Decaliter => Unit.Liter,
-            Unit.Hectoliter => Unit.Decaliter,
+            Unit.Ettoliter => Unit.Decaliter,
 
             Unit.Hour => Unit.Minute,
             Unit.Day => Unit.Hour,
             Unit.Month => Unit.Day,
-            Unit.YearOrClosure => Unit.Month,
+            Unit.Year => Unit.Month,
 
             Unit.Meter => Unit.Centimeter,
             Unit.Kilometer => Unit.Meter,

@@ -1,5 +1,6 @@
 /*
- * Two unit families, Um and Size, each with a Display label; Um is 0.
+ * Unit families, Um and Size, then Metric and Imperial as UnitExtension.GetUnitFamily gives them,
+ * each with a Display label; Um is 0.
  */
 using System.ComponentModel.DataAnnotations;
 
@@ -10,5 +11,9 @@ public enum UnitFamily
     [Display(Name="Unità di misura")]
     Um,
     [Display(Name="Dimension")]
-    Size
+    Size,
+    [Display(Name="Metrico")]
+    Metric,
+    [Display(Name="Imperiale")]
+    Imperial
 }
