@@ -36,7 +36,7 @@ using System.Linq.Expressions;
 using System.Text;
 using System.Runtime.InteropServices;
 
-using static Valnotia.CleanCore.Errors.CleanCoreErrors;
+using static System.CleanCoreErrors;
 
 namespace Valnotia.CleanCore.Infrastructure.LiteDb.Data.DataSources;
 
