@@ -69,7 +69,7 @@ public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : I
 
         if (client?.Connected != true)
         {
-            return Error.Failure("General.Failure", message: "Client not connected");
+            return Error.Failure("General.Failure", description: "Client not connected");
         }
 
         // Inizia la scrittura
@@ -87,33 +87,33 @@ public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : I
             if (await Task.WhenAny(sendTask, delayTask) == delayTask)
             {
                 LogInfo("WriteAsync timeout or cancellation");
-                return Error.Failure("General.Failure", message: "WriteAsync timeout or cancellation");
+                return Error.Failure("General.Failure", description: "WriteAsync timeout or cancellation");
             }
 
             var size = await sendTask;
             LogInfo($"WriteAsync result: {size}");
 
-            return size > 0 ? Result.Success : Error.Failure("General.Failure", message: "No bytes written");
+            return size > 0 ? Result.Success : Error.Failure("General.Failure", description: "No bytes written");
         }
         catch (OperationCanceledException)
         {
             LogInfo("WriteAsync cancellation");
-            return Error.Failure("General.Failure", message: "WriteAsync cancellation");
+            return Error.Failure("General.Failure", description: "WriteAsync cancellation");
         }
         catch (IOException e)
         {
             LogInfo(e.Message);
-            return Error.Failure("General.Failure", message: e.Message);
+            return Error.Failure("General.Failure", description: e.Message);
         }
         catch (ObjectDisposedException e)
         {
             LogInfo(e.Message);
-            return Error.Failure("General.Failure", message: e.Message);
+            return Error.Failure("General.Failure", description: e.Message);
         }
         catch (Exception e)
         {
             LogInfo(e.Message);
-            return Error.Failure("General.Failure", message: e.Message);
+            return Error.Failure("General.Failure", description: e.Message);
         }
         finally
         {
@@ -127,7 +127,7 @@ public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : I
 
         if (client?.Connected != true)
         {
-            return Error.Failure("General.Failure", message: "Client not connected");
+            return Error.Failure("General.Failure", description: "Client not connected");
         }
 
         // As in WriteAsync, the wait sits before the try. A cancelled token or a disposed
@@ -142,7 +142,7 @@ public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : I
             if (await Task.WhenAny(receiveTask, delayTask) == delayTask)
             {
                 LogInfo("ReadAsync timeout or cancellation");
-                return Error.Failure("General.Failure", message: "ReadAsync timeout or cancellation");
+                return Error.Failure("General.Failure", description: "ReadAsync timeout or cancellation");
             }
 
             // A result of 0, which a socket gives when the peer has closed its side, is returned
@@ -154,22 +154,22 @@ public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : I
         catch (OperationCanceledException)
         {
             LogInfo("ReadAsync cancellation");
-            return Error.Failure("General.Failure", message: "ReadAsync cancellation");
+            return Error.Failure("General.Failure", description: "ReadAsync cancellation");
         }
         catch (IOException e)
         {
             LogInfo(e.Message);
-            return Error.Failure("General.Failure", message: e.Message);
+            return Error.Failure("General.Failure", description: e.Message);
         }
         catch (ObjectDisposedException e)
         {
             LogInfo(e.Message);
-            return Error.Failure("General.Failure", message: e.Message);
+            return Error.Failure("General.Failure", description: e.Message);
         }
         catch (Exception e)
         {
             LogInfo(e.Message);
-            return Error.Failure("General.Failure", message: e.Message);
+            return Error.Failure("General.Failure", description: e.Message);
         }
         finally
         {
@@ -203,13 +203,13 @@ public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : I
             {
                 client?.Dispose();
                 client = null;
-                return Error.Failure("General.Failure", message: "Connection timed out or was cancelled");
+                return Error.Failure("General.Failure", description: "Connection timed out or was cancelled");
             }
 
             await connectTask;
             if (!client.Connected)
             {
-                return Error.Failure("General.Failure", message: "Connection not open");
+                return Error.Failure("General.Failure", description: "Connection not open");
             }
 
             // These socket options govern synchronous Send and Receive; the async calls rely on
@@ -225,13 +225,13 @@ public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : I
         {
             client?.Dispose();
             client = null;
-            return Error.Failure("General.Failure", message: "Connection timed out or was cancelled");
+            return Error.Failure("General.Failure", description: "Connection timed out or was cancelled");
         }
         catch (Exception e)
         {
             client?.Dispose();
             client = null;
-            return Error.Failure("General.Failure", message: "Connection not open: " + e.Message);
+            return Error.Failure("General.Failure", description: "Connection not open: " + e.Message);
         }
         finally
         {
@@ -253,7 +253,7 @@ public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : I
         }
         catch (Exception e)
         {
-            return Error.Failure("General.Failure", message: "Connection not closed: " + e.Message);
+            return Error.Failure("General.Failure", description: "Connection not closed: " + e.Message);
         }
         finally
         {

@@ -29,6 +29,9 @@ namespace Valnotia.Net.Framework.Enums
         Unknown,
         [Display(Name = "EscPos Generica")]
         GenericEscPos,
+        Verifone,
+        MagicSoft,
+        ChampionNew,
         [Display(Name = "PDF Test")]
         Simulator = 1000,
         [Display(Name = "MOCK")]

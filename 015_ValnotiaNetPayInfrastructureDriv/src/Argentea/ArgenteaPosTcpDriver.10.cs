@@ -7,14 +7,8 @@
  */
 using ErrorOr;
 using Microsoft.Extensions.Logging;
-using Valnotia.Net.Framework.Abstractions;
 using Valnotia.Net.Framework.Enums;
-using Valnotia.Net.Framework.Enums.Extensions;
-using Valnotia.Net.Framework.Exceptions;
 using Valnotia.Net.Framework.Infrastructure.Driver;
-using Valnotia.Net.Pay.Domain.Entities;
-using Valnotia.Net.Pay.Domain.Enums;
-using Valnotia.Net.Pay.Domain.Exceptions;
 using Valnotia.Net.Pay.Domain.Extensions;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Base;
 
@@ -40,22 +34,6 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         {
             LogInfo(ex.Message);
             return false;
-        }
-    }
-
-    public async Task SendNackAsync()
-    {
-        try
-        {
-            byte[] nack = [ 21, 3 ];
-
-            // The write result is not checked. Only a thrown exception is logged, so callers get
-            // no signal of failure.
-            await WriteAsync(nack, 0, nack.Length);
-        }
-        catch (Exception ex)
-        {
-            LogInfo(ex.Message);
         }
     }
 

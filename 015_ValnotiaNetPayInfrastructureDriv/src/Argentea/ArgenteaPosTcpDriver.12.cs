@@ -6,11 +6,8 @@
  * connection is closed before a normal return.
  */
 using ErrorOr;
-using Valnotia.Net.Framework.Abstractions;
 using Valnotia.Net.Framework.Enums;
-using Valnotia.Net.Framework.Infrastructure.Driver.Protocol;
 using Valnotia.Net.Pay.Domain;
-using Valnotia.Net.Pay.Domain.Commands;
 using Valnotia.Net.Pay.Domain.Extensions;
 using Valnotia.Net.Pay.Domain.Responses;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Responses;
@@ -38,7 +35,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         // If sending fails, no messages are read and an empty list is returned after closing.
         if (await SendClosureAsync(terminalId))
         {
-            var ackResult = await ReceiveMessageAsync(ReadAck);
+            var ackResult = await ReceiveMessageAsync(ReadAck, _ => false, 3);
 
             // An acknowledgement that parses as false carries no errors of its own, so a generic
             // failure is built for it.
@@ -53,7 +50,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             {
                 // Each parsed message becomes the one whose HasNext drives the loop, and it is
                 // also kept in the result.
-                var result = (await ReceiveMessageAsync(ParseClosure))
+                var result = (await ReceiveMessageAsync(CheckClosure, r => r.TerminalId == null))
                     .ThenDo(parsed =>
                     {
                         closureResponse = parsed;
@@ -86,10 +83,10 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
         ArgenteaTotalsResponse totalsResponse = new();
 
-        // Same flow as the closure request, but messages are parsed by ParseTotals.
+        // Same flow as the closure request, but messages are parsed by CheckTotals.
         if (await SendTotalsAsync(terminalId))
         {
-            var ackResult = await ReceiveMessageAsync(ReadAck);
+            var ackResult = await ReceiveMessageAsync(ReadAck, _ => false, 3);
             
             if (ackResult.IsError || !ackResult.Value)
             {
@@ -100,7 +97,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
             do
             {
-                var result = (await ReceiveMessageAsync(ParseTotals))
+                var result = (await ReceiveMessageAsync(CheckTotals, r => r.TerminalId == null))
                     .ThenDo(parsed =>
                     {
                         totalsResponse = parsed;

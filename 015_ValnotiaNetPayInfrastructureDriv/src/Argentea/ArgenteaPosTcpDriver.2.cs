@@ -130,11 +130,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                             .Split('\n')
                                             .Select(e =>
                                             {
-                                                // The first character sets the line type: '1' Error,
-                                                // '2' SuccessPrinted, '9' Prompt, '0' or anything
-                                                // else Info. Only 1, 2 and 9 are stripped, so "1Card
-                                                // refused" becomes an Error line "Card refused",
-                                                // while "0Hello" stays "0Hello" as Info.
+                                                // The first character sets the line type: '1'
+                                                // DoubleHeight, '2' Condensed, '9' BarCode, '0' or
+                                                // anything else Normal. Only 1, 2 and 9 are stripped,
+                                                // so "1Card refused" becomes a DoubleHeight line "Card
+                                                // refused", while "0Hello" stays "0Hello" as Normal.
                                                 var firstChar = e.Substring(0, 1);
                                                 var line = new List<string>(3) { "1", "2", "9" }.Contains(firstChar)
                                                     ? e.Substring(1)
@@ -142,11 +142,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                                 return new ExtraLine(line,
                                                     firstChar switch
                                                     {
-                                                        "0" => ExtraLineType.Info,
-                                                        "1" => ExtraLineType.Error,
-                                                        "2" => ExtraLineType.SuccessPrinted,
-                                                        "9" => ExtraLineType.Prompt,
-                                                        _ => ExtraLineType.Info
+                                                        "0" => ExtraLineType.Normal,
+                                                        "1" => ExtraLineType.DoubleHeight,
+                                                        "2" => ExtraLineType.Condensed,
+                                                        "9" => ExtraLineType.BarCode,
+                                                        _ => ExtraLineType.Normal
                                                     });
                                             })
                                             .ToList();

@@ -17,7 +17,7 @@ using ErrorOr;
 using Microsoft.Extensions.Logging;
 using Valnotia.Net.Framework.Domain.Entities.Driver;
 using Valnotia.Net.Framework.Enums;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 using Valnotia.Net.Pay.Domain.Requests;
 using Valnotia.Net.Pay.Domain.Responses;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Requests;
@@ -27,14 +27,8 @@ using Legacy = Valnotia.Net.Framework.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Argentea;
 
-public class ArgenteaPosTcpDriver : PosTcpDriver
+public partial class ArgenteaPosTcpDriver : PosTcpDriver
 {
-    /// <summary>
-    /// Captures the digits that follow "CODICE AUTORIZZAZIONE" and one or more spaces in the
-    /// receipt text.
-    /// </summary>
-    public static Regex AuthCodeRegex = new Regex("CODICE AUTORIZZAZIONE +(?<authcode>[0-9]+)");
-
     private ErrorOr<IPaymentResponse> CheckPaymentResponse(byte[] data, ArgenteaPaymentResponse response)
     {
         // Fewer than 7 bytes cannot hold a frame, so the reply counts as failed without being
@@ -78,9 +72,9 @@ public class ArgenteaPosTcpDriver : PosTcpDriver
             if (!response.Success) { response.Error = Encoding.UTF8.GetString(body, 8 + 2, 2); }
 
             response.Pan = Encoding.UTF8.GetString(body, 12, 19);
-            // Only a type flag of "2" selects tPosBancomat; every other value is treated as
-            // tPosCards.
-            response.PaymentType = Encoding.UTF8.GetString(body, 31, 1) == "2" ? PosPaymentType.tPosBancomat : PosPaymentType.tPosCards;
+            // Only a type flag of "2" selects Debit; every other value is treated as
+            // Credit.
+            response.PaymentType = Encoding.UTF8.GetString(body, 31, 1) == "2" ? PosPaymentType.Debit : PosPaymentType.Credit;
             response.Stan = Encoding.UTF8.GetString(body, 33, 6);
             response.IdAcquirer = Encoding.UTF8.GetString(body, 39, 8);
 
@@ -226,12 +220,12 @@ public class ArgenteaPosTcpDriver : PosTcpDriver
         // Selects the port for the payment type. Any type without its own arm uses PaymentPort.
         Config.Port = request.PaymentType switch
         {
-            PosPaymentType.tPosBancomat => (Config as PosTcpDriverConfig).PaymentPort,
-            PosPaymentType.tPosCards => (Config as PosTcpDriverConfig).PaymentPort,
-            PosPaymentType.tPosPayCash => (Config as PosTcpDriverConfig).PaymentPort,
-            PosPaymentType.tPosAlt => (Config as PosTcpDriverConfig).AltPort,
-            PosPaymentType.tPosT1 => (Config as PosTcpDriverConfig).BpePort,
-            PosPaymentType.tPosQRCodePay => (Config as PosTcpDriverConfig).QuatarenPort,
+            PosPaymentType.Debit => (Config as PosTcpDriverConfig).PaymentPort,
+            PosPaymentType.Credit => (Config as PosTcpDriverConfig).PaymentPort,
+            PosPaymentType.Auto => (Config as PosTcpDriverConfig).PaymentPort,
+            PosPaymentType.Alternative => (Config as PosTcpDriverConfig).AltPort,
+            PosPaymentType.Ticket => (Config as PosTcpDriverConfig).BpePort,
+            PosPaymentType.ConadCard => (Config as PosTcpDriverConfig).QuatarenPort,
             _ => (Config as PosTcpDriverConfig).PaymentPort
         };
 
@@ -239,19 +233,19 @@ public class ArgenteaPosTcpDriver : PosTcpDriver
         if (connectionOpenStatus.IsError)
         { return connectionOpenStatus.Errors; }
 
-        // For a type with no case here, such as tPosQRCodePay, no handler runs and the "Payment
+        // For a type with no case here, such as ConadCard, no handler runs and the "Payment
         // failed" error is returned after closing.
         switch (request.PaymentType)
         {
-            case PosPaymentType.tPosBancomat:
-            case PosPaymentType.tPosCards:
-            case PosPaymentType.tPosPayCash:
+            case PosPaymentType.Debit:
+            case PosPaymentType.Credit:
+            case PosPaymentType.Auto:
                 response = await RefundPaymentHandler(refundRequest);
                 break;
-            case PosPaymentType.tPosAlt:
+            case PosPaymentType.Alternative:
                 response = await RefundAlternativePaymentHandler(refundRequest);
                 break;
-            case PosPaymentType.tPosT1:
+            case PosPaymentType.Ticket:
                 response = await RefundTicketPaymentHandler(refundRequest);
                 break;
         }
@@ -426,8 +420,7 @@ public class ArgenteaPosTcpDriver : PosTcpDriver
     }
 
     /// <summary>
-    /// Uses the refund layout for the terminal id, command code and receipt. The result code at
-    /// bytes 10–11 is not read.
+    /// Uses the refund layout for the terminal id, command code, result code and receipt.
     /// </summary>
     private ErrorOr<ICancelResponse> ReadCancelResponse(byte[] data)
     {
@@ -452,6 +445,7 @@ public class ArgenteaPosTcpDriver : PosTcpDriver
 
             response.TerminalId = Encoding.UTF8.GetString(body, 0, 8);
             response.CommandCode = Encoding.UTF8.GetString(body, 8 + 1, 1);
+            response.Success = Encoding.UTF8.GetString(body, 8 + 2, 2) == "OK" || Encoding.UTF8.GetString(body, 8 + 2, 2) == "00";
             response.Date = DateTime.Now;
 
             var s = Encoding.UTF8.GetString(body, 31, 4);

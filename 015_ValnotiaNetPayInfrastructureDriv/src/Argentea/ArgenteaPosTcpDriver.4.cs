@@ -142,8 +142,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             return paymentResponse;
         }
 
-        var hasStx = data.Contains(argenteaSTX);
-        var hasEtx = data.Contains(argenteaETX);
+        var hasStx = data.Contains(ProtocolConst.CHR_STX);
+        var hasEtx = data.Contains(ProtocolConst.CHR_ETX);
 
         // A frame missing either the start or end byte is returned undecoded, with Completed
         // false.
@@ -364,8 +364,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             return response;
         }
 
-        var hasStx = data.Contains(argenteaSTX);
-        var hasEtx = data.Contains(argenteaETX);
+        var hasStx = data.Contains(ProtocolConst.CHR_STX);
+        var hasEtx = data.Contains(ProtocolConst.CHR_ETX);
 
         // Without both framing bytes the reply is returned undecoded, with Completed false.
         if (hasStx && hasEtx)
@@ -559,8 +559,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             return paymentResponse;
         }
 
-        var hasStx = data.Contains(argenteaSTX);
-        var hasEtx = data.Contains(argenteaETX);
+        var hasStx = data.Contains(ProtocolConst.CHR_STX);
+        var hasEtx = data.Contains(ProtocolConst.CHR_ETX);
 
         // Replies lacking either framing byte come back with Completed false. The handler's read
         // predicate checks that flag.

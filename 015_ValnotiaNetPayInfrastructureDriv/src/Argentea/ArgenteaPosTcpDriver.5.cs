@@ -189,20 +189,23 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     {
         bool hasNext;
         IEnumerable<IClosureResponse>? responses = [];
+        var open = await Open();
+        if (open.IsError) return open.Errors;
         // Each round sends the closure request and reads one reply. Rounds repeat while the reply
         // has a terminal id, Success and HasNext, so every round adds one entry to the list.
         do
         {
             var complete = await SendClosureAsync(terminalId);
-            // The generic receive keeps reading while the parsed result reports Success, and stops
-            // on an error or an unsuccessful result.
-            var closure = await ReceiveMessageAsync(CheckClosure, r => r.Success);
+            // The generic receive keeps reading until a framed reply has given the terminal id,
+            // and stops on an error.
+            var closure = await ReceiveMessageAsync(CheckClosure, r => r.TerminalId == null);
 
             // On an error an ACK is still sent before returning, and any responses collected in
             // earlier rounds are dropped.
             if (closure.IsError)
             {
                 await SendAck();
+                await Close();
                 return closure.Errors;
             }
 
@@ -212,8 +215,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
         } while (hasNext);
 
+        await Close();
         return responses.ToList();
     }
+
+    private ErrorOr<ArgenteaClosureResponse> CheckClosure(byte[] buffer) => ReadClosure(buffer, new ArgenteaClosureResponse());
 
     private ErrorOr<ArgenteaClosureResponse> ReadClosure(byte[] buffer, ArgenteaClosureResponse closureResponse)
     {
@@ -336,15 +342,18 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     {
         bool hasNext;
         IEnumerable<ITotalsResponse>? responses = [];
+        var open = await Open();
+        if (open.IsError) return open.Errors;
         // Rounds work as in ZReport but use the 1T request. An unsuccessful reply gets an ACK and
         // ends the loop. A read error returns at once without an ACK and discards earlier entries.
         do
         {
             var complete = await SendTotalsAsync(terminalId);
-            var totals = await ReceiveMessageAsync(CheckTotals, r => r.Success);
+            var totals = await ReceiveMessageAsync(CheckTotals, r => r.TerminalId == null);
 
             if (totals.IsError)
             {
+                await Close();
                 return totals.Errors;
             }
 
@@ -357,8 +366,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             }
         } while (hasNext);
 
+        await Close();
         return responses.ToList();
     }
+
+    private ErrorOr<ArgenteaTotalsResponse> CheckTotals(byte[] buffer) => ReadTotals(buffer, new ArgenteaTotalsResponse());
     
     private ErrorOr<ArgenteaTotalsResponse> ReadTotals(byte[] buffer, ArgenteaTotalsResponse totalsResponse)
     {
@@ -470,17 +482,23 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     {
         // One request is sent and one reply is read, with no repetition. On an error an ACK is
         // sent before returning.
+        var open = await Open();
+        if (open.IsError) return open.Errors;
         var complete = await SendReprintReceiptAsync(terminalId);
-        var closure = await ReceiveMessageAsync(CheckReprintReceipt);
+        var closure = await ReceiveMessageAsync(CheckReprintReceipt, r => !r.Success);
 
         if (closure.IsError)
         {
             await SendAck();
+            await Close();
             return closure.Errors;
         }
 
+        await Close();
         return closure.Value;
     }
+
+    private ErrorOr<ArgenteaReprintReceiptResponse> CheckReprintReceipt(byte[] buffer) => ReadReprintReceipt(buffer, new ArgenteaReprintReceiptResponse());
     
     private ErrorOr<ArgenteaReprintReceiptResponse> ReadReprintReceipt(byte[] buffer,
         ArgenteaReprintReceiptResponse reprintResponse)
@@ -749,9 +767,9 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                     try
                     {
                         // A single read is split on newlines, and the first char of each line
-                        // picks its type: 0 Header, 1 Upper, 2 Lower, 9 Footer, anything else
-                        // Header. The prefix is stripped only for 1, 2 and 9, so 1TOTAL becomes
-                        // Upper TOTAL while 0TITLE stays 0TITLE as Header.
+                        // picks its type: 0 Normal, 1 DoubleHeight, 2 Condensed, 9 BarCode, anything
+                        // else Normal. The prefix is stripped only for 1, 2 and 9, so 1TOTAL becomes
+                        // DoubleHeight TOTAL while 0TITLE stays 0TITLE as Normal.
                         await ReceiveMessageAsync<bool>(data =>
                             {
                                 var result = Encoding.UTF8.GetString(data);
@@ -764,11 +782,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                         var line = extraLineTypeChar.Contains(prevChar) ? e.Substring(1) : e;
                                         var type = prevChar switch
                                         {
-                                            "0" => ExtraLineType.Header,
-                                            "1" => ExtraLineType.Upper,
-                                            "2" => ExtraLineType.Lower,
-                                            "9" => ExtraLineType.Footer,
-                                            _ => ExtraLineType.Header
+                                            "0" => ExtraLineType.Normal,
+                                            "1" => ExtraLineType.DoubleHeight,
+                                            "2" => ExtraLineType.Condensed,
+                                            "9" => ExtraLineType.BarCode,
+                                            _ => ExtraLineType.Normal
                                         };
                                         return new ExtraLine(line, type);
                                     })

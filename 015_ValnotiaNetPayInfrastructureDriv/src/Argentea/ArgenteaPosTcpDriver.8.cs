@@ -6,9 +6,11 @@
  * passes each filled buffer to a handler until the loop condition says stop. Config.Port is shared
  * state, so it is always set before Open.
  */
+using ErrorOr;
 using Valnotia.Net.Framework.Domain.Entities.Driver;
-using Valnotia.Net.Pay.Drivers.Base.enums;
-using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Failures;
+using Valnotia.Net.Pay.Domain.Requests;
+using Valnotia.Net.Pay.Domain.Responses;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Requests;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Base;
 
@@ -40,13 +42,13 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     // PaymentPort.
     Config.Port = request.PaymentType switch
     {
-      PosPaymentType.Unicre => Config.PaymentPort,
-      PosPaymentType.Nexi_Pagobancomat_Naxi => Config.PaymentPort,
-      PosPaymentType.Gpay => Config.PaymentPort,
-      PosPaymentType.Alternative => Config.AltPort,
-      PosPaymentType.Bpe => Config.BpePort,
-      PosPaymentType.ConadCard => Config.ConadPort,
-      _ => Config.PaymentPort
+      PosPaymentType.Auto => (Config as PosTcpDriverConfig).PaymentPort,
+      PosPaymentType.Debit => (Config as PosTcpDriverConfig).PaymentPort,
+      PosPaymentType.Credit => (Config as PosTcpDriverConfig).PaymentPort,
+      PosPaymentType.Alternative => (Config as PosTcpDriverConfig).AltPort,
+      PosPaymentType.Ticket => (Config as PosTcpDriverConfig).BpePort,
+      PosPaymentType.ConadCard => (Config as PosTcpDriverConfig).QuatarenPort,
+      _ => (Config as PosTcpDriverConfig).PaymentPort
     };
 
     ErrorOr<bool> openResult = await Open();
@@ -55,16 +57,16 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
     switch (request.PaymentType)
     {
-      case PosPaymentType.Unicre or PosPaymentType.Nexi_Pagobancomat_Naxi or PosPaymentType.Gpay:
+      case PosPaymentType.Auto or PosPaymentType.Debit or PosPaymentType.Credit:
         result = await AmountExchangePaymentHandler(paymentRequest);
         break;
       case PosPaymentType.ConadCard:
-        result = await AmountExchangeConadCardHandler(paymentRequest);
+        result = await AmountExchangeQuatarenCardHandler(paymentRequest);
         break;
       case PosPaymentType.Alternative:
         result = await AlternativePaymentHandler(paymentRequest);
         break;
-      case PosPaymentType.Bpe:
+      case PosPaymentType.Ticket:
         result = await TicketPaymentHandler(paymentRequest);
         break;
     }
@@ -91,7 +93,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
     ErrorOr<IPreAuthPaymentResponse> result = Error.Failure("General.Failure", "pre authorization payment failed");
     // Every pre-authorised payment uses PreAuthPort, whatever its PreAuthPaymentType.
-    Config.Port = Config.PreAuthPort;
+    Config.Port = (Config as PosTcpDriverConfig).PreAuthPort;
 
     // OPEN
     ErrorOr<bool> openResult = await Open();

@@ -14,9 +14,10 @@ using System.Text;
 using System.Threading.Tasks;
 using Valnotia.Net.Pay.Domain.Responses;
 using Valnotia.Net.Pay.Domain.Requests;
+using Valnotia.Net.Framework.Infrastructure.Driver;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Base;
 using System.Linq;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Requests;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Responses;
 using System.Text.RegularExpressions;
@@ -52,7 +53,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                 PreAuthPaymentType = request.PreAuthPaymentType
             };
 
-        var response = ErrorOr<IPreAuthPaymentResponse>.From(Error.Failure("General.Failure", "pre authorization payment failed"));
+        var response = ErrorOr<IPreAuthPaymentResponse>.From([Error.Failure("General.Failure", "pre authorization payment failed")]);
         // Open connects on whatever Config.Port holds, so the pre-auth port is written into the
         // shared config first, and it stays there until the next operation overwrites it.
         Config.Port = (Config as PosTcpDriverConfig).PreAuthPort;
@@ -95,7 +96,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                 return
                     responseAck.Errors.Any() ?
                     responseAck.Errors :
-                    ErrorOr<IPreAuthPaymentResponse>.From(Error.Failure("General.Failure", "Error while pre authorization payment request"));
+                    ErrorOr<IPreAuthPaymentResponse>.From([Error.Failure("General.Failure", "Error while pre authorization payment request")]);
             }
 
             var responseAmountRequested = await ReceiveMessageAsync(
@@ -126,7 +127,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                     return
                         responseAck.Errors.Any() ?
                         responseAck.Errors :
-                        ErrorOr<IPreAuthPaymentResponse>.From(Error.Failure("General.Failure", "Error while pre authorization payment request"));
+                        ErrorOr<IPreAuthPaymentResponse>.From([Error.Failure("General.Failure", "Error while pre authorization payment request")]);
                 }
 
                 // The final reply goes through the full parser, and the predicate stays true while
@@ -153,7 +154,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                         return
                             responseAck.Errors.Any() ?
                             responseAck.Errors :
-                            ErrorOr<IPreAuthPaymentResponse>.From(Error.Failure("General.Failure", "Error while pre authorization payment request"));
+                            ErrorOr<IPreAuthPaymentResponse>.From([Error.Failure("General.Failure", "Error while pre authorization payment request")]);
                     }
 
                     return await ReceiveMessageAsync(
@@ -171,7 +172,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
         // Reached when the first request send fails, or when the ack in the else branch cannot be
         // sent.
-        return ErrorOr<IPreAuthPaymentResponse>.From(Error.Failure("General.Failure", "Error while payment request"));
+        return ErrorOr<IPreAuthPaymentResponse>.From([Error.Failure("General.Failure", "Error while payment request")]);
     }
     /// <summary>
     /// Sends the pre auth request to the POS
@@ -228,7 +229,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         if (!ret)
         {
             LogInfo("CheckPreAuthAmountRequest - " + "Message not decoded");
-            return ErrorOr<bool>.From(Error.Failure("General.Failure", "Message not decoded"));
+            return ErrorOr<bool>.From([Error.Failure("General.Failure", "Message not decoded")]);
         }
         return ret;
     }
@@ -320,7 +321,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                     response.Error = Encoding.UTF8.GetString(body, (int)PosMessageSizes.TerminalId + (int)PosMessageSizes.Separator + (int)PosMessageSizes.CommandCode + (int)PosMessageSizes.CommandResponseType, (int)PosMessageSizes.CommandStatusResponse);
                 offset += (int)PosMessageSizes.CommandStatusResponse;
 
-                response.DescriptionResponse = Encoding.UTF8.GetString(body, offset, (int)PosMessageSizes.DescriptionResponse).Trim();
+                response.OutcomeDescription = Encoding.UTF8.GetString(body, offset, (int)PosMessageSizes.DescriptionResponse).Trim();
                 offset += (int)PosMessageSizes.DescriptionResponse;
 
                 response.ActionCode = Encoding.UTF8.GetString(body, offset, (int)PosMessageSizes.ActionCode);
@@ -375,7 +376,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             catch (Exception ex)
             {
                 LogInfo(ex.Message);
-                return ErrorOr<IPreAuthPaymentResponse>.From(Error.Failure("General.Failure", "Message not decoded"));
+                return ErrorOr<IPreAuthPaymentResponse>.From([Error.Failure("General.Failure", "Message not decoded")]);
             }
 
         }
@@ -437,7 +438,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             catch (Exception ex)
             {
                 LogInfo(ex.Message);
-                return ErrorOr<IPreAuthPaymentResponse>.From(Error.Failure("General.Failure", "Message not decoded"));
+                return ErrorOr<IPreAuthPaymentResponse>.From([Error.Failure("General.Failure", "Message not decoded")]);
             }
 
         }
@@ -465,15 +466,14 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                 UseTip = request.UseTip
             };
 
-        var response = ErrorOr<IPaymentResponse>.From(Error.Failure("General.Failure", "Payment failed"));
+        var response = ErrorOr<IPaymentResponse>.From([Error.Failure("General.Failure", "Payment failed")]);
         Config.Port = request.PaymentType switch
         {
-            PosPaymentType.ContactlessPayment => (Config as PosTcpDriverConfig).PaymentPort,
-            PosPaymentType.Refund => (Config as PosTcpDriverConfig).PaymentPort,
-            PosPaymentType.PaymentStandIn => (Config as PosTcpDriverConfig).PaymentPort,
-            PosPaymentType.AlternativeHandler => (Config as PosTcpDriverConfig).AltPort,
-            PosPaymentType.TicketPaymentHandler => (Config as PosTcpDriverConfig).BpePort,
-            PosPaymentType.AmexPaymentHandler => (Config as PosTcpDriverConfig).QuatarenPort,
+            PosPaymentType.Auto => (Config as PosTcpDriverConfig).PaymentPort,
+            PosPaymentType.Other => (Config as PosTcpDriverConfig).PaymentPort,
+            PosPaymentType.Alternative => (Config as PosTcpDriverConfig).AltPort,
+            PosPaymentType.Ticket => (Config as PosTcpDriverConfig).BpePort,
+            PosPaymentType.ConadCard => (Config as PosTcpDriverConfig).QuatarenPort,
             _ => (Config as PosTcpDriverConfig).PaymentPort
         };
 
@@ -483,16 +483,16 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             return r.Errors;
         }
 
-        // Only the five card types in the first arm and the three special handler types have a
-        // handler. Any other type, Refund and PaymentStandIn included, has already opened a
+        // Only the three card types in the first arm and the three special handler types have a
+        // handler. Any other type, Other included, has already opened a
         // connection on the payment port and gets the generic Payment failed error.
         response = request.PaymentType switch
         {
-            PosPaymentType.SmartPayParallelCommunication or PosPaymentType.CreditoPayment or PosPaymentType.ContactlessPayment or PosPaymentType.EmvDebit or PosPaymentType.EmvCredit => await AmountExchangePaymentHandler(paymentRequest),
-            PosPaymentType.AmexPaymentHandler => await AmountExchangeQuatarenCardHandler(paymentRequest),
-            PosPaymentType.AlternativeHandler => await AlternativePaymentHandler(paymentRequest),
-            PosPaymentType.TicketPaymentHandler => await TicketPaymentHandler(paymentRequest),
-            _ => ErrorOr<IPaymentResponse>.From(Error.Failure("General.Failure", "Payment failed")),
+            PosPaymentType.Auto or PosPaymentType.Debit or PosPaymentType.Credit => await AmountExchangePaymentHandler(paymentRequest),
+            PosPaymentType.ConadCard => await AmountExchangeQuatarenCardHandler(paymentRequest),
+            PosPaymentType.Alternative => await AlternativePaymentHandler(paymentRequest),
+            PosPaymentType.Ticket => await TicketPaymentHandler(paymentRequest),
+            _ => ErrorOr<IPaymentResponse>.From([Error.Failure("General.Failure", "Payment failed")]),
         };
 
         await Close();

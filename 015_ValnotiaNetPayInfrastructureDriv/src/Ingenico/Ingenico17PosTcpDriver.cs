@@ -59,7 +59,7 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
 
         // Turns the concrete cancel reply into the interface result the override must return, and
         // keeps the error list when any step failed.
-        return result.IsError ? result.Errors : result.ToErrorOr<ICancelResponse>();
+        return result.IsError ? result.Errors : result.Value.ToErrorOr<ICancelResponse>();
     }
 
     /// <summary>
@@ -78,11 +78,11 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
             //recibido un ACK invalido, se descarta
             return response;
         }
-        hasEtx = data.Contains(Protocol.ETX);
+        hasEtx = data.Contains(ProtocolConst.CHR_ETX);
 
         // Both markers must appear somewhere in the buffer. Their order is not checked here;
         // ReadBody copes with it.
-        if (data.Contains(Protocol.STX) & hasEtx)
+        if (data.Contains(ProtocolConst.CHR_STX) & hasEtx)
         {
             // This is set before parsing, so a Parse exception still returns a completed but
             // unsuccessful reply and the loop stops instead of waiting.
@@ -115,11 +115,11 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
             //recibido un ACK invalido, se descarta
             return response;
         }
-        hasEtx = data.Contains(Protocol.ETX);
+        hasEtx = data.Contains(ProtocolConst.CHR_ETX);
 
         // Same rules as the cancel handler: a short or unframed read keeps the loop reading, and a
         // parse exception ends it with Success false.
-        if (data.Contains(Protocol.STX) & hasEtx)
+        if (data.Contains(ProtocolConst.CHR_STX) & hasEtx)
         {
             response.Completed = true;
             try
@@ -188,7 +188,7 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
             .ThenAsync(async response => { await Close(); return response; })
             .ElseAsync(async errors => { await Close(); return errors; });
 
-        return result.IsError ? result.Errors : result.ToErrorOr<IPaymentResponse>();
+        return result.IsError ? result.Errors : result.Value.ToErrorOr<IPaymentResponse>();
     }
 
 
@@ -240,9 +240,9 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
             //recibido un ACK invalido, se descarta
             return response;
         }
-        hasEtx = data.Contains(Protocol.ETX);
+        hasEtx = data.Contains(ProtocolConst.CHR_ETX);
 
-        if (data.Contains(Protocol.STX) & hasEtx)
+        if (data.Contains(ProtocolConst.CHR_STX) & hasEtx)
         {
             response.Completed = true;
             try
@@ -291,7 +291,7 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
             .ThenAsync(async response => { await Close(); return response; })
             .ElseAsync(async errors => { await Close(); return errors; });
 
-        return result.IsError ? result.Errors : result.ToErrorOr<IRefundResponse>();
+        return result.IsError ? result.Errors : result.Value.ToErrorOr<IRefundResponse>();
     }
 
     /// <summary>
@@ -302,10 +302,10 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
     private byte[] PackMessage(string message)
     {
         // Encode all for ASCII
-        var response = new List<byte> { Protocol.STX };
+        var response = new List<byte> { ProtocolConst.CHR_STX };
         // Encoding.ASCII replaces non-ASCII characters with '?' before framing.
         response.AddRange(System.Text.Encoding.ASCII.GetBytes(message));
-        response.Add(Protocol.ETX);
+        response.Add(ProtocolConst.CHR_ETX);
         // The check byte covers STX, the body and ETX, and goes after ETX. Because STX is first,
         // CalcBcc counts every byte.
         response.Add(CalcBcc(response.ToArray()));
@@ -325,7 +325,7 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
         // before STX are ignored, and the XOR never exceeds 255, so Convert.ToByte cannot
         // overflow.
         int num = 0;
-        byte stx = Protocol.STX;
+        byte stx = ProtocolConst.CHR_STX;
         bool num2 = false;
         for (int i = 0; i < byteSend.Length; i++)
         {

@@ -4,7 +4,7 @@
  * zeros.
  */
 using Valnotia.Net.Pay.Domain.Requests;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico
 {

@@ -13,7 +13,7 @@ using Valnotia.Net.Framework.Domain.Entities.Driver;
 using Valnotia.Net.Pay.Domain.Requests;
 using Valnotia.Net.Pay.Domain.Repositories;
 using Valnotia.Net.Pay.Domain.Responses;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 using System.Collections.Generic;
 using System.Reactive.Subjects;
 

@@ -2,7 +2,7 @@
  * Fields a terminal needs to cancel an operation, read-only for drivers.
  */
 using ErrorOr;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Domain.Requests;
 

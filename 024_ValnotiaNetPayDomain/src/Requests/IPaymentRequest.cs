@@ -2,7 +2,6 @@
  * Payment fields handed to a terminal driver. It is implemented by TransactionRequest.
  */
 using Valnotia.Net.Pay.Drivers.Base.Enums;
-using Valnotia.Net.Pay.Drivers.Base.enums;
 
 namespace Valnotia.Net.Pay.Domain.Requests;
 

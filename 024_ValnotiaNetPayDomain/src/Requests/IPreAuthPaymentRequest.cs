@@ -2,7 +2,7 @@
  * Read-only inputs for a pre-authorisation. PreAuthPaymentType picks the kind of operation, and
  * IdPreAuth is a string like the IdPreAuth in IPreAuthPaymentResponse.
  */
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Domain.Requests
 {

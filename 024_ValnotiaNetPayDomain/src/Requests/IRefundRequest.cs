@@ -1,7 +1,7 @@
 /*
  * Refund inputs, all read-only except AdditionalData, which may be set after the request is built.
  */
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Domain.Requests
 {

@@ -3,7 +3,7 @@
  * Error and carry a receipt. In the cancel result only Completed can be changed once the result
  * exists.
  */
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Domain.Responses
 {

@@ -3,7 +3,7 @@
  * ExtraLines and Tip have setters, so callers can adjust or add these after the result is created.
  * Amounts are ints, and the nullable ones may be missing.
  */
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Domain.Responses
 {

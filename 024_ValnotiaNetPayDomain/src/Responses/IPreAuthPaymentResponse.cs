@@ -4,7 +4,7 @@
  * settable, so a caller can mark the outcome after the result is built, and everything else is
  * read-only.
  */
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Domain.Responses
 {

@@ -3,7 +3,7 @@
  * Unlike the payment result, Success is read-only here, and only Completed can be set after
  * creation.
  */
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Domain.Responses
 {

@@ -18,7 +18,7 @@ public static class AltPaymentChannelTypeArgenteaExtension
             AltPaymentChannelType.BancomatPay => "6",
             AltPaymentChannelType.Faip => "7",
             AltPaymentChannelType.Jpay => "8",
-            AltPaymentChannelType.SatispayApp => "9",
+            AltPaymentChannelType.Satispay => "9",
             AltPaymentChannelType.UnionPay => "12",
             AltPaymentChannelType.UnionPayQrCode => "13",
         };

@@ -2,7 +2,7 @@
  * Builds the cancel command string from the terminal id alone.
  */
 using Valnotia.Net.Pay.Domain.Requests;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Requests;
 

@@ -4,7 +4,6 @@
  */
 using Valnotia.Net.Pay.Domain.Requests;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
-using Valnotia.Net.Pay.Drivers.Base.enums;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Extensions;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Requests;

@@ -3,7 +3,7 @@
  * fields.
  */
 using Valnotia.Net.Pay.Domain.Requests;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Requests;
 

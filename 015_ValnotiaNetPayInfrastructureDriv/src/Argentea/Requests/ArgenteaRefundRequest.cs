@@ -2,7 +2,7 @@
  * Renders a refund request whose string holds only the terminal id.
  */
 using Valnotia.Net.Pay.Domain.Requests;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Requests;
 

@@ -2,7 +2,6 @@
  * Holds a terminal's reply to a cancel request as a plain settable object behind ICancelResponse;
  * it has no logic, so every value is whatever the parser assigns.
  */
-using Valnotia.Net.Framework.Infrastructure.Driver.Protocol;
 using Valnotia.Net.Pay.Domain.Responses;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Responses;
@@ -17,7 +16,7 @@ internal class ArgenteaCancelResponse : ICancelResponse
     /// The payment type enum lives in another namespace and is written fully qualified because it
     /// is not imported.
     /// </summary>
-    public Valnotia.Net.Pay.Drivers.Base.enums.PosPaymentType PaymentType { get; set; }
+    public Valnotia.Net.Pay.Drivers.Base.Enums.PosPaymentType PaymentType { get; set; }
     public string? IdAcquirer { get; set; }
     public string? Stan { get; set; }
     /// <summary>

@@ -7,11 +7,11 @@ using System;
 using System.Collections.Generic;
 using Valnotia.Net.Pay.Domain.Extensions;
 using Valnotia.Net.Pay.Domain.Responses;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Responses;
 
-public class ArgenteaPaymentResponse : IPaymentResponse
+public partial class ArgenteaPaymentResponse : IPaymentResponse
 {
     public ArgenteaPaymentResponse()
     {
@@ -29,8 +29,6 @@ public class ArgenteaPaymentResponse : IPaymentResponse
     public string? IdAcquirer { get; set; }
     public string? Stan { get; set; }
     public int OnlineProgressive { get; set; }
-    public string? Pan { get; set; }
-    public string? HostAuthCode { get; set; }
     public DateTime? Date { get; set; }
     public string? Error { get; set; }
     public string? ActionCode { get; set; }
@@ -45,7 +43,6 @@ public class ArgenteaPaymentResponse : IPaymentResponse
     public List<string> ReceiptRows => Receipt.GetReceiptRows();
     public string? CurrencyCode { get; set; }
     public string? MessageType { get; set; }
-    public string? OutcomeDescription { get; set; }
     public string? DetailVoucher { get; set; }
     public string? ProviderCode { get; set; }
     public string? ProviderName { get; set; }
@@ -59,6 +56,4 @@ public class ArgenteaPaymentResponse : IPaymentResponse
     /// Starts as an empty list rather than null.
     /// </summary>
     public List<ExtraLine> ExtraLines { get; set; } = [];
-    public int? DiscountedValue { get; set; }
-    public int? Tip { get; set; }
 }

@@ -1,7 +1,7 @@
 /*
  * Defines the terminal-specific payment result and two related shapes, and gives each property a
  * snake_case JSON name through System.Text.Json attributes so those keys are used when the types
- * are serialized or deserialized. ArgenteaPaymentResponse extends the shared PaymentResponse. The
+ * are serialized or deserialized. These are further members of ArgenteaPaymentResponse. The
  * loyalty-card decoder fills DiscountedValue, HostAuthCode, OutcomeDescription, Pan and the fields
  * it inherits, and leaves the others here null on that path.
  */
@@ -10,7 +10,7 @@ using Valnotia.Net.Pay.Domain.Responses;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Responses;
 
-public class ArgenteaPaymentResponse : PaymentResponse
+public partial class ArgenteaPaymentResponse
 {
     /// <summary>
     /// Filled from part 7 of the loyalty-card extra data; a non-numeric part gives 0, not null.

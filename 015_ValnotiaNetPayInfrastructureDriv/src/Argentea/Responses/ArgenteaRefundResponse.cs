@@ -4,7 +4,7 @@
  */
 using System;
 using Valnotia.Net.Pay.Domain.Responses;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Responses;
 

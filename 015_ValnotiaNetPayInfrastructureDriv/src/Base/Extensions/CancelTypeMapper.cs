@@ -3,7 +3,7 @@
  * for a cancellation.
  */
 using System;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Base.Extensions
 {
@@ -20,13 +20,13 @@ namespace Valnotia.Net.Pay.Infrastructure.Drivers.Base.Extensions
         /// <exception cref="System.ArgumentOutOfRangeException">cancelType - null</exception>
         public static string ToProtocol(this CancelType cancelType)
         {
-            // Default, Cancel and Reject map to "0", "1" and "2". Any other value, such as an
+            // Card, Mute and Nocard map to "0", "1" and "2". Any other value, such as an
             // unnamed integer cast to the enum, throws ArgumentOutOfRangeException.
             return cancelType switch
             {
-                CancelType.Default => "0",
-                CancelType.Cancel => "1",
-                CancelType.Reject => "2",
+                CancelType.Card => "0",
+                CancelType.Mute => "1",
+                CancelType.Nocard => "2",
                 _ => throw new ArgumentOutOfRangeException(nameof(cancelType), cancelType, null)
             };
         }

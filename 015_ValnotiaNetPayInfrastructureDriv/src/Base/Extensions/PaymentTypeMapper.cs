@@ -1,7 +1,7 @@
 /*
  * Extension that maps a PosPaymentType to the one-character protocol code for the payment mode.
  */
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Base.Extensions
 {
@@ -18,13 +18,13 @@ namespace Valnotia.Net.Pay.Infrastructure.Drivers.Base.Extensions
         public static string ToProtocol(this PosPaymentType paymentType)
         {
             // This never throws: any value not listed falls back to "0", the same code as
-            // ProfOnly, so an unexpected enum value is sent as that mode.
+            // Auto, so an unexpected enum value is sent as that mode.
             return paymentType switch
             {
-                PosPaymentType.ProfOnly => "0",
-                PosPaymentType.Contactless => "1",
-                PosPaymentType.Immediate => "2",
-                PosPaymentType.Electronic => "3",
+                PosPaymentType.Auto => "0",
+                PosPaymentType.Debit => "1",
+                PosPaymentType.Credit => "2",
+                PosPaymentType.Other => "3",
                 _ => "0"
             };
         }

@@ -3,7 +3,7 @@
  * pre-authorisation messages.
  */
 using System;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Base.Extensions
 {
@@ -21,17 +21,17 @@ namespace Valnotia.Net.Pay.Infrastructure.Drivers.Base.Extensions
         public static string ToProtocol(this PosPreAuthPaymentType preauthpaymentType)
         {
             // Codes are zero-padded two-character strings: 01 to 05 for the pre-authorisation
-            // operations and 09 for Test, while 06 to 08 are never produced. Any value outside the
+            // operations and 09 for Storno, while 06 to 08 are never produced. Any value outside the
             // six listed members throws ArgumentOutOfRangeException, so a new enum member needs
             // its own case here.
             return preauthpaymentType switch
             {
-                PosPreAuthPaymentType.PreAuthPayment => "01",
-                PosPreAuthPaymentType.PreAuthCancel => "02",
-                PosPreAuthPaymentType.PreAuthRefund => "03",
-                PosPreAuthPaymentType.Close => "04",
-                PosPreAuthPaymentType.SaleCancel => "05",
-                PosPreAuthPaymentType.Test => "09",
+                PosPreAuthPaymentType.Apertura => "01",
+                PosPreAuthPaymentType.Estensione => "02",
+                PosPreAuthPaymentType.Chiusura => "03",
+                PosPreAuthPaymentType.DelayCharge => "04",
+                PosPreAuthPaymentType.NoShow => "05",
+                PosPreAuthPaymentType.Storno => "09",
                 _ => throw new ArgumentOutOfRangeException(nameof(preauthpaymentType), preauthpaymentType, null)
             };
         }

@@ -5,7 +5,7 @@
  */
 using Valnotia.Net.Pay.Infrastructure.Drivers.Base.Extensions;
 using Valnotia.Net.Pay.Domain.Requests;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico.Requests
 {

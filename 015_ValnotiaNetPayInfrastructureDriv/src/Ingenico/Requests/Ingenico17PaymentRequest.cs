@@ -7,7 +7,6 @@
 using Valnotia.Net.Pay.Infrastructure.Drivers.Base.Extensions;
 using Valnotia.Net.Pay.Domain.Requests;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
-using Valnotia.Net.Pay.Drivers.Base.enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico.Requests
 {

@@ -9,7 +9,7 @@
 using Valnotia.Net.Pay.Domain.Responses;
 using Valnotia.Net.Pay.Domain.Extensions;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico;
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico.Responses
 {

@@ -3,7 +3,7 @@
  * into numbers, enum values and dates, returning null, 0 or the current time instead of throwing
  * on bad input.
  */
-using Valnotia.Net.Pay.Drivers.Base.enums;
+using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico.Responses
 {

@@ -15,4 +15,9 @@ public enum AltPaymentChannelType
     Postepay,
     BancomatPay,
     CibusPay,
+    Bobipa,
+    Faip,
+    Jpay,
+    UnionPay,
+    UnionPayQrCode,
 }

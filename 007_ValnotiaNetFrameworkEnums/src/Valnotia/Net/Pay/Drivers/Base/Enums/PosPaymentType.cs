@@ -2,7 +2,7 @@
  * Card-terminal payment kinds with no Display labels; Auto, being 0, is the default.
  */
 using System.ComponentModel.DataAnnotations;
-namespace Valnotia.Net.Pay.Drivers.Base.enums;
+namespace Valnotia.Net.Pay.Drivers.Base.Enums;
 
 public enum PosPaymentType
 {

@@ -3,12 +3,13 @@
  */
 using System.ComponentModel.DataAnnotations;
 
-namespace Valnotia.Net.Pay.Drivers.Base.enums;
+namespace Valnotia.Net.Pay.Drivers.Base.Enums;
 
 public enum PosTransactionType
 {
     Payment,
     Refund,
     Cancel,
-    PreAuthPayment
+    PreAuthPayment,
+    AssetsRequest
 }

@@ -11,5 +11,7 @@ public enum PosType
     [Display(Name = "Protocollo 17 (Ingenico)")]
     Ingenico,
     [Display(Name = "Simulatore")]
-    Simulator
+    Simulator,
+    [Display(Name = "Nexi")]
+    Nexi
 };
