@@ -60,7 +60,7 @@ public class PosApiRepository :
 
         // Any error, whether NotFound or Failure, collapses into an empty sequence, so callers
         // cannot tell a failed request from an empty list.
-        return result.MatchFirst(result =>
+        return result.MatchFirst<IEnumerable<Pos>>(result =>
             {
                 List<Pos> result_ = new List<Pos>();
 

@@ -11,7 +11,6 @@ using Valnotia.CleanCore.Domain.Extensions;
 using Valnotia.Net.Framework.Data.Repositories;
 using Valnotia.Net.Pay.Domain.Entities;
 using Valnotia.Net.Pay.Domain.Repositories;
-using Valnotia.Net.Pay.Drivers.Base.enums;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea;
 using Microsoft.Extensions.Logging;
 using Valnotia.Net.Framework.Infrastructure.Driver;
@@ -62,17 +61,17 @@ public class TransactionRepository(
                 switch (transaction.Value.Request?.Type)
                 {
                     case PosTransactionType.Payment:
-                        return await (await driver.Payment((IPaymentRequest)transaction.Value.Request,
+                        return (await driver.Payment((IPaymentRequest)transaction.Value.Request,
                                 transaction.Value.Request.Extended ?? false))
                             .Then(transaction.Value.UpdateFromPaymentResponse);
                     case PosTransactionType.Refund:
-                        return await (await driver.Refund((IRefundRequest)transaction.Value.Request))
+                        return (await driver.Refund((IRefundRequest)transaction.Value.Request))
                             .Then(transaction.Value.UpdateFromRefundResponse);
-                    case PosTransactionType.Cancellation:
-                        return await (await driver.Cancel((ICancelRequest)transaction.Value.Request))
+                    case PosTransactionType.Cancel:
+                        return (await driver.Cancel((ICancelRequest)transaction.Value.Request))
                             .Then(transaction.Value.UpdateFromCancelResponse);
                     case PosTransactionType.PreAuthPayment:
-                        return await (await driver.PreAuthPayment((IPreAuthPaymentRequest)transaction.Value.Request,
+                        return (await driver.PreAuthPayment((IPreAuthPaymentRequest)transaction.Value.Request,
                                 transaction.Value.Request.Extended ?? false))
                             .Then(transaction.Value.UpdateFromPreAuthPaymentResponse);
             
@@ -115,7 +114,7 @@ public class TransactionRepository(
     private ErrorOr<IPosDriver> GetPosDriver(Pos pos) =>
         pos.PosType switch
         {
-            PosType.ArgenteaPos => new ArgenteaPosTcpDriver(new PosTcpDriverConfig
+            PosType.Argentea => new ArgenteaPosTcpDriver(new PosTcpDriverConfig
                 {
                     Port = pos.Port,
                     PaymentPort = pos.Port,
@@ -131,7 +130,7 @@ public class TransactionRepository(
                     Manufacturer = pos.Manufacturer
                 }
                 , _driverLogger),
-            PosType.IngenicoPos => new Ingenico17PosTcpDriver(new PosTcpDriverConfig
+            PosType.Ingenico => new Ingenico17PosTcpDriver(new PosTcpDriverConfig
             {
                 Port = pos.Port,
                 PaymentPort = pos.Port,

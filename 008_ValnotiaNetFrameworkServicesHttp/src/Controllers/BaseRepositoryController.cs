@@ -9,6 +9,7 @@ namespace Valnotia.Net.Framework.Services.Http.Controllers;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ErrorOr;
 using Valnotia.CleanCore.Domain.Common;
 using Valnotia.CleanCore.Application.Dtos;
 using Valnotia.CleanCore.Server.Lite.Controllers;
@@ -77,7 +78,7 @@ public abstract class BaseRepositoryController<TId, TEntity, TDto, TRepository> 
         var mapper = _mapperResolver.GetMapper<TEntity, TDto>();
         // With no error path, the whole set is projected and collected into a list before Ok wraps
         // it.
-        return Ok((await _repository.FindAll()).Select(e => mapper.Project(e)).ToList());
+        return Ok<IEnumerable<TDto>>((await _repository.FindAll()).Select(e => mapper.Project(e)).ToList());
     }
 
     [HttpGet("{id}")]
@@ -85,7 +86,7 @@ public abstract class BaseRepositoryController<TId, TEntity, TDto, TRepository> 
     {
         var mapper = _mapperResolver.GetMapper<TEntity, TDto>();
         // A failed lookup comes back as errors, which are translated instead of projected.
-        return ErrorOrOkResponse((await _repository.Find(id)).
+        return ErrorOrOkResponse((await _repository.FindById(id)).
         Then(mapper.Project)
         .Else(errors => errors.Select(e => this._errorTranslator.TranslateError(e)).ToList()));
 

@@ -5,7 +5,6 @@
  */
 using Valnotia.Net.Devices.Domain.Dtos;
 using Valnotia.Net.Framework.Enums;
-using Valnotia.Net.Pay.Drivers.Base.enums;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
 using Valnotia.Net.Pay.Domain.Entities;
 

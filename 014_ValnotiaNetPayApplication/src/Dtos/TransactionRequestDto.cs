@@ -5,7 +5,6 @@
  */
 using ProjectR.Attributes;
 using Valnotia.Net.Pay.Domain.Entities;
-using Valnotia.Net.Pay.Drivers.Base.enums;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Application.Dtos;

@@ -6,7 +6,6 @@
 using System;
 using Valnotia.Net.Pay.Application.Dtos;
 using Valnotia.Net.Pay.Domain.Entities;
-using Valnotia.Net.Pay.Drivers.Base.enums;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
 
 namespace Valnotia.Net.Pay.Application.Dtos;
@@ -56,7 +55,7 @@ public class TransactionRequestDtoMapper : ProjectR.Mapper<Valnotia.Net.Pay.Doma
             channelType: source.ChannelType,
             fidelityCode: source.FidelityCode,
             extended: source.Extended,
-            additionalDataGT: source.AdditionalDataGT,
+            additionalDataGt: source.AdditionalDataGT,
             idPreAuth: source.IdPreAuth,
             preAuthPaymentType: source.PreAuthPaymentType,
             discountableValue: source.DiscountableValue,

@@ -30,7 +30,7 @@ public class TransactionMapper : Mapper<Transaction, TransactionDto>
         var entity = new Transaction
         {
             Id = dto.Id ?? Ulid.NewUlid().ToString(),
-            Request = dto.Request == null ? null : new Valnotia.Net.Pay.Domain.Entities.TransactionRequest(@type: dto.Request.Type, posId: dto.Request.PosId, paymentType: dto.Request.PaymentType, value: dto.Request.Value, terminalId: dto.Request.TerminalId, cashierId: dto.Request.CashierId, additionalData: dto.Request.AdditionalData, channelType: dto.Request.ChannelType, fidelityCode: dto.Request.FidelityCode, extended: dto.Request.Extended, additionalDataGT: dto.Request.AdditionalDataGT, idPreAuth: dto.Request.IdPreAuth, preAuthPaymentType: dto.Request.PreAuthPaymentType, discountableValue: dto.Request.DiscountableValue, useTip: dto.Request.UseTip),
+            Request = dto.Request == null ? null : new Valnotia.Net.Pay.Domain.Entities.TransactionRequest(@type: dto.Request.Type, posId: dto.Request.PosId, paymentType: dto.Request.PaymentType, value: dto.Request.Value, terminalId: dto.Request.TerminalId, cashierId: dto.Request.CashierId, additionalData: dto.Request.AdditionalData, channelType: dto.Request.ChannelType, fidelityCode: dto.Request.FidelityCode, extended: dto.Request.Extended, additionalDataGt: dto.Request.AdditionalDataGT, idPreAuth: dto.Request.IdPreAuth, preAuthPaymentType: dto.Request.PreAuthPaymentType, discountableValue: dto.Request.DiscountableValue, useTip: dto.Request.UseTip),
             Success = dto.Success ?? default,
             IdAcquirer = dto.IdAcquirer,
             Stan = dto.Stan,

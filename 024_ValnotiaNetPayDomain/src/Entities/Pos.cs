@@ -10,7 +10,6 @@ using Valnotia.CleanCore.Domain.Common;
 using Valnotia.Net.Devices.Domain.Entities;
 using Valnotia.Net.Framework.Enums;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
-using Valnotia.Net.Pay.Drivers.Base.enums;
 
 namespace Valnotia.Net.Pay.Domain.Entities;
 
@@ -30,7 +29,7 @@ public partial class Pos : Device<Pos>
     public int PreAuthPort { get; set; }
     public int BpePort { get; set; }
     public int AltPort { get; set; }
-    public int ConadPort { get; set; }
+    public int QuatarenPort { get; set; }
     public PosType PosType { get; set; }
     public Manufacturer Manufacturer { get; set; }
     public List<PosPaymentType> SupportedPayments { get; set; }
@@ -54,7 +53,7 @@ public partial class Pos : Device<Pos>
         this.PreAuthPort = entity.PreAuthPort;
         this.BpePort = entity.BpePort;
         this.AltPort = entity.AltPort;
-        this.ConadPort = entity.ConadPort;
+        this.QuatarenPort = entity.QuatarenPort;
         this.SupportedPayments = entity.SupportedPayments;
         this.SupportedChannels = entity.SupportedChannels;
         this.IsDefault = entity.IsDefault;

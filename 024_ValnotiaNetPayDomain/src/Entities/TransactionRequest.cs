@@ -6,7 +6,6 @@
 using ErrorOr;
 using Valnotia.Net.Pay.Domain.Requests;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
-using Valnotia.Net.Pay.Drivers.Base.enums;
 
 namespace Valnotia.Net.Pay.Domain.Entities;
 

@@ -13,5 +13,7 @@ public enum PosType
     [Display(Name = "Simulatore")]
     Simulator,
     [Display(Name = "Nexi")]
-    Nexi
+    Nexi,
+    [Display(Name = "Satchel")]
+    Satchel
 };
