@@ -1,10 +1,19 @@
 /*
- * Starts the Pay worker: reads host and port from the embedded appsettings.json (command-line
- * arguments such as --Port 23101 override it), builds the web host with its OpenAPI document and
- * controllers, runs it through ZHost, and on Ctrl+C or SIGTERM stops and disposes it.
+ * Starts the Pay worker: reads host and port from the embedded appsettings.json (environment
+ * variables and command-line arguments such as --Port 23101 override it), registers the program's
+ * services, builds the web host with its OpenAPI document and controllers, runs it through ZHost,
+ * and on Ctrl+C or SIGTERM stops and disposes it.
  */
 using System.Runtime.InteropServices;
+using Concordia;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using ProjectR;
+using Valnotia.CleanCore.Application.Services.QueryValidator;
+using Valnotia.Net.Framework.Data.Datasources;
+using Valnotia.Net.Pay.Domain.Entities;
+using Valnotia.Net.Pay.Infrastructure.DependencyInjection;
 using WatsonWebserver.Core;
 using Valnotia.CleanCore.Server.Lite.Extensions;
 using Valnotia.CleanCore.Server.Lite.Host;
@@ -19,7 +28,22 @@ public static class Program
     public static WebHostBuilder CreateBuilder(string[] args)
     {
         var builder = new WebHostBuilder(new WebserverSettings());
-        ((ConfigurationManager)builder.Configuration).AddCommandLine(args);
+        var configuration = builder.Configuration;
+        ((ConfigurationManager)configuration).AddEnvironmentVariables().AddCommandLine(args);
+
+        var services = builder.Services;
+        services.AddLogging(logging => logging.AddSimpleConsole(console => console.SingleLine = true));
+        services.AddMemoryCache();
+        services.AddLiteDbContext("ValnotiaNetPay", options => options.DefaultDatabaseName =
+            configuration[LiteDbDatabaseContants.DefaultDatabaseNameKey] ?? LiteDbDatabaseContants.DefaultDatabaseNameValue);
+        services.AddSecureQueryValidator(typeof(Pos).Assembly);
+        services.AddGlobalErrorTranslation();
+        services.AddMediator();
+        services.AddMapperResolver();
+        services.AddApplicationInfoProvider();
+        // UseApi sends POS and transaction calls to the instance at ZPayBridgeServiceBaseUrl.
+        services.AddPayServices(configuration.GetValue<bool>("UseApi"));
+
         builder.UseOpenApi(info =>
         {
             info.Title = "Valnotia Net Pay";
