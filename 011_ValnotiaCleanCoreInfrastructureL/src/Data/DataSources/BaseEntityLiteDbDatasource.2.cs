@@ -556,8 +556,8 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 			var totalRecords = filteredQuery.Count();
 
 			var data = filteredQuery
-				.Paginate(paginationFilter)
 				.SortBy(sortBy, ascending ?? true)
+				.Paginate(paginationFilter)
 				.ToList();
 
 			// Without a pagination filter the response reports page 1 and size 10. TotalPages
@@ -647,12 +647,13 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 			var col = GetCollection();
 			foreach (var entity in entities)
 			{
-				// Entities whose id is not found are skipped silently, and a failing write is only
-				// logged, so the returned list holds just the entities that were written.
+				// Entities whose id is not found or whose Update is refused are skipped silently, and a
+				// failing write is only logged, so the returned list holds just the entities that were
+				// written.
 				await FindById(entity.Id)
-					.ThenDo(async e =>
+					.Then(e => e.Update(entity))
+					.ThenDoAsync(async e =>
 					{
-						e.Update(entity);
 						(e as IEntity<TId, TEntity>)!.Modified("system");
 
 						try

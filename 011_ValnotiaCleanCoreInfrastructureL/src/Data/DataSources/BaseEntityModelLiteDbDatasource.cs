@@ -866,8 +866,8 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
             var dataModels = query
                 .Filter(filter)
                 .SearchBy(searchBy)
-                .Paginate(paginationFilter)
                 .SortBy(sortBy, ascending ?? true)
+                .Paginate(paginationFilter)
                 .ToList();
 
             // Log failed mappings (toDomain returns ErrorOr)
