@@ -1,0 +1,116 @@
+using Concordia;
+using ErrorOr;
+using LiteDB;
+using Microsoft.Extensions.DependencyInjection;
+using Valnotia.CleanCore.Application.Commands;
+using Valnotia.CleanCore.Application.Handlers;
+using Valnotia.CleanCore.Domain.Common;
+using Valnotia.CleanCore.Domain.DataSources.Interfaces;
+using Valnotia.CleanCore.Errors;
+using Valnotia.CleanCore.Infrastructure.Extensions;
+using Valnotia.CleanCore.Infrastructure.LiteDb.Factories;
+using Xunit;
+using static Valnotia.Net.Pay.Tests.CleanCore.CleanCoreHost;
+
+namespace Valnotia.Net.Pay.Tests.CleanCore;
+
+public class Color : BaseTabular { }
+
+/// <summary>A caller's lookup table kept in memory.</summary>
+public class ColorSource : ITabularDataSource<Color>
+{
+    private readonly List<Color> _rows = new();
+    public Task<IEnumerable<Color>> FetchAll() => Task.FromResult<IEnumerable<Color>>(_rows.ToList());
+    public Task<ErrorOr<Success>> Seed(IEnumerable<Color> seeds)
+    {
+        _rows.AddRange(seeds);
+        return Task.FromResult<ErrorOr<Success>>(Result.Success);
+    }
+}
+
+public class CleanCoreServicesTests
+{
+    [Fact]
+    public async Task Secure_queryable_runs_allowed_queries_and_refuses_others()
+    {
+        using var sp = Build();
+        var source = sp.GetRequiredService<IBaseEntityDatasource<string, Item>>();
+        await source.Add(NewItem("alpha", 1));
+        await source.Add(NewItem("bravo", 2));
+
+        Assert.Equal("alpha", Assert.Single((await source.AsSecureQueryable().Where(x => x.Name == "alpha").ToListAsync()).Value).Name);
+
+        var refused = await source.AsSecureQueryable().Where(x => x.Qty > 0).ToListAsync();
+        Assert.Equal("CleanCore.Application.QuerySecurity.QueryAccessToPropertyNotAllowedError", refused.FirstError.Code);
+
+        var unordered = await source.AsSecureQueryable().ThenBy(x => x.Name).ToListAsync();
+        Assert.Equal(CleanCoreErrors.ThenByOrderByPrecedenceError.Code, unordered.FirstError.Code);
+    }
+
+    [Fact]
+    public void Clean_core_errors_are_translated_from_the_embedded_resource()
+    {
+        using var sp = Build();
+        var translator = sp.GetRequiredService<IErrorTranslator>();
+        var e = CleanCoreErrors.EntityNotFoundError("Item", "7");
+
+        Assert.Equal("Entity of type 'Item' with ID '7' was not found.", translator.Translate(Error.Custom((int)e.Type, e.Code, "?", e.Metadata)));
+        Assert.Equal("Skip value cannot be negative.", translator.TranslateError(Error.Validation(CleanCoreErrors.SkipNegativeError.Code, "?")).Description);
+        Assert.Equal("own text", translator.Translate(Error.Failure("Other.Code", "own text")));
+    }
+
+    [Fact]
+    public async Task Tabular_seed_and_fetch_go_through_the_callers_data_source()
+    {
+        using var sp = Build(s =>
+        {
+            s.AddSingleton<ITabularDataSource<Color>, ColorSource>();
+            s.AddTransient<IRequestHandler<SeedTabularCommand<Color>, ErrorOr<Success>>, FullTabularCommandHandler<Color>>();
+            s.AddTransient<IRequestHandler<FetchTabularCommand<Color>, IEnumerable<Color>>, FetchTabularCommandHandler<Color>>();
+        });
+        var sender = sp.GetRequiredService<ISender>();
+
+        Assert.False((await sender.Send(new SeedTabularCommand<Color>([new Color { Key = "REDD", Description = "Red" }]))).IsError);
+        Assert.Equal("Red", Assert.Single(await sender.Send(new FetchTabularCommand<Color>())).Description);
+    }
+
+    [Fact]
+    public void Lite_db_factory_gives_each_application_its_own_database()
+    {
+        var apps = new[] { "CleanCoreTestA" + Guid.NewGuid().ToString("N"), "CleanCoreTestB" + Guid.NewGuid().ToString("N") };
+        var factories = apps.Select(app =>
+        {
+            var services = new ServiceCollection().AddLogging();
+            services.AddLiteDbContext(app);
+            return services.BuildServiceProvider().GetRequiredService<ILiteDbFactory>();
+        }).ToArray();
+        try
+        {
+            var first = factories[0].GetDatabase("work.lite");
+            Assert.Same(first, factories[0].GetDatabase("work.lite"));
+            first.GetCollection("rows").Insert(new BsonDocument { ["n"] = 1 });
+            Assert.Equal(0, factories[1].GetDatabase("work.lite").GetCollection("rows").Count());
+            Assert.Equal(1, first.GetCollection("rows").Count());
+        }
+        finally
+        {
+            foreach (var f in factories) f.Dispose();
+            foreach (var app in apps)
+                Directory.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Valnotia", app), true);
+        }
+    }
+
+    [Fact]
+    public void Queryable_filter_search_sort_and_paginate_compose()
+    {
+        var items = new[] { "alpha", "bravo", "charlie", "delta" }.Select((n, i) => new Item { Id = $"id{i}", Name = n, Qty = i + 1 }).ToList().AsQueryable();
+        Filter F(string key, object value, FilterAction action) => new() { FieldKey = key, FieldValue = value, FilterAction = action, FilterLogic = FilterLogic.Or };
+
+        var filtered = items.Filter([F("Qty", 2, FilterAction.LesserThan), F("Name", "arl", FilterAction.Contains)]);
+        Assert.Equal(["alpha", "charlie"], filtered.Select(i => i.Name));
+        Assert.Equal("delta", Assert.Single(items.SearchBy("elt")).Name);
+        Assert.Empty(items.SearchBy("a"));
+        Assert.Equal(["bravo"], items.SortBy("qty", false).Paginate(new PaginationFilter(2, 2)).Take(1).Select(i => i.Name));
+        Assert.Equal(items.Select(i => i.Name), items.SortBy("unknown", false).Select(i => i.Name));
+    }
+}
