@@ -133,7 +133,7 @@ public abstract class BaseEntityController<TId, TEntity, TDto> : ApiController
   {
     var mapper = _mapperResolver.GetMapper<TEntity, TDto>();
     ErrorOr<TEntity> entity = await _sender
-      .Send(new FindOneEntityCommand<TId, TEntity>(id));
+      .Send(new FindEntityCommand<TId, TEntity>(id));
 
     // Then projects only a successful entity; an error result skips the mapper and reaches the
     // response helper unchanged.
@@ -170,10 +170,10 @@ public abstract class BaseEntityController<TId, TEntity, TDto> : ApiController
   public virtual async Task<ActionResult<TDto>> Modify([FromRoute] TId id, [FromBody] TDto dto)
   {
     var mapper = _mapperResolver.GetMapper<TEntity, TDto>();
-    // The route id and the entity built from the body are passed as separate arguments, and the
-    // command receives both.
+    // The command carries only the entity built from the body, so the id it updates is the body's
+    // own id, not the route id.
     ErrorOr<TEntity> modified = await _sender
-      .Send(new UpdateEntityCommand<TId, TEntity>(id, mapper.Build(dto)));
+      .Send(new ModifyEntityCommand<TId, TEntity>(mapper.Build(dto)));
     return ErrorOrOkResponse(modified.Then(mapper.Project));
   }
 
@@ -194,7 +194,7 @@ public abstract class BaseEntityController<TId, TEntity, TDto> : ApiController
       ? await _sender
         .Send(new CreateEntityCommand<TId, TEntity>(tEntity))
       : await _sender
-        .Send(new UpdateEntityCommand<TId, TEntity>(tEntity.Id, tEntity));
+        .Send(new ModifyEntityCommand<TId, TEntity>(tEntity));
 
     return ErrorOrOkResponse(response.Then(mapper.Project));
   }
@@ -214,7 +214,7 @@ public abstract class BaseEntityController<TId, TEntity, TDto> : ApiController
     var tEntities = dtos.Select(dto => mapper.Build(dto));
 
     ErrorOr<IEnumerable<TEntity>> results = await _sender
-      .Send(new SyncEntitiesCommand<TId, TEntity>(tEntities));
+      .Send(new UpsertManyEntityCommand<TId, TEntity>(tEntities));
     // The projection is also lazy, so each record is turned into a DTO only when the result is
     // enumerated, after the command has finished.
     return ErrorOrOkResponse(results.Then(records => records.Select(record => mapper.Project(record))));
