@@ -18,8 +18,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Microsoft.Extensions.DependencyInjection;
 
-using Valnotia.Net.ServiceManagement.Application.Services;
-
 /// <summary>
 /// Owns every registered service: removal and DisposeAsync both stop and dispose the services they
 /// release.
@@ -43,7 +41,7 @@ public class ServiceManager : IServiceManager, IAsyncDisposable
     /// finds nothing.
     /// </summary>
     public event EventHandler<string>? ServiceRemoved;
-    public event EventHandler<(string ServiceId, WorkerLoopStatus Status, ServiceTypeHint TypeHint)>? IndividualServiceStatusChanged;
+    public event EventHandler<(string ServiceId, WorkerLoopStatus Status, ServiceTypeHint ServiceTypeHint)>? IndividualServiceStatusChanged;
     /// <summary>
     /// Number of the latest restart attempt scheduled for a service; a missing key means no restart
     /// cycle is in progress.
@@ -151,7 +149,7 @@ public class ServiceManager : IServiceManager, IAsyncDisposable
 
         // The subscription is made only after the add succeeds, so a rejected duplicate is never
         // wired to this manager.
-        service.StatusChanged += OnManagedServiceStatusChanged;
+        service.StatusChanged += OnServiceStatusChanged;
 
         this.ServiceAdded?.Invoke(this, service);
         _logger.LogInformation("Service {ServiceId} added successfully.", service.ServiceId);
@@ -223,7 +221,7 @@ public class ServiceManager : IServiceManager, IAsyncDisposable
 
         // The handler is removed only after the stop, so status changes raised while stopping are
         // still forwarded.
-        serviceToRemove.StatusChanged -= OnManagedServiceStatusChanged;
+        serviceToRemove.StatusChanged -= OnServiceStatusChanged;
         _logger.LogDebug("Unsubscribed from StatusChanged for service {ServiceId}.", serviceId);
 
         _logger.LogInformation("Disposing service {ServiceId} after stop...", serviceId);
@@ -663,7 +661,7 @@ public class ServiceManager : IServiceManager, IAsyncDisposable
                 _logger.LogInformation("Stopping and disposing service {ServiceId} during ServiceManager disposal.", serviceId_service);
                 // The handler is removed before stopping, so stop-time status changes are not
                 // forwarded during disposal.
-                serviceToClean.StatusChanged -= OnManagedServiceStatusChanged;
+                serviceToClean.StatusChanged -= OnServiceStatusChanged;
                 try
                 {
                     // Each service gets one second to stop; a timeout or any other exception is
