@@ -1,8 +1,9 @@
 /*
  * Starts the Pay worker: reads host and port from the embedded appsettings.json (environment
  * variables and command-line arguments such as --Port 23101 override it), registers the program's
- * services, builds the web host with its OpenAPI document and controllers, runs it through ZHost,
- * and on Ctrl+C or SIGTERM stops and disposes it.
+ * services and the service manager with its pruning worker, builds the web host with its OpenAPI
+ * document and controllers, runs it through ZHost, starts the managed services, and on Ctrl+C or
+ * SIGTERM stops them and stops and disposes the host.
  */
 using System.Runtime.InteropServices;
 using Concordia;
@@ -13,7 +14,10 @@ using ProjectR;
 using Valnotia.CleanCore.Application.Services.QueryValidator;
 using Valnotia.Net.Framework.Data.Datasources;
 using Valnotia.Net.Pay.Domain.Entities;
+using Valnotia.Net.Pay.Infrastructure.Api.Workers;
 using Valnotia.Net.Pay.Infrastructure.DependencyInjection;
+using Valnotia.Net.ServiceManagement.Application;
+using Valnotia.Net.ServiceManagement.Application.Commands;
 using WatsonWebserver.Core;
 using Valnotia.CleanCore.Server.Lite.Extensions;
 using Valnotia.CleanCore.Server.Lite.Host;
@@ -43,6 +47,8 @@ public static class Program
         services.AddApplicationInfoProvider();
         // UseApi sends POS and transaction calls to the instance at ZPayBridgeServiceBaseUrl.
         services.AddPayServices(configuration.GetValue<bool>("UseApi"));
+        services.AddServiceManagementHandlers();
+        services.AddServiceManager().AddManagedService<PruningWorker>();
 
         builder.UseOpenApi(info =>
         {
@@ -74,7 +80,11 @@ public static class Program
             return 1;
         }
         Console.WriteLine($"Valnotia Net Pay listening on {settings.Prefix}");
+        // The managed services (the transaction pruning worker) run under the service manager.
+        var mediator = host.Services.GetRequiredService<IMediator>();
+        await mediator.Send(new StartAllAsyncCommand());
         await stopped.Task;
+        await mediator.Send(new StopAllAsyncCommand());
         await host.Stop();
         host.Dispose();
         Console.WriteLine("Valnotia Net Pay stopped");
