@@ -30,7 +30,8 @@ public static class TestHost
     private static (WebHostBuilder, HttpClient) Start()
     {
         var port = FreePort();
-        var builder = Program.CreateBuilder([]);
+        var database = Path.Combine(Path.GetTempPath(), $"valnotia-pay-{Guid.NewGuid():N}", "pay.lite");
+        var builder = Program.CreateBuilder(["--litedb_database_name", database]);
         var host = new ZHost(builder);
         host.Run(new WebserverSettings("127.0.0.1", port));
         var client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") };
