@@ -58,16 +58,17 @@ public partial class Pos : Device<Pos>
         this.SupportedChannels = entity.SupportedChannels;
         this.IsDefault = entity.IsDefault;
 
-        // For a Satchel with Unknown manufacturer, an AltPort or BpePort still at 40001 becomes
+        // For an Argentea (Satchel) terminal with Unknown manufacturer, an AltPort or BpePort still
+        // at 40001 becomes
         // 2571. Each port is checked on its own, and any other value is kept.
-        if (this.PosType == PosType.Satchel &&
+        if (this.PosType == PosType.Argentea &&
             this.Manufacturer == Manufacturer.Unknown &&
             this.AltPort == 40001)
         {
             this.AltPort = 2571;
         }
         
-        if (this.PosType == PosType.Satchel &&
+        if (this.PosType == PosType.Argentea &&
             this.Manufacturer == Manufacturer.Unknown &&
             this.BpePort == 40001)
         {

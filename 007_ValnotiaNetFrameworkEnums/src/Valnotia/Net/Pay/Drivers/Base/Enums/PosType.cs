@@ -13,7 +13,5 @@ public enum PosType
     [Display(Name = "Simulatore")]
     Simulator,
     [Display(Name = "Nexi")]
-    Nexi,
-    [Display(Name = "Satchel")]
-    Satchel
+    Nexi
 };
