@@ -59,8 +59,7 @@ public partial class Pos : Device<Pos>
         this.IsDefault = entity.IsDefault;
 
         // For an Argentea (Satchel) terminal with Unknown manufacturer, an AltPort or BpePort still
-        // at 40001 becomes
-        // 2571. Each port is checked on its own, and any other value is kept.
+        // at 40001 becomes 2571. Each port is checked on its own, and any other value is kept.
         if (this.PosType == PosType.Argentea &&
             this.Manufacturer == Manufacturer.Unknown &&
             this.AltPort == 40001)
