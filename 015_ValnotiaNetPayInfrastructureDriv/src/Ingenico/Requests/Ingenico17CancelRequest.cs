@@ -49,9 +49,9 @@ namespace Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico.Requests
 
         public string ToProtocol()
         {
-            // Stan is left-padded to six digits but not cut if longer, and a null Stan throws;
-            // TerminalId goes in unpadded.
-            return $"{TerminalId}0S{CashierId}{Stan.PadLeft(6, '0')}{(HasAdditionalData ? "1" : "0")}{CancelType.ToProtocol()}";
+            // Stan is left-padded to six digits but not cut if longer, and a null Stan (the API's
+            // requests carry none) is sent as zeros; TerminalId goes in unpadded.
+            return $"{TerminalId}0S{CashierId}{(Stan ?? "").PadLeft(6, '0')}{(HasAdditionalData ? "1" : "0")}{CancelType.ToProtocol()}";
         }
     }
 }

@@ -29,9 +29,9 @@ namespace Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico.Requests
             }
             set
             {
-                // Same digit filtering and eight-digit normalisation as the cancel request, but a
-                // null value is not accepted here: Enumerable.Where throws ArgumentNullException.
-                value = new string(value.Where(char.IsDigit).ToArray());
+                // Same digit filtering and eight-digit normalisation as the cancel request; a null
+                // value gives the all-zero cashier.
+                value = new string(value?.Where(char.IsDigit).ToArray()!);
 
                 if (value.Length > 8)
                     value = value.Substring(0, 8);
