@@ -97,13 +97,13 @@ public sealed class ArgenteaTerminal : StandInTerminal
 
     private static string Euro(int cents) => (cents / 100m).ToString("0.00", CultureInfo.GetCultureInfo("it-IT"));
 
-    /// <summary>Records the amount on the terminal's running total and builds a receipt for it.</summary>
-    private (string Receipt, string Auth, string Stan) Book(string tid, string title, int amount)
+    /// <summary>Records the amount on the terminal's running total (unless it is only held) and builds a receipt for it.</summary>
+    private (string Receipt, string Auth, string Stan) Book(string tid, string title, int amount, bool held = false)
     {
         lock (Sync)
         {
             var sequence = ++_sequence;
-            _totals[tid] = _totals.GetValueOrDefault(tid) + amount;
+            _totals[tid] = _totals.GetValueOrDefault(tid) + (held ? 0 : amount);
             var auth = $"{(Math.Abs(amount) * 7 + sequence) % 1000000:D6}";
             var receipt = string.Join(Line, "STAND-IN POS", $"TERMINALE {tid}", $"DATA {DateTime.Now:dd/MM/yyyy} ORA {DateTime.Now:HH:mm}",
                 title, $"IMPORTO EUR {Euro(Math.Abs(amount))}", $"AUT. N.: {auth}", $"STAN {sequence:D6}");
@@ -121,7 +121,7 @@ public sealed class ArgenteaTerminal : StandInTerminal
 
     private string PreAuth(string tid, int amount)
     {
-        var (receipt, auth, stan) = Book(tid, "PREAUTORIZZAZIONE", 0);
+        var (receipt, auth, stan) = Book(tid, "PREAUTORIZZAZIONE", amount, held: true);
         return $"{tid}0pOK{"PREAUTORIZZAZIONE ESEGUITA",-36}000{Pan}1{auth}{stan.PadLeft(9, '0')}{amount:D8}{"MASTERCARD",-10}{stan}000001{receipt.Length:D4}{receipt}";
     }
 

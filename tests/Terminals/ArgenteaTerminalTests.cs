@@ -94,7 +94,7 @@ public sealed class ArgenteaTerminalTests : IDisposable
 
         Assert.True(r.Success);
         Assert.Equal((5000, "PREAUTORIZZAZIONE ESEGUITA", "MASTERCARD"), (r.Value, r.OutcomeDescription, r.CircuitCard));
-        Assert.Contains($"AUT. N.: {r.HostAuthCode}", r.Receipt);
+        Assert.Contains($"IMPORTO EUR 50,00\nAUT. N.: {r.HostAuthCode}", r.Receipt);
     }
 
     [Fact(Timeout = 30000)]
