@@ -129,7 +129,8 @@ namespace WatsonWebserver.Core
             foreach (var route in Static)
                 if (route.Method == request.Method && route.Path == path) return route.Handler;
             var segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
-            foreach (var route in Parameter)
+            // A route with fewer {name} segments wins, so "/items/many" is tried before "/items/{id}".
+            foreach (var route in Parameter.OrderBy(r => r.Segments.Count(part => part.StartsWith('{'))))
             {
                 if (route.Method != request.Method) continue;
                 var values = MatchSegments(route.Segments, segments);

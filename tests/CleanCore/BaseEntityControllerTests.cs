@@ -1,12 +1,15 @@
+using System.Net;
+using System.Net.Http.Json;
 using Concordia;
-using Microsoft.Extensions.DependencyInjection;
 using ProjectR;
 using ProjectR.Services;
 using Valnotia.CleanCore.Application.Dtos;
 using Valnotia.CleanCore.Domain.Common;
 using Valnotia.CleanCore.Server.Lite.Attributes;
 using Valnotia.CleanCore.Server.Lite.Controllers;
+using Valnotia.Net.Pay.Tests.Host;
 using Xunit;
+using static Valnotia.Net.Pay.Tests.Pay.PayApiTests;
 
 namespace Valnotia.Net.Pay.Tests.CleanCore;
 
@@ -29,21 +32,26 @@ public class ItemsController(ISender sender, IMapperResolver mapperResolver)
 public class BaseEntityControllerTests
 {
     [Fact]
-    public async Task A_derived_controller_creates_finds_and_lists_through_the_mediator()
+    public async Task A_derived_controller_serves_its_endpoints_over_http_through_the_mediator()
     {
-        using var sp = CleanCoreHost.Build(s => s.AddMapperResolver());
-        var controller = ActivatorUtilities.CreateInstance<ItemsController>(sp);
+        var client = TestHost.Client;
+        var created = await client.PostAsJsonAsync("api/cleancore-items", new ItemDto { Name = "alpha", Qty = 2 }, Json);
+        Assert.Equal(HttpStatusCode.OK, created.StatusCode);
+        var item = (await created.Content.ReadFromJsonAsync<ItemDto>(Json))!;
 
-        var created = await controller.Create(new ItemDto { Name = "alpha", Qty = 2 });
-        Assert.Equal(200, created.StatusCode);
-        var id = ((ItemDto)created.Payload!).Id;
+        Assert.Equal("alpha", (await client.GetFromJsonAsync<ItemDto>($"api/cleancore-items/{item.Id}", Json))!.Name);
+        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("api/cleancore-items/missing")).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("api/cleancore-items", new ItemDto(), Json)).StatusCode);
 
-        var found = await controller.Find(id);
-        Assert.Equal("alpha", ((ItemDto)found.Payload!).Name);
-        Assert.Equal(404, (await controller.Find("missing")).StatusCode);
-        Assert.Equal(400, (await controller.Create(new ItemDto())).StatusCode);
+        item.Qty = 5;
+        var modified = await client.PutAsJsonAsync($"api/cleancore-items/{item.Id}", item, Json);
+        Assert.Equal(5, (await modified.Content.ReadFromJsonAsync<ItemDto>(Json))!.Qty);
 
-        var page = (PagedResponse<ItemDto>)(await controller.Fetch(null!, 1, 10, "name", true, null)).Payload!;
-        Assert.Equal(id, Assert.Single(page.Data).Id);
+        var page = (await client.GetFromJsonAsync<PagedResponse<ItemDto>>("api/cleancore-items?page_number=1&page_size=10&search_by=alpha", Json))!;
+        Assert.Equal(item.Id, Assert.Single(page.Data).Id);
+
+        var deleteMany = new HttpRequestMessage(HttpMethod.Delete, "api/cleancore-items/many") { Content = JsonContent.Create(new[] { item.Id }) };
+        Assert.Equal(HttpStatusCode.Accepted, (await client.SendAsync(deleteMany)).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"api/cleancore-items/{item.Id}")).StatusCode);
     }
 }

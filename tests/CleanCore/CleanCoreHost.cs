@@ -75,13 +75,20 @@ public static class CleanCoreHost
         services.AddSecureQueryValidator(typeof(ItemRules).Assembly);
         services.AddGlobalErrorTranslation();
         services.AddMediator();
-        services.AddSingleton<IBaseEntityDatasource<string, Item>, ItemDatasource>();
-        foreach (var i in typeof(ItemHandler).GetInterfaces().Where(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IRequestHandler<,>)))
-            services.AddTransient(i, typeof(ItemHandler));
+        AddItemServices(services);
         services.AddSingleton<CreatedEvents>();
         services.AddSingleton<INotificationHandler<DomainEventNotification<EntityCreationEvent>>>(sp => sp.GetRequiredService<CreatedEvents>());
         more?.Invoke(services);
         return services.BuildServiceProvider();
+    }
+
+    /// <summary>The Item datasource and its command handlers, as an application registers its own entities.</summary>
+    public static IServiceCollection AddItemServices(IServiceCollection services)
+    {
+        services.AddSingleton<IBaseEntityDatasource<string, Item>, ItemDatasource>();
+        foreach (var i in typeof(ItemHandler).GetInterfaces().Where(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IRequestHandler<,>)))
+            services.AddTransient(i, typeof(ItemHandler));
+        return services;
     }
 
     public static Item NewItem(string name, int qty = 1) => new() { Name = name, Qty = qty };

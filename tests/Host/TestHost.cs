@@ -32,6 +32,8 @@ public static class TestHost
         var port = FreePort();
         var database = Path.Combine(Path.GetTempPath(), $"valnotia-pay-{Guid.NewGuid():N}", "pay.lite");
         var builder = Program.CreateBuilder(["--litedb_database_name", database]);
+        // The CleanCore tests' Item entity, served by their ItemsController (mapped with the program's).
+        CleanCore.CleanCoreHost.AddItemServices(builder.Services);
         var host = new ZHost(builder);
         host.Run(new WebserverSettings("127.0.0.1", port));
         var client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") };

@@ -66,11 +66,11 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
             {
                 try
                 {
-                    // Convert.ChangeType handles IConvertible targets such as "42" to int, but
-                    // targets like Guid or int? throw InvalidCastException. That exception is
+                    // Convert.ChangeType handles IConvertible targets such as "42" to int or int?,
+                    // but targets like Guid throw InvalidCastException. That exception is
                     // rewrapped as ArgumentException so ExecuteAction returns 400 with this
                     // parameter name as Field.
-                    parameter = Convert.ChangeType(ctx.Request.Url.Parameters[paramName], paramType);
+                    parameter = Convert.ChangeType(ctx.Request.Url.Parameters[paramName], Nullable.GetUnderlyingType(paramType) ?? paramType);
                 }
                 catch (Exception ex)
                 {
@@ -96,7 +96,7 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
                 {
                     // Same conversion and error mapping as the route lookup, applied to the query
                     // string value.
-                    parameter = Convert.ChangeType(ctx.Request.Query.Elements[paramName], paramType);
+                    parameter = Convert.ChangeType(ctx.Request.Query.Elements[paramName], Nullable.GetUnderlyingType(paramType) ?? paramType);
                 }
                 catch (Exception ex)
                 {
@@ -119,7 +119,7 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
                 try
                 {
                     // Same conversion and error mapping, applied to the raw header value.
-                    parameter = Convert.ChangeType(ctx.Request.Headers[paramName], paramType);
+                    parameter = Convert.ChangeType(ctx.Request.Headers[paramName], Nullable.GetUnderlyingType(paramType) ?? paramType);
                 }
                 catch (Exception ex)
                 {
