@@ -6,7 +6,9 @@
  * ticket payments and refunds (request, ACK, HANDSHAKE, reply), card refund / cancel ("S", which
  * reverses the last card payment), Z report ("C"), totals ("T") and receipt reprint ("R"). Replies
  * are built from the request: the amount asked for, a receipt made from it, and per-terminal
- * running totals kept in memory that the Z report hands back and resets.
+ * running totals kept in memory that the Z report hands back and resets. A total is sent in its
+ * 16-character field even when it is negative (after refunds larger than the payments): the sign
+ * takes the field's first place, e.g. -000000000002300.
  */
 using System.Globalization;
 
@@ -174,6 +176,6 @@ public sealed class ArgenteaTerminal : StandInTerminal
         }
         var receipt = string.Join(Line, command == "0C" ? "CHIUSURA CONTABILE" : "TOTALI", $"TERMINALE {tid}", $"TOTALE EUR {Euro(total)}");
         if (command == "0C") lock (Sync) _lastReceipt = receipt;
-        return $"{tid}{command}OK{total:D16}{(hasNext ? 1 : 0)}{receipt.Length:D4}{receipt}";
+        return $"{tid}{command}OK{total.ToString(total < 0 ? "D15" : "D16")}{(hasNext ? 1 : 0)}{receipt.Length:D4}{receipt}";
     }
 }

@@ -1,9 +1,11 @@
 /*
  * Stand-in for a payment terminal device speaking the Ingenico 17 protocol: one request frame,
  * one reply frame (the reply text ends with a filler character before ETX). It answers payment
- * ("P", reply "E"), refund ("A") and cancel ("S", by the STAN of a payment it made) with replies
- * built from the request: the amount and payment type asked for, an authorisation code, the
- * date, and a STAN; per-terminal running totals are kept in memory.
+ * ("P", reply "E"), refund ("A") and cancel ("S", by the STAN of a payment it made; a zero STAN,
+ * as the program sends, cancels the terminal's last payment not yet cancelled) with replies built
+ * from the request: the amount and payment type asked for, an authorisation code, the date, and a
+ * STAN; per-terminal running totals are kept in memory, and a cancel books the reversal of the
+ * cancelled payment's amount on them. With nothing to cancel it answers "TRANSAZIONE NON TROVATA".
  */
 namespace Valnotia.Stubs.PosTerminal;
 
@@ -66,8 +68,11 @@ public sealed class IngenicoTerminal : StandInTerminal
     {
         (string Tid, int Amount, char Type) payment;
         lock (Sync)
+        {
+            if (stan == "000000") stan = _payments.Where(p => p.Value.Tid == tid).Max(p => p.Key) ?? stan;
             if (!_payments.Remove(stan, out payment))
                 return $"{tid}0S05{"TRANSAZIONE NON TROVATA",-24}{"",11}0{Acquirer}{stan}{0:D6}055";
+        }
         var (_, _, sequence) = Book(payment.Tid, -payment.Amount);
         return $"{payment.Tid}0S00{Pan}{"",9}{Date()}{payment.Type}{Acquirer}{stan}{sequence:D6}000";
     }

@@ -63,6 +63,15 @@ public sealed class TerminalTransactionTests : IDisposable
         Assert.Contains("CHIUSURA CONTABILE", await Client.GetStringAsync($"api/transaction/reprint/{pos}"));
 
         await Succeeds(pos, PosTransactionType.Cancel, 1250, "IMPORTO EUR 12,50");
+        // The cancel leaves 12345678 below zero; a meal ticket payment goes out under 99999999.
+        Assert.True((await PayApiTests.Start(pos, PosTransactionType.Payment, 800, new { payment_type = PosPaymentType.Ticket })).Success);
+        using var negative = JsonDocument.Parse(await Client.GetStringAsync($"api/transaction/totals/{pos}"));
+        Assert.Equal([-1250, 800], negative.RootElement.EnumerateArray().Select(t => t.GetProperty("totals").GetInt32()));
+        Assert.Contains("TOTALE EUR -12,50", await Client.GetStringAsync($"api/transaction/totals/{pos}?terminalId=12345678"));
+
+        var refused = await PayApiTests.Start(pos, PosTransactionType.Payment, 100, new { payment_type = PosPaymentType.Debit, terminal_id = "T1" });
+        Assert.False(refused.Success);
+        Assert.Equal("Error while payment request", refused.Error);
     }
 
     [Fact(Timeout = 60000)]
@@ -70,14 +79,16 @@ public sealed class TerminalTransactionTests : IDisposable
     {
         var pos = await CreatePos(PosType.Ingenico, _ingenico.Ports);
 
-        var payment = await Succeeds(pos, PosTransactionType.Payment, 1250, "IMPORTO:    EUR 12");
+        var payment = await Succeeds(pos, PosTransactionType.Payment, 4321, "IMPORTO:    EUR 43");
         Assert.Equal(6, payment.HostAuthCode!.Length);
         var refund = await PayApiTests.Start(pos, PosTransactionType.Refund, 500, new { payment_type = PosPaymentType.Debit, terminal_id = "12345678" });
         Assert.True(refund.Success, refund.Error);
         Assert.Equal(500, refund.Amount);
-        // The API's requests carry no STAN, so the terminal finds no payment to cancel.
-        var cancel = await PayApiTests.Start(pos, PosTransactionType.Cancel, 1250, new { terminal_id = "12345678" });
-        Assert.False(cancel.Success);
-        Assert.Equal("TRANSAZIONE NON TROVATA", cancel.Error?.Trim());
+        // The API's requests carry no STAN: the terminal cancels its last payment, then has none left.
+        var cancel = await PayApiTests.Start(pos, PosTransactionType.Cancel, 4321, new { terminal_id = "12345678" });
+        Assert.True(cancel.Success, cancel.Error);
+        var again = await PayApiTests.Start(pos, PosTransactionType.Cancel, 4321, new { terminal_id = "12345678" });
+        Assert.False(again.Success);
+        Assert.Equal("TRANSAZIONE NON TROVATA", again.Error?.Trim());
     }
 }

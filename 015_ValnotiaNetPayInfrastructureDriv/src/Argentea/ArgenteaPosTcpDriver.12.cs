@@ -41,7 +41,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // failure is built for it.
             if (ackResult.IsError || !ackResult.Value)
             {
-                return ackResult.Errors.Any()
+                return ackResult.IsError
                     ? ackResult.Errors
                     : Error.Failure(description: "Error while cancel request");
             }
@@ -90,7 +90,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             
             if (ackResult.IsError || !ackResult.Value)
             {
-                return ackResult.Errors.Any()
+                return ackResult.IsError
                     ? ackResult.Errors
                     : Error.Failure(description: "Error while cancel request");
             }

@@ -34,7 +34,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             var result = await ReceiveMessageAsync(ReadAck, _ => false, 3);
             if (result.IsError || !result.Value)
             {
-                return result.Errors.Any() ? result.Errors : Error.Failure("General.Failure", "Error while payment request");
+                return result.IsError ? result.Errors : Error.Failure("General.Failure", "Error while payment request");
             }
 
             // Waits for the terminal to ask for the amount; a frame shorter than seven bytes
@@ -63,7 +63,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                 result = await ReceiveMessageAsync(ReadAck, _ => false, 3);
                 if (result.IsError || !result.Value)
                 {
-                    return result.Errors.Any() ? result.Errors : Error.Failure("General.Failure", "Error while payment request");
+                    return result.IsError ? result.Errors : Error.Failure("General.Failure", "Error while payment request");
                 }
 
                 // The decoded response's Completed flag drives the predicate, so a response not

@@ -271,7 +271,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
             if (ackStatus.IsError || !ackStatus.Value)
             {
-                return ackStatus.Errors.Any() ? ackStatus.Errors : Error.Failure("General.Failure", "Error while cancel request");
+                return ackStatus.IsError ? ackStatus.Errors : Error.Failure("General.Failure", "Error while cancel request");
             }
 
             // This response is replaced by either outcome of the read that follows.
@@ -311,7 +311,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
             if (ackStatus.IsError || !ackStatus.Value)
             {
-                return ackStatus.Errors.Any() ? ackStatus.Errors : Error.Failure("General.Failure", "Error while refund request");
+                return ackStatus.IsError ? ackStatus.Errors : Error.Failure("General.Failure", "Error while refund request");
             }
 
             response = new ArgenteaRefundResponse { Success = true };

@@ -283,7 +283,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // Aspetto l'Ack di conferma ricezione
             var ackPaymentResponse = await ReceiveMessageAsync(ReadAck, _ => false, 3);
             if (ackPaymentResponse.IsError || !ackPaymentResponse.Value)
-                return ackPaymentResponse.Errors.Any() ? ackPaymentResponse.Errors : Error.Failure("General.Failure", "Error while alternative payment request");
+                return ackPaymentResponse.IsError ? ackPaymentResponse.Errors : Error.Failure("General.Failure", "Error while alternative payment request");
 
             // Once the ack arrives, the refund is reported as successful. That stays the answer if
             // the handshake or decoding then fails.
@@ -481,7 +481,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // Ack errors are passed on when present, otherwise a generic failure. No handshake
             // follows.
             if (ackPaymentResponse.IsError || !ackPaymentResponse.Value)
-                return ackPaymentResponse.Errors.Any() ? ackPaymentResponse.Errors : Error.Failure("General.Failure", "Error while alternative payment request");
+                return ackPaymentResponse.IsError ? ackPaymentResponse.Errors : Error.Failure("General.Failure", "Error while alternative payment request");
 
             // Invio Handshake e aspetto risposta
             if (await SendHandshake())
@@ -656,7 +656,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             var ackPaymentResponse = await ReceiveMessageAsync(ReadAck, _ => false, 3);
             // A missing or negative ack is the only path here that yields an error.
             if (ackPaymentResponse.IsError || !ackPaymentResponse.Value)
-                return ackPaymentResponse.Errors.Any() ? ackPaymentResponse.Errors : Error.Failure("General.Failure", "Error while alternative payment request");
+                return ackPaymentResponse.IsError ? ackPaymentResponse.Errors : Error.Failure("General.Failure", "Error while alternative payment request");
 
             // Provisional success, kept if the handshake or decoding fails afterwards.
             response = new ArgenteaRefundResponse()

@@ -739,11 +739,12 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     #endregion
 
     /// <summary>
-    /// The pattern captures the digits after AUT., AUT. N.: or AUT. N., each optionally followed by
+    /// Captures the digits that follow "CODICE AUTORIZZAZIONE" and one or more spaces in the
+    /// receipt text, or the digits after AUT., AUT. N.: or AUT. N., each optionally followed by
     /// one space. Example: AUT. N.: 004512 gives authcode 004512, reached after the first
     /// alternative fails at N.
     /// </summary>
-    public static Regex AuthCodeRegex = new Regex(@"(AUT\. ?|AUT\. N\.: ?|AUT\. N\. ?)(?<authcode>\d+)");
+    public static Regex AuthCodeRegex = new Regex(@"(CODICE AUTORIZZAZIONE +|AUT\. ?|AUT\. N\.: ?|AUT\. N\. ?)(?<authcode>\d+)");
     
     private async Task<IPaymentResponse> ConfirmPaymentAsync(IPaymentResponse _)
     {

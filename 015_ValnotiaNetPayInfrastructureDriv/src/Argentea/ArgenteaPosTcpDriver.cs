@@ -94,7 +94,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             if (responseAck.IsError || !responseAck.Value)
             {
                 return
-                    responseAck.Errors.Any() ?
+                    responseAck.IsError ?
                     responseAck.Errors :
                     ErrorOr<IPreAuthPaymentResponse>.From([Error.Failure("General.Failure", "Error while pre authorization payment request")]);
             }
@@ -125,7 +125,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                 if (responseAck.IsError || !responseAck.Value)
                 {
                     return
-                        responseAck.Errors.Any() ?
+                        responseAck.IsError ?
                         responseAck.Errors :
                         ErrorOr<IPreAuthPaymentResponse>.From([Error.Failure("General.Failure", "Error while pre authorization payment request")]);
                 }
@@ -152,7 +152,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                     if (responseAck.IsError || !responseAck.Value)
                     {
                         return
-                            responseAck.Errors.Any() ?
+                            responseAck.IsError ?
                             responseAck.Errors :
                             ErrorOr<IPreAuthPaymentResponse>.From([Error.Failure("General.Failure", "Error while pre authorization payment request")]);
                     }
