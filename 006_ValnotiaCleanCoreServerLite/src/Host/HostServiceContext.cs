@@ -129,6 +129,8 @@ internal sealed class HostServiceContext
 
     internal void CreateRequestScope(string ip)
     {
+        // Requests from one address overlap, so counting and disposing run one at a time.
+        lock (_scopes)
         _scopes.AddOrUpdate(ip, new ValueTuple<IServiceScope, int>(ServiceProvider.CreateScope(), 1), (key, value) =>
         {
             return new ValueTuple<IServiceScope, int> (value.Item1, value.Item2 + 1);
@@ -139,6 +141,7 @@ internal sealed class HostServiceContext
     {
         // An address with no entry is ignored, so an extra release for the same request does
         // nothing.
+        lock (_scopes)
         if (_scopes.TryGetValue(ip, out (IServiceScope ServiceScope, int RequestCounter) scopeInfo))
         {
             
