@@ -1,7 +1,7 @@
 /*
  * Small working replacement of the ProjectR mapping package, which NuGet doesn't serve here: the
  * Mapper base whose subclasses write ProjectGenerated/BuildGenerated, a resolver that finds the
- * Mapper subclass of a pair in DI or in the loaded assemblies, AddMapperResolver to register it,
+ * Mapper subclass of a pair in the loaded assemblies, AddMapperResolver to register it,
  * and the two marker attributes.
  */
 using System.Collections.Concurrent;
@@ -45,9 +45,6 @@ namespace ProjectR.Services
 
         private object Find(Type mapperType)
         {
-            var registered = services.GetService(mapperType);
-            if (registered != null) return registered;
-
             var type = AppDomain.CurrentDomain.GetAssemblies()
                 .SelectMany(LoadableTypes)
                 .FirstOrDefault(t => !t.IsAbstract && mapperType.IsAssignableFrom(t))

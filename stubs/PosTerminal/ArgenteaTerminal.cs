@@ -25,9 +25,6 @@ public sealed class ArgenteaTerminal : StandInTerminal
     private int _sequence;
     private string _lastReceipt = "";
 
-    /// <summary>Per-terminal running totals (in cents) since the last Z report.</summary>
-    public IReadOnlyDictionary<string, int> Totals { get { lock (Sync) return new Dictionary<string, int>(_totals); } }
-
     protected override async Task Serve(Link link)
     {
         string? pending = null;     // "P" card payment or "p" pre-auth, waiting for its amount

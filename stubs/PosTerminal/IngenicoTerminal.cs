@@ -17,9 +17,6 @@ public sealed class IngenicoTerminal : StandInTerminal
     private readonly Dictionary<string, (string Tid, int Amount, char Type)> _payments = [];
     private int _sequence;
 
-    /// <summary>Per-terminal running totals (in cents).</summary>
-    public IReadOnlyDictionary<string, int> Totals { get { lock (Sync) return new Dictionary<string, int>(_totals); } }
-
     protected override async Task Serve(Link link)
     {
         while (await link.Read() is { } message)

@@ -1,7 +1,7 @@
 /*
  * Stand-in for a payment terminal device, as a program: starts the Argentea or the Ingenico 17
  * stand-in on the loopback ports named on the command line, e.g.
- *   dotnet run --project stubs/PosTerminal -- argentea 40001 40002 40003 40004
+ *   dotnet run --project stubs/PosTerminal -- argentea 40001 40002 40003 40004 40005
  *   dotnet run --project stubs/PosTerminal -- ingenico 40010
  * and answers the drivers until it is stopped (Ctrl+C or SIGTERM).
  */

@@ -7,7 +7,7 @@ using System.Collections.Specialized;
 
 namespace WatsonWebserver.Core
 {
-    public enum HttpMethod { GET, HEAD, PUT, POST, DELETE, PATCH, CONNECT, OPTIONS, TRACE }
+    public enum HttpMethod { GET, PUT, POST, DELETE, PATCH, OPTIONS }
 
     public class WebserverSettings
     {
@@ -24,8 +24,8 @@ namespace WatsonWebserver.Core
         public int Port { get; set; } = 8000;
         public bool Ssl { get; set; }
 
-        /// <summary>The listener prefix; a wildcard host listens on every address.</summary>
-        public string Prefix => $"{(Ssl ? "https" : "http")}://{(Hostname is "*" or "+" or "0.0.0.0" ? "*" : Hostname)}:{Port}/";
+        /// <summary>The listener prefix.</summary>
+        public string Prefix => $"{(Ssl ? "https" : "http")}://{Hostname}:{Port}/";
     }
 
     public interface ISerializationHelper
@@ -43,7 +43,6 @@ namespace WatsonWebserver.Core
     public class SourceDetails
     {
         public string IpAddress { get; set; } = "";
-        public int Port { get; set; }
     }
 
     public class UrlDetails
@@ -82,19 +81,11 @@ namespace WatsonWebserver.Core
     public class RequestEventArgs(HttpContextBase ctx) : EventArgs
     {
         public string Ip { get; } = ctx.Request.Source.IpAddress;
-        public HttpMethod Method { get; } = ctx.Request.Method;
-        public string Url { get; } = ctx.Request.Url.RawWithoutQuery;
     }
 
-    public class ResponseEventArgs(HttpContextBase ctx) : RequestEventArgs(ctx)
-    {
-        public int StatusCode { get; } = ctx.Response.StatusCode;
-    }
+    public class ResponseEventArgs(HttpContextBase ctx) : RequestEventArgs(ctx);
 
-    public class ExceptionEventArgs(HttpContextBase ctx, Exception e) : RequestEventArgs(ctx)
-    {
-        public Exception Exception { get; } = e;
-    }
+    public class ExceptionEventArgs(HttpContextBase ctx) : RequestEventArgs(ctx);
 
     public class WebserverEvents
     {

@@ -15,8 +15,8 @@ namespace WatsonWebserver.Lite
     {
         internal HttpRequest(HttpListenerRequest request)
         {
-            Method = Enum.TryParse<HttpMethod>(request.HttpMethod, true, out var method) ? method : HttpMethod.GET;
-            Source = new SourceDetails { IpAddress = request.RemoteEndPoint.Address.ToString(), Port = request.RemoteEndPoint.Port };
+            Method = Enum.Parse<HttpMethod>(request.HttpMethod, true);
+            Source = new SourceDetails { IpAddress = request.RemoteEndPoint.Address.ToString() };
             Url = new UrlDetails { RawWithoutQuery = request.Url?.AbsolutePath ?? "/" };
             foreach (var key in request.QueryString.AllKeys)
                 if (key is not null) Query.Elements[key] = request.QueryString[key];
@@ -109,6 +109,13 @@ namespace WatsonWebserver.Lite
 
         private async Task HandleAsync(HttpListenerContext listenerContext)
         {
+            if (!Enum.TryParse<HttpMethod>(listenerContext.Request.HttpMethod, true, out _))
+            {
+                // A verb no route can be mapped for.
+                listenerContext.Response.StatusCode = 405;
+                listenerContext.Response.Close();
+                return;
+            }
             var ctx = new HttpContext(listenerContext);
             Events.HandleRequestReceived(this, new RequestEventArgs(ctx));
             try
@@ -117,9 +124,9 @@ namespace WatsonWebserver.Lite
                 if (!ctx.Response.ResponseSent) await ctx.Response.Send();
                 Events.HandleResponseSent(this, new ResponseEventArgs(ctx));
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                Events.HandleExceptionEncountered(this, new ExceptionEventArgs(ctx, e));
+                Events.HandleExceptionEncountered(this, new ExceptionEventArgs(ctx));
                 try
                 {
                     ctx.Response.StatusCode = 500;
@@ -167,7 +174,5 @@ namespace WatsonWebserver.Lite.Extensions.HostBuilderExtension
             Server.Routes.Parameter.Add((method, WebserverRoutes.Normalize(path).Split('/', StringSplitOptions.RemoveEmptyEntries), route));
             return this;
         }
-
-        public WebserverBase Build() => Server;
     }
 }

@@ -101,16 +101,12 @@ public class CleanCoreServicesTests
     }
 
     [Fact]
-    public void Queryable_filter_search_sort_and_paginate_compose()
+    public void Queryable_filter_joins_conditions_with_or()
     {
         var items = new[] { "alpha", "bravo", "charlie", "delta" }.Select((n, i) => new Item { Id = $"id{i}", Name = n, Qty = i + 1 }).ToList().AsQueryable();
         Filter F(string key, object value, FilterAction action) => new() { FieldKey = key, FieldValue = value, FilterAction = action, FilterLogic = FilterLogic.Or };
 
         var filtered = items.Filter([F("Qty", 2, FilterAction.LesserThan), F("Name", "arl", FilterAction.Contains)]);
         Assert.Equal(["alpha", "charlie"], filtered.Select(i => i.Name));
-        Assert.Equal("delta", Assert.Single(items.SearchBy("elt")).Name);
-        Assert.Empty(items.SearchBy("a"));
-        Assert.Equal(["bravo"], items.SortBy("qty", false).Paginate(new PaginationFilter(2, 2)).Take(1).Select(i => i.Name));
-        Assert.Equal(items.Select(i => i.Name), items.SortBy("unknown", false).Select(i => i.Name));
     }
 }

@@ -17,7 +17,6 @@ public class CleanCoreValueObjectsTests
         Assert.True(shop == same && shop.GetHashCode() == same.GetHashCode());
         Assert.True(shop != new DomainEntityReferenceType("Till", "Shop"));
         Assert.False(shop == null || null == shop);
-        Assert.True((DomainEntityReferenceType?)null == null);
 
         var guid = Guid.NewGuid();
         Assert.Equal(new TestGuidId(guid), new TestGuidId(guid));

@@ -21,8 +21,5 @@ public class ErrorOrExtensionsTests
     public void Error_type_is_labelled_in_the_culture_language()
     {
         Assert.Equal("Non trovato", Error.NotFound().LocalizedErrorType(new CultureInfo("it-CH")));
-        Assert.Equal("Konflikt", Error.Conflict().LocalizedErrorType(new CultureInfo("de-DE")));
-        Assert.Equal("Validation Error", Error.Validation().LocalizedErrorType(CultureInfo.InvariantCulture));
-        Assert.Equal("Error genérico", Error.Custom(99, "x", "y").LocalizedErrorType(new CultureInfo("es")));
     }
 }

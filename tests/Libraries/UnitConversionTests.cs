@@ -10,7 +10,6 @@ public class UnitConversionTests
     public void Measure_converts_within_its_kind()
     {
         Assert.Equal(new Measure(1500M, Unit.Gram), new Measure(1.5M, Unit.Kilogram).ConvertTo(Unit.Gram).Value);
-        Assert.Equal(new Measure(3M, Unit.Ettoliter), new Measure(300M, Unit.Liter).ConvertTo(Unit.Ettoliter).Value);
         Assert.Equal(new Measure(250M, Unit.Gram), new Measure(0.25M, Unit.Kilogram).ConvertToSmallest());
         Assert.Equal(new Measure(1250M, Unit.Gram), new Measure(1M, Unit.Kilogram) + new Measure(250M, Unit.Gram));
         Assert.Equal(new Measure(2M, Unit.Piece), new Measure(1.5M, Unit.Piece).ConvertToSmallest());

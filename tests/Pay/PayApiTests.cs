@@ -1,14 +1,12 @@
+using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
-using Microsoft.Extensions.Configuration;
-using ProjectR.Services;
 using Valnotia.CleanCore.Server.Lite.Extensions;
 using Valnotia.Net.Pay.Application.Dtos;
-using Valnotia.Net.Pay.Domain.Entities;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
-using Valnotia.Net.Pay.Infrastructure.Data.Http.Repositories;
 using Valnotia.Net.Pay.Tests.Host;
+using Valnotia.Net.Pay.Worker;
 
 namespace Valnotia.Net.Pay.Tests.Pay;
 
@@ -95,31 +93,45 @@ public class PayApiTests
         Assert.Equal(HttpStatusCode.NotFound, (await Client.GetAsync("api/transaction/zreport/no-such-pos")).StatusCode);
     }
 
-    [Fact]
+    [Fact(Timeout = 60000)]
     public async Task Api_repositories_store_and_start_through_another_running_instance()
     {
-        var configuration = new ConfigurationBuilder()
-            .AddInMemoryCollection(new Dictionary<string, string?> { ["ZPayBridgeServiceBaseUrl"] = TestHost.Client.BaseAddress!.ToString() })
-            .Build();
-        var resolver = (IMapperResolver)TestHost.Builder.ServiceProvider.GetService(typeof(IMapperResolver))!;
-        var posRepository = new PosApiRepository(configuration, resolver);
-        var transactionRepository = new TransactionApiRepository(configuration, resolver);
+        var port = TestHost.FreePort();
+        var database = Path.Combine(Path.GetTempPath(), $"valnotia-pay-{Guid.NewGuid():N}", "pay.lite");
+        // A second program, started as a user starts it, that keeps its records in this test's instance.
+        using var second = Process.Start(new ProcessStartInfo("dotnet")
+        {
+            ArgumentList = { typeof(Program).Assembly.Location, "--Port", $"{port}", "--litedb_database_name", database, "--UseApi", "true", "--ZPayBridgeServiceBaseUrl", Client.BaseAddress!.ToString() },
+            RedirectStandardOutput = true
+        })!;
+        second.BeginOutputReadLine();
+        try
+        {
+            using var remote = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") };
+            TestHost.WaitUntilServing(remote);
 
-        var pos = new Pos(PosType.Simulator, Valnotia.Net.Framework.Enums.Manufacturer.Unknown) { Name = "Remote", Ip = "127.0.12.1", Port = 40001 };
-        var added = (await posRepository.Add(pos)).Value;
-        Assert.Equal("127.0.12.1", (await posRepository.FindById(added.Id)).Value.Ip);
-        added.Name = "Remote renamed";
-        Assert.Equal("Remote renamed", (await posRepository.Update(added)).Value.Name);
-        Assert.Contains(await posRepository.FindAll(), p => p.Id == added.Id);
+            var created = await remote.PostAsJsonAsync("api/pos", new { name = "Remote", ip = "127.0.12.1", port = 40001, type = PosType.Simulator }, Json);
+            var pos = (await created.Content.ReadFromJsonAsync<PosDto>(Json))!;
+            Assert.Equal("127.0.12.1", (await Client.GetFromJsonAsync<PosDto>($"api/pos/{pos.Id}", Json))!.Ip);
+            pos.Name = "Remote renamed";
+            Assert.Equal("Remote renamed", (await (await remote.PutAsJsonAsync($"api/pos/{pos.Id}", pos, Json)).Content.ReadFromJsonAsync<PosDto>(Json))!.Name);
+            Assert.Contains((await remote.GetFromJsonAsync<List<PosDto>>("api/pos", Json))!, p => p.Id == pos.Id);
 
-        var started = await transactionRepository.StartTransaction(new TransactionRequest { PosId = added.Id, Type = PosTransactionType.Payment, Value = 700 });
-        Assert.True(started.Value.Success);
-        Assert.Equal(700, (await transactionRepository.FindById(started.Value.Id)).Value.Amount);
-        Assert.True((await transactionRepository.ReprintReceipt(added.Id)).Value.Success);
-        Assert.Empty((await transactionRepository.ZReport(added.Id)).Value);
-        Assert.Equal(started.Value.Id, (await transactionRepository.Delete(started.Value.Id)).Value);
+            var started = await remote.PostAsJsonAsync("api/transaction/start", new { pos_id = pos.Id, type = PosTransactionType.Payment, value = 700 }, Json);
+            var transaction = (await started.Content.ReadFromJsonAsync<TransactionDto>(Json))!;
+            Assert.True(transaction.Success, transaction.Error);
+            Assert.Equal(700, (await Client.GetFromJsonAsync<TransactionDto>($"api/transaction/{transaction.Id}", Json))!.Amount);
+            Assert.Equal(700, (await remote.GetFromJsonAsync<TransactionDto>($"api/transaction/{transaction.Id}", Json))!.Amount);
+            Assert.Contains("SIMULATOR REPRINTED RECEIPT", await remote.GetStringAsync($"api/transaction/reprint/{pos.Id}"));
+            Assert.Equal("[]", await remote.GetStringAsync($"api/transaction/zreport/{pos.Id}"));
+            Assert.Equal(HttpStatusCode.OK, (await remote.DeleteAsync($"api/transaction/{transaction.Id}")).StatusCode);
 
-        Assert.Equal(added.Id, (await posRepository.Delete(added.Id)).Value);
-        Assert.True((await posRepository.FindById(added.Id)).IsError);
+            Assert.Equal(HttpStatusCode.OK, (await remote.DeleteAsync($"api/pos/{pos.Id}")).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await Client.GetAsync($"api/pos/{pos.Id}")).StatusCode);
+        }
+        finally
+        {
+            second.Kill();
+        }
     }
 }

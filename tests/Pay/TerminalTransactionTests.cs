@@ -63,8 +63,8 @@ public sealed class TerminalTransactionTests : IDisposable
         Assert.Contains("CHIUSURA CONTABILE", await Client.GetStringAsync($"api/transaction/reprint/{pos}"));
 
         await Succeeds(pos, PosTransactionType.Cancel, 1250, "IMPORTO EUR 12,50");
-        // The cancel leaves 12345678 below zero; a meal ticket payment goes out under 99999999.
-        Assert.True((await PayApiTests.Start(pos, PosTransactionType.Payment, 800, new { payment_type = PosPaymentType.Ticket })).Success);
+        // The cancel leaves 12345678 below zero; the totals list it before 99999999.
+        Assert.True((await PayApiTests.Start(pos, PosTransactionType.Payment, 800, new { payment_type = PosPaymentType.Debit, terminal_id = "99999999" })).Success);
         using var negative = JsonDocument.Parse(await Client.GetStringAsync($"api/transaction/totals/{pos}"));
         Assert.Equal([-1250, 800], negative.RootElement.EnumerateArray().Select(t => t.GetProperty("totals").GetInt32()));
         Assert.Contains("TOTALE EUR -12,50", await Client.GetStringAsync($"api/transaction/totals/{pos}?terminalId=12345678"));
