@@ -54,4 +54,17 @@ public class BaseEntityControllerTests
         Assert.Equal(HttpStatusCode.Accepted, (await client.SendAsync(deleteMany)).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"api/cleancore-items/{item.Id}")).StatusCode);
     }
+
+    [Fact]
+    public async Task Filter_with_a_json_body_returns_the_matching_records()
+    {
+        var names = new[] { "f1", "f2", "f3" }.Select(n => n + Guid.NewGuid().ToString("N")).ToArray();
+        foreach (var name in names)
+            await TestHost.Client.PostAsJsonAsync("api/cleancore-items", new ItemDto { Name = name }, Json);
+        var body = new[] { new Filter { FieldKey = nameof(Item.Name), FieldValue = names[1], FilterAction = FilterAction.Equals } };
+        var filter = new HttpRequestMessage(HttpMethod.Get, "api/cleancore-items/filter") { Content = JsonContent.Create(body, options: Json) };
+
+        var page = await (await TestHost.Client.SendAsync(filter)).Content.ReadFromJsonAsync<PagedResponse<ItemDto>>(Json);
+        Assert.Equal(names[1], Assert.Single(page!.Data).Name);
+    }
 }

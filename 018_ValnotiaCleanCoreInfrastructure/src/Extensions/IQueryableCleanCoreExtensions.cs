@@ -9,6 +9,7 @@
  */
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Text.Json;
 using CaseExtensions;
 using Valnotia.CleanCore.Domain.Common;
 using Valnotia.CleanCore.Domain.Attributes;
@@ -119,7 +120,12 @@ public static class IQueryableCleanCoreExtensions
 
                     // Each comparison needs the value's runtime type to match the property type.
                     // For example, an int property compared with a long value makes
-                    // Expression.Equal throw InvalidOperationException.
+                    // Expression.Equal throw InvalidOperationException. A JSON value from a
+                    // request body is therefore read as the property's type.
+                    if (value is JsonElement json)
+                    {
+                        value = json.Deserialize(prop.PropertyType);
+                    }
                     switch (filter.FilterAction)
                     {
                         case FilterAction.Equals:
