@@ -67,4 +67,16 @@ public class BaseEntityControllerTests
         var page = await (await TestHost.Client.SendAsync(filter)).Content.ReadFromJsonAsync<PagedResponse<ItemDto>>(Json);
         Assert.Equal(names[1], Assert.Single(page!.Data).Name);
     }
+
+    [Fact]
+    public async Task Updated_since_a_date_in_the_route_returns_the_records_changed_since()
+    {
+        var created = await TestHost.Client.PostAsJsonAsync("api/cleancore-items", new ItemDto { Name = "since" }, Json);
+        var item = (await created.Content.ReadFromJsonAsync<ItemDto>(Json))!;
+
+        var response = await TestHost.Client.GetAsync("api/cleancore-items/updated-since/2020-01-01T00:00:00Z");
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        var since = await response.Content.ReadFromJsonAsync<EntityUpdatedSinceDateDto<string, ItemDto>>(Json);
+        Assert.Contains(since!.Updated, i => i.Id == item.Id);
+    }
 }

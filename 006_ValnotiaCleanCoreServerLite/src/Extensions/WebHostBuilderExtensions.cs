@@ -10,6 +10,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Reflection;
@@ -66,11 +67,11 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
             {
                 try
                 {
-                    // Convert.ChangeType handles IConvertible targets such as "42" to int or int?,
-                    // but targets like Guid throw InvalidCastException. That exception is
-                    // rewrapped as ArgumentException so ExecuteAction returns 400 with this
-                    // parameter name as Field.
-                    parameter = Convert.ChangeType(ctx.Request.Url.Parameters[paramName], Nullable.GetUnderlyingType(paramType) ?? paramType);
+                    // The target type's TypeConverter turns text such as "42" into int or int?,
+                    // and also makes Guid and DateTimeOffset values. Text it cannot convert throws,
+                    // and that exception is rewrapped as ArgumentException so ExecuteAction
+                    // returns 400 with this parameter name as Field.
+                    parameter = TypeDescriptor.GetConverter(Nullable.GetUnderlyingType(paramType) ?? paramType).ConvertFromString(ctx.Request.Url.Parameters[paramName]);
                 }
                 catch (Exception ex)
                 {
@@ -96,7 +97,7 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
                 {
                     // Same conversion and error mapping as the route lookup, applied to the query
                     // string value.
-                    parameter = Convert.ChangeType(ctx.Request.Query.Elements[paramName], Nullable.GetUnderlyingType(paramType) ?? paramType);
+                    parameter = TypeDescriptor.GetConverter(Nullable.GetUnderlyingType(paramType) ?? paramType).ConvertFromString(ctx.Request.Query.Elements[paramName]);
                 }
                 catch (Exception ex)
                 {
@@ -119,7 +120,7 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
                 try
                 {
                     // Same conversion and error mapping, applied to the raw header value.
-                    parameter = Convert.ChangeType(ctx.Request.Headers[paramName], Nullable.GetUnderlyingType(paramType) ?? paramType);
+                    parameter = TypeDescriptor.GetConverter(Nullable.GetUnderlyingType(paramType) ?? paramType).ConvertFromString(ctx.Request.Headers[paramName]);
                 }
                 catch (Exception ex)
                 {
