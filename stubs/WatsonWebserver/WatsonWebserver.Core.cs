@@ -1,7 +1,8 @@
 /*
  * Stand-in for the WatsonWebserver.Core package, which NuGet does not serve here: a small working
  * replacement with only the members this program calls (settings, context, request, response,
- * routes, events and the server base). The server itself is in WatsonWebserver.Lite.cs.
+ * routes, events and the server base), and the package's default response headers, which let
+ * any origin read the replies. The server itself is in WatsonWebserver.Lite.cs.
  */
 using System.Collections.Specialized;
 
@@ -26,6 +27,15 @@ namespace WatsonWebserver.Core
 
         /// <summary>The listener prefix; a wildcard host listens on every address.</summary>
         public string Prefix => $"{(Ssl ? "https" : "http")}://{(Hostname is "*" or "+" or "0.0.0.0" ? "*" : Hostname)}:{Port}/";
+
+        /// <summary>Headers added to every response unless previously set.</summary>
+        public HeaderSettings Headers { get; set; } = new();
+    }
+
+    /// <summary>As in the package, the default headers allow any origin.</summary>
+    public class HeaderSettings
+    {
+        public Dictionary<string, string> DefaultHeaders { get; set; } = new() { ["Access-Control-Allow-Origin"] = "*" };
     }
 
     public interface ISerializationHelper

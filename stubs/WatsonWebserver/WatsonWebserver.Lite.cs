@@ -31,8 +31,9 @@ namespace WatsonWebserver.Lite
     public class HttpResponse : HttpResponseBase
     {
         private readonly HttpListenerResponse _response;
+        private readonly WebserverSettings _settings;
 
-        internal HttpResponse(HttpListenerResponse response) => _response = response;
+        internal HttpResponse(HttpListenerResponse response, WebserverSettings settings) => (_response, _settings) = (response, settings);
 
         public override Task<bool> Send(CancellationToken token = default) => Send("", token);
 
@@ -44,6 +45,8 @@ namespace WatsonWebserver.Lite
             if (ContentType is not null) _response.ContentType = ContentType;
             foreach (var key in Headers.AllKeys)
                 if (key is not null) _response.Headers[key] = Headers[key];
+            foreach (var (key, value) in _settings.Headers.DefaultHeaders)
+                if (Headers[key] is null) _response.Headers[key] = value;
             var bytes = System.Text.Encoding.UTF8.GetBytes(data);
             _response.ContentLength64 = bytes.Length;
             await _response.OutputStream.WriteAsync(bytes, token);
@@ -54,10 +57,10 @@ namespace WatsonWebserver.Lite
 
     public class HttpContext : HttpContextBase
     {
-        internal HttpContext(HttpListenerContext context)
+        internal HttpContext(HttpListenerContext context, WebserverSettings settings)
         {
             Request = new HttpRequest(context.Request);
-            Response = new HttpResponse(context.Response);
+            Response = new HttpResponse(context.Response, settings);
         }
     }
 
@@ -109,7 +112,7 @@ namespace WatsonWebserver.Lite
 
         private async Task HandleAsync(HttpListenerContext listenerContext)
         {
-            var ctx = new HttpContext(listenerContext);
+            var ctx = new HttpContext(listenerContext, Settings);
             Events.HandleRequestReceived(this, new RequestEventArgs(ctx));
             try
             {

@@ -79,4 +79,12 @@ public class BaseEntityControllerTests
         var since = await response.Content.ReadFromJsonAsync<EntityUpdatedSinceDateDto<string, ItemDto>>(Json);
         Assert.Contains(since!.Updated, i => i.Id == item.Id);
     }
+
+    [Fact]
+    public async Task A_cross_origin_get_is_answered_for_any_origin()
+    {
+        var get = new HttpRequestMessage(HttpMethod.Get, "api/cleancore-items") { Headers = { { "Origin", "http://shop.test" } } };
+        var response = await TestHost.Client.SendAsync(get);
+        Assert.Equal(["*"], response.Headers.GetValues("Access-Control-Allow-Origin"));
+    }
 }
