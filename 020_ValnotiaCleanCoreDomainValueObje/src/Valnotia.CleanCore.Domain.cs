@@ -240,7 +240,7 @@ namespace Valnotia.CleanCore.Domain.ValueObjects
         }
 
         public virtual int CompareTo(TId? other) =>
-            other == null ? 1 : GetHashCode().CompareTo(other.GetHashCode());
+            other == null ? 1 : string.CompareOrdinal(Id, other.Id);
 
         public virtual int CompareTo(object? obj)
         {
@@ -254,7 +254,7 @@ namespace Valnotia.CleanCore.Domain.ValueObjects
         }
 
         public virtual bool Equals(TId? other) =>
-            other == null ? false : GetHashCode() == other.GetHashCode();
+            other == null ? false : Id == other.Id;
 
         protected override IEnumerable<object> GetEqualityComponents()
         {

@@ -44,4 +44,11 @@ public class CleanCoreValueObjectsTests
         Assert.Throws<ArgumentException>(() => read.CompareTo((object)"text"));
         Assert.Throws<ArgumentException>(() => OrderId.FromString(" "));
     }
+
+    [Fact]
+    public void Ulid_ids_made_one_after_another_sort_in_time_order()
+    {
+        var ids = Enumerable.Range(0, 8).Select(_ => { Thread.Sleep(2); return OrderId.Create(); }).ToList();
+        Assert.Equal(ids, Enumerable.Reverse(ids).Order());
+    }
 }
