@@ -75,8 +75,12 @@ public class CleanCoreServicesTests
     }
 
     [Fact]
-    public void Lite_db_factory_gives_each_application_its_own_database()
+    public void Lite_db_factory_gives_each_application_its_own_database_in_the_config_folder()
     {
+        // A machine whose config folder does not exist yet.
+        var config = Path.Combine(Path.GetTempPath(), "config" + Guid.NewGuid().ToString("N"));
+        var saved = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
         var apps = new[] { "CleanCoreTestA" + Guid.NewGuid().ToString("N"), "CleanCoreTestB" + Guid.NewGuid().ToString("N") };
         var factories = apps.Select(app =>
         {
@@ -91,12 +95,13 @@ public class CleanCoreServicesTests
             first.GetCollection("rows").Insert(new BsonDocument { ["n"] = 1 });
             Assert.Equal(0, factories[1].GetDatabase("work.lite").GetCollection("rows").Count());
             Assert.Equal(1, first.GetCollection("rows").Count());
+            Assert.True(File.Exists(Path.Combine(config, "Valnotia", apps[0], "LiteData", "work.lite")));
         }
         finally
         {
             foreach (var f in factories) f.Dispose();
-            foreach (var app in apps)
-                Directory.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Valnotia", app), true);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", saved);
+            Directory.Delete(config, true);
         }
     }
 

@@ -45,9 +45,10 @@ public class LiteDbFactory : ILiteDbFactory, IDisposable
         this._logger = logger;
 
         // ApplicationData is the per-user roaming folder on Windows and the user's config folder
-        // on Linux, so each OS user gets separate databases.
-        var appDataRoaming = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-        // For applicationName "Notes" this yields <ApplicationData>/Valnotia/Notes/LiteData. The
+        // on Linux, so each OS user gets separate databases. It is created when missing, since a
+        // missing folder would otherwise give "" and a path under the working directory.
+        var appDataRoaming = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
+        // For applicationName "Notes" this yields <ApplicationData>/Valnotia/Notes/LiteData. That
         // folder is not created here, only when a database or migrated file is first placed in it.
         this._newStandardBaseDirectory = Path.Combine(appDataRoaming, "Valnotia", applicationName, "LiteData");
 
