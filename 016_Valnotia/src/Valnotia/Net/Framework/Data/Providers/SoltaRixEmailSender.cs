@@ -1,7 +1,8 @@
 /*
  * Sends an HTML message over SSL, using SMTP settings read from the "Smtp" configuration section
  * on every call. Any exception while building or sending the message is logged and returned as an
- * Email.Failure error carrying the exception message. Otherwise the result is Success.
+ * Email.Failure error carrying the exception message. Otherwise the result is Success. Each file
+ * listed in attachemnts goes with the message as an attachment.
  */
 using System.Collections.Generic;
 using System.Net;
@@ -51,7 +52,7 @@ ILogger<SoltaRixEmailSender> logger) : IEmailSender
             smtpClient.Credentials = new NetworkCredential(section.Username, section.Password);
             smtpClient.EnableSsl = true;
 
-            System.Net.Mail.MailMessage email = new System.Net.Mail.MailMessage();
+            using System.Net.Mail.MailMessage email = new System.Net.Mail.MailMessage();
 
             email.IsBodyHtml = true;
             // The sender address is the SMTP username, with a fixed display name.
@@ -64,6 +65,9 @@ ILogger<SoltaRixEmailSender> logger) : IEmailSender
 
             email.Subject = subject;
             email.Body = message;
+
+            foreach (string attachment in attachemnts ?? [])
+                email.Attachments.Add(new System.Net.Mail.Attachment(attachment));
 
             smtpClient.Send(email);
 
