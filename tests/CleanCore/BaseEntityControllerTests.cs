@@ -54,4 +54,37 @@ public class BaseEntityControllerTests
         Assert.Equal(HttpStatusCode.Accepted, (await client.SendAsync(deleteMany)).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"api/cleancore-items/{item.Id}")).StatusCode);
     }
+
+    [Fact]
+    public async Task Filter_with_a_json_body_returns_the_matching_records()
+    {
+        var names = new[] { "f1", "f2", "f3" }.Select(n => n + Guid.NewGuid().ToString("N")).ToArray();
+        foreach (var name in names)
+            await TestHost.Client.PostAsJsonAsync("api/cleancore-items", new ItemDto { Name = name }, Json);
+        var body = new[] { new Filter { FieldKey = nameof(Item.Name), FieldValue = names[1], FilterAction = FilterAction.Equals } };
+        var filter = new HttpRequestMessage(HttpMethod.Get, "api/cleancore-items/filter") { Content = JsonContent.Create(body, options: Json) };
+
+        var page = await (await TestHost.Client.SendAsync(filter)).Content.ReadFromJsonAsync<PagedResponse<ItemDto>>(Json);
+        Assert.Equal(names[1], Assert.Single(page!.Data).Name);
+    }
+
+    [Fact]
+    public async Task Updated_since_a_date_in_the_route_returns_the_records_changed_since()
+    {
+        var created = await TestHost.Client.PostAsJsonAsync("api/cleancore-items", new ItemDto { Name = "since" }, Json);
+        var item = (await created.Content.ReadFromJsonAsync<ItemDto>(Json))!;
+
+        var response = await TestHost.Client.GetAsync("api/cleancore-items/updated-since/2020-01-01T00:00:00Z");
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        var since = await response.Content.ReadFromJsonAsync<EntityUpdatedSinceDateDto<string, ItemDto>>(Json);
+        Assert.Contains(since!.Updated, i => i.Id == item.Id);
+    }
+
+    [Fact]
+    public async Task A_cross_origin_get_is_answered_for_any_origin()
+    {
+        var get = new HttpRequestMessage(HttpMethod.Get, "api/cleancore-items") { Headers = { { "Origin", "http://shop.test" } } };
+        var response = await TestHost.Client.SendAsync(get);
+        Assert.Equal(["*"], response.Headers.GetValues("Access-Control-Allow-Origin"));
+    }
 }

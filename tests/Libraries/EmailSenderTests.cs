@@ -52,7 +52,7 @@ public class EmailSenderTests
     }
 
     [Fact(Timeout = 30000)]
-    public async Task Email_reaches_the_smtp_server_with_subject_and_body()
+    public async Task Email_reaches_the_smtp_server_with_subject_body_and_attachment()
     {
         var port = TestHost.FreePort();
         var store = new ReceivedMessages();
@@ -66,7 +66,9 @@ public class EmailSenderTests
         ServicePointManager.ServerCertificateValidationCallback = (_, _, _, _) => true;
         try
         {
-            var result = await Sender(port).SendEmailAsync("ignored@valnotia.test", "Chiusura cassa", "<p>Totale 12,50</p>", null, "a@valnotia.test", "b@valnotia.test");
+            var attachment = Path.Combine(Directory.CreateTempSubdirectory().FullName, "chiusura.txt");
+            File.WriteAllText(attachment, "Totale 12,50");
+            var result = await Sender(port).SendEmailAsync("ignored@valnotia.test", "Chiusura cassa", "<p>Totale 12,50</p>", [attachment], "a@valnotia.test", "b@valnotia.test");
             var bad = await Sender(port).SendEmailAsync("x", "s", "m", null, "not an address");
 
             Assert.False(result.IsError, result.IsError ? result.FirstError.Description : null);
@@ -75,6 +77,9 @@ public class EmailSenderTests
             Assert.Equal(["a@valnotia.test", "b@valnotia.test"], mail.To);
             Assert.Contains("Subject: Chiusura cassa", mail.Data);
             Assert.Contains("<p>Totale 12,50</p>", mail.Data);
+            Assert.Contains("Content-Disposition: attachment", mail.Data);
+            Assert.Contains("name=chiusura.txt", mail.Data);
+            Assert.Contains(Convert.ToBase64String("Totale 12,50"u8.ToArray()), mail.Data);
             Assert.Equal("Email.Failure", bad.FirstError.Code);
         }
         finally
