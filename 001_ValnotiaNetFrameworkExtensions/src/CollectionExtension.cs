@@ -91,7 +91,7 @@ public static class CollectionExtension
 
 	public static int MaxOrZero<T>(this IEnumerable<T>? items, Func<T, int?> selector)
 	{
-		return items!.Max(selector) ?? 0;
+		return items?.Max(selector) ?? 0;
 	}
 
 	/// <summary>

@@ -102,9 +102,8 @@ public static class DateTimeExtensions
 	public static DateTimeOffset StartOfWeek(this DateTimeOffset dt, DayOfWeek startOfWeek)
 	{
 		int diff = (7 + (dt.DayOfWeek - startOfWeek)) % 7;
-		// Date yields a midnight DateTime, so the DateTime StartOfDay runs here and its result
-		// becomes a DateTimeOffset through the implicit conversion.
-		return dt.AddDays(-1 * diff).Date.StartOfDay();
+		// The DateTimeOffset StartOfDay runs here, so the result keeps the input's offset.
+		return dt.AddDays(-1 * diff).StartOfDay();
 	}
 
 	public static DateTimeOffset EndOfWeek(this DateTimeOffset dt, DayOfWeek startOfWeek)
@@ -136,7 +135,7 @@ public static class DateTimeExtensions
 
 	public static DateTime StartOfHour(this DateTime dt)
 	{
-		return new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, 0, 0);
+		return new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, 0, 0, dt.Kind);
 	}
 
 	public static DateTimeOffset StartOfHour(this DateTimeOffset dt)

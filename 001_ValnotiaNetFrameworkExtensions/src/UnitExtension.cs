@@ -488,10 +488,15 @@ public static class UnitExtension
     {
         var smallest = measure.Unit.FindSmallestUnit();
 
-        // Stops the recursion. Whole values, units that cannot be converted, and units with no
-        // smaller step return at once. At the bottom unit a fraction is still left, so the result
-        // takes the measure's IntValue; 0.5 mg, for instance, ends here.
-        if (measure.Value % 1 is 0 || !measure.Unit.AllowConversion() || smallest == measure.Unit)
+        // Stops the recursion. Units that cannot be converted (counts of items) return untouched.
+        // Whole values and units with no smaller step return at once. At the bottom unit a
+        // fraction is still left, so the result takes the measure's IntValue; 0.5 mg, for
+        // instance, ends here.
+        if (!measure.Unit.AllowConversion())
+        {
+            return measure;
+        }
+        if (measure.Value % 1 is 0 || smallest == measure.Unit)
         {
             return measure with { Value = measure.IntValue };
         }
@@ -503,8 +508,9 @@ public static class UnitExtension
 
         // The with expression keeps any other Measure properties and replaces only Value and Unit.
         // Each call moves one step closer to the bottom unit, where the stop test above must
-        // succeed.
-        return (baseMeasure with { Value = baseMeasure.Value / smallest.ConversionFactor(), Unit = smallest })
+        // succeed. The quotient is rounded to 20 decimals, so a repeating factor such as Hour's
+        // 1/24 still gives whole values (0.5 day is 12 hours, not 11.999...).
+        return (baseMeasure with { Value = Math.Round(baseMeasure.Value / smallest.ConversionFactor(), 20), Unit = smallest })
             .ConvertToSmallest();
     }
 }

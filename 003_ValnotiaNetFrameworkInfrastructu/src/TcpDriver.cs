@@ -16,8 +16,10 @@ using System.Text;
 public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : IDriverConfig
 {
     protected CancellationToken? _cancellationToken;
+    private CancellationTokenRegistration _cancellationRegistration;
     /// <summary>
-    /// The setter hooks Close onto the token, so cancelling it closes the socket. On an
+    /// The setter hooks Close onto the token, so cancelling it closes the socket; the hook on a
+    /// token set before is removed, so reconnects do not pile up hooks. On an
     /// already-cancelled token, Register runs the callback at once; inside Open, that Close waits
     /// for the lock Open holds and runs after Open releases it.
     /// </summary>
@@ -30,7 +32,8 @@ public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : I
             // Aggiunge listener di cancellazione se settato, si chiude il socket
             if (_cancellationToken != null)
             {
-                _cancellationToken.Value.Register(() =>
+                _cancellationRegistration.Dispose();
+                _cancellationRegistration = _cancellationToken.Value.Register(() =>
                 {
                     Close();
                 });
@@ -136,11 +139,15 @@ public abstract class TcpDriver<TConfig> : DriverBase<TConfig> where TConfig : I
         await _socketLock.WaitAsync(_cancellationToken ?? System.Threading.CancellationToken.None);
         try
         {
-            var receiveTask = client!.ReceiveAsync(new ArraySegment<byte>(buffer, offset, count ?? buffer.Length - offset), SocketFlags.None);
+            // The receive gets its own token, cancelled when the wait runs out, so an abandoned
+            // receive does not stay pending and take the next reply into this buffer.
+            using var receiveCancellation = new CancellationTokenSource();
+            var receiveTask = client!.ReceiveAsync(new ArraySegment<byte>(buffer, offset, count ?? buffer.Length - offset), SocketFlags.None, receiveCancellation.Token).AsTask();
             var delayTask = Task.Delay(timeout ?? _readTimeout, _cancellationToken ?? System.Threading.CancellationToken.None);
 
             if (await Task.WhenAny(receiveTask, delayTask) == delayTask)
             {
+                receiveCancellation.Cancel();
                 LogInfo("ReadAsync timeout or cancellation");
                 return Error.Failure("General.Failure", description: "ReadAsync timeout or cancellation");
             }

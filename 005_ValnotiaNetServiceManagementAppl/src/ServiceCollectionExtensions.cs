@@ -60,8 +60,9 @@ public static class ServiceCollectionExtensions
     {
         builder.Services.AddSingleton<TServiceImplementation>();
         // Adds another IManagedService entry, so each call grows the set of supervised services
-        // instead of replacing earlier ones.
-        builder.Services.AddSingleton<IManagedService, TServiceImplementation>();
+        // instead of replacing earlier ones. It forwards to the registration above, so the
+        // concrete type and the manager's entry are the same instance.
+        builder.Services.AddSingleton<IManagedService>(sp => sp.GetRequiredService<TServiceImplementation>());
 
         return builder;
     }

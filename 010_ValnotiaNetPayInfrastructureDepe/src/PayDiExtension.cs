@@ -15,13 +15,13 @@ namespace Valnotia.Net.Pay.Infrastructure.DependencyInjection
         public static void AddPayServices<TPosDatasource>(this IServiceCollection services, bool useApi = false) where TPosDatasource : class, IPosDatasource
         {
             
-            // Each AddSingleton call is its own registration, so the container builds a separate
-            // instance for the base interface, the specific interface and the concrete type.
-            services.AddSingleton<Valnotia.CleanCore.Domain.DataSources.Interfaces.IBaseEntityDatasource<string, Valnotia.Net.Pay.Domain.Entities.Pos>, TPosDatasource>();
-            services.AddSingleton<IPosDatasource, TPosDatasource>();
+            // The interface registrations forward to the concrete type's, so the base interface,
+            // the specific interface and the concrete type resolve to one instance.
+            services.AddSingleton<Valnotia.CleanCore.Domain.DataSources.Interfaces.IBaseEntityDatasource<string, Valnotia.Net.Pay.Domain.Entities.Pos>>(sp => sp.GetRequiredService<TPosDatasource>());
+            services.AddSingleton<IPosDatasource>(sp => sp.GetRequiredService<TPosDatasource>());
             services.AddSingleton<TPosDatasource>();
-            services.AddSingleton<Valnotia.CleanCore.Domain.DataSources.Interfaces.IBaseEntityDatasource<string, Valnotia.Net.Pay.Domain.Entities.Transaction>, TransactionLiteDbDatasource>();
-            services.AddSingleton<ITransactionDatasource, TransactionLiteDbDatasource>();
+            services.AddSingleton<Valnotia.CleanCore.Domain.DataSources.Interfaces.IBaseEntityDatasource<string, Valnotia.Net.Pay.Domain.Entities.Transaction>>(sp => sp.GetRequiredService<TransactionLiteDbDatasource>());
+            services.AddSingleton<ITransactionDatasource>(sp => sp.GetRequiredService<TransactionLiteDbDatasource>());
             services.AddSingleton<TransactionLiteDbDatasource>();
             
             // Only the repositories follow useApi; the transaction data source stays LiteDB-backed

@@ -43,8 +43,11 @@ public class BaseEntityControllerTests
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("api/cleancore-items/missing")).StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("api/cleancore-items", new ItemDto(), Json)).StatusCode);
 
-        item.Qty = 5;
-        var modified = await client.PutAsJsonAsync($"api/cleancore-items/{item.Id}", item, Json);
+        var upserted = await client.PatchAsJsonAsync("api/cleancore-items", new ItemDto { Name = "upserted" }, Json);
+        Assert.Equal("upserted", (await upserted.Content.ReadFromJsonAsync<ItemDto>(Json))!.Name);
+
+        // The route names the record; the body need not carry its id.
+        var modified = await client.PutAsJsonAsync($"api/cleancore-items/{item.Id}", new ItemDto { Name = item.Name, Qty = 5, RowVersion = item.RowVersion }, Json);
         Assert.Equal(5, (await modified.Content.ReadFromJsonAsync<ItemDto>(Json))!.Qty);
 
         var page = (await client.GetFromJsonAsync<PagedResponse<ItemDto>>("api/cleancore-items?page_number=1&page_size=10&search_by=alpha", Json))!;

@@ -1,9 +1,11 @@
+using System.Linq.Expressions;
 using Concordia;
 using ErrorOr;
 using LiteDB;
 using Microsoft.Extensions.DependencyInjection;
 using Valnotia.CleanCore.Application.Commands;
 using Valnotia.CleanCore.Application.Handlers;
+using Valnotia.CleanCore.Application.Services.QueryValidator;
 using Valnotia.CleanCore.Domain.Common;
 using Valnotia.CleanCore.Domain.DataSources.Interfaces;
 using Valnotia.CleanCore.Errors;
@@ -48,6 +50,16 @@ public class CleanCoreServicesTests
 
         var unordered = await source.AsSecureQueryable().ThenBy(x => x.Name).ToListAsync();
         Assert.Equal(CleanCoreErrors.ThenByOrderByPrecedenceError.Code, unordered.FirstError.Code);
+
+        // A caller-built tree is held to the same rules: Count(p, x => x.Qty > 0) is refused.
+        var root = Expression.Parameter(typeof(IQueryable<Item>), "p");
+        Expression<Func<Item, bool>> byQty = x => x.Qty > 0;
+        var executed = await source.AsSecureQueryable().ExecuteAsync(Expression.Call(typeof(Queryable), nameof(Queryable.Count), [typeof(Item)], root, Expression.Quote(byQty)));
+        Assert.Equal(refused.FirstError.Code, executed.FirstError.Code);
+
+        // An instance made in the error state returns its errors from every call.
+        var failed = await new SecureQueryable<string, Item>([CleanCoreErrors.SkipNegativeError]).Where(x => x.Name == "alpha").ToListAsync();
+        Assert.Equal(CleanCoreErrors.SkipNegativeError.Code, failed.FirstError.Code);
     }
 
     [Fact]

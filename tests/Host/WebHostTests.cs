@@ -3,6 +3,7 @@ using ErrorOr;
 using WatsonWebserver.Core;
 using Valnotia.CleanCore.Server.Lite.Attributes;
 using Valnotia.CleanCore.Server.Lite.Controllers;
+using Valnotia.CleanCore.Server.Lite.Extensions;
 using Valnotia.CleanCore.Server.Lite.Host;
 using Valnotia.CleanCore.Server.Lite.Models;
 using Valnotia.Net.Pay.Worker;
@@ -16,6 +17,16 @@ public class EchoController : ApiController
     [HttpGet("{name}")]
     public ActionResult<string> Get([FromRoute] string name, [FromQuery] int times = 1)
         => Ok(string.Concat(Enumerable.Repeat(name, times)));
+
+    [HttpGet("{name}/broken")]
+    public ActionResult<string> Broken([FromRoute] string name) => throw new InvalidOperationException("store down");
+
+    [HttpGet("{name}/late")]
+    public async Task<ActionResult<string>> Late([FromRoute] string name)
+    {
+        await Task.Delay(300);
+        return Ok(HttpContext.Request.Url.RawWithoutQuery);
+    }
 }
 
 public class WebHostTests
@@ -32,12 +43,18 @@ public class WebHostTests
         var badQuery = await client.GetAsync("api/echo/ab?times=x");
         Assert.Equal(HttpStatusCode.BadRequest, badQuery.StatusCode);
 
+        Assert.Equal(HttpStatusCode.InternalServerError, (await client.GetAsync("api/echo/ab/broken")).StatusCode);
+
         var document = await client.GetStringAsync("swagger/swagger.json");
         Assert.Contains("\"openapi\": \"3.", document);
         Assert.Contains("/api/echo/{name}", document);
 
         var page = await client.GetAsync("swagger");
         Assert.Contains("swagger-ui", await page.Content.ReadAsStringAsync());
+
+        // Two overlapping requests from one address each read their own request.
+        var late = await Task.WhenAll(client.GetStringAsync("api/echo/a/late"), client.GetStringAsync("api/echo/b/late"));
+        Assert.Equal(["\"/api/echo/a/late\"", "\"/api/echo/b/late\""], late);
 
         var unknown = await client.GetAsync("api/nothing-here");
         Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
@@ -73,6 +90,25 @@ public class WebHostTests
 
         var unused = new ZHost(new WebHostBuilder(new WebserverSettings("127.0.0.1", port)));
         Assert.Equal(ZHostServiceStatus.DISPOSED, unused.Dispose().Value);
+    }
+
+    [Fact]
+    public async Task A_preflight_allows_the_requesting_origin_when_several_are_configured()
+    {
+        _ = TestHost.Client;
+        var port = TestHost.FreePort();
+        var web = new WebHostBuilder(new WebserverSettings("127.0.0.1", port)).UseCors(["http://a.test", "http://b.test"]);
+        web.Start();
+        try
+        {
+            var preflight = new HttpRequestMessage(System.Net.Http.HttpMethod.Options, $"http://127.0.0.1:{port}/api/echo/ab") { Headers = { { "Origin", "http://b.test" } } };
+            var response = await new HttpClient().SendAsync(preflight);
+            Assert.Equal(["http://b.test"], response.Headers.GetValues("Access-Control-Allow-Origin"));
+        }
+        finally
+        {
+            web.Stop();
+        }
     }
 
     private static void AssertForbidden(ErrorOr<ZHostServiceStatus> result, string code)

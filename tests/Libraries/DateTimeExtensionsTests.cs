@@ -19,6 +19,7 @@ public class DateTimeExtensionsTests
 
         var offset = new DateTimeOffset(2024, 3, 10, 23, 0, 0, TimeSpan.FromHours(2));
         Assert.Equal(new DateTimeOffset(2024, 3, 10, 0, 0, 0, TimeSpan.FromHours(2)), offset.StartOfDay());
+        Assert.Equal(new DateTimeOffset(2024, 3, 4, 0, 0, 0, TimeSpan.FromHours(2)), offset.StartOfWeek(DayOfWeek.Monday));
     }
 
     [Fact]

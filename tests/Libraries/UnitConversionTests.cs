@@ -12,7 +12,8 @@ public class UnitConversionTests
         Assert.Equal(new Measure(1500M, Unit.Gram), new Measure(1.5M, Unit.Kilogram).ConvertTo(Unit.Gram).Value);
         Assert.Equal(new Measure(250M, Unit.Gram), new Measure(0.25M, Unit.Kilogram).ConvertToSmallest());
         Assert.Equal(new Measure(1250M, Unit.Gram), new Measure(1M, Unit.Kilogram) + new Measure(250M, Unit.Gram));
-        Assert.Equal(new Measure(2M, Unit.Piece), new Measure(1.5M, Unit.Piece).ConvertToSmallest());
+        Assert.Equal(new Measure(12M, Unit.Hour), new Measure(0.5M, Unit.Day).ConvertToSmallest());
+        Assert.Equal(new Measure(1.5M, Unit.Dozen), new Measure(1.5M, Unit.Dozen).ConvertToSmallest());
     }
 
     [Fact]

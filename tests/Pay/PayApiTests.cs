@@ -2,9 +2,14 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Microsoft.Extensions.DependencyInjection;
+using Valnotia.CleanCore.Domain.DataSources.Interfaces;
 using Valnotia.CleanCore.Server.Lite.Extensions;
 using Valnotia.Net.Pay.Application.Dtos;
+using Valnotia.Net.Pay.Domain.Entities;
+using Valnotia.Net.Pay.Domain.Repositories;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
+using Valnotia.Net.Pay.Infrastructure.Data.LiteDb.Repositories;
 using Valnotia.Net.Pay.Tests.Host;
 using Valnotia.Net.Pay.Worker;
 
@@ -60,6 +65,14 @@ public class PayApiTests
 
         var invalid = await Client.PostAsJsonAsync("api/pos", new { name = "No address", ip = "", port = 40001, type = PosType.Simulator }, Json);
         Assert.Equal(HttpStatusCode.BadRequest, invalid.StatusCode);
+    }
+
+    [Fact]
+    public void Each_data_source_is_one_instance_under_all_its_registered_types()
+    {
+        var services = TestHost.Builder.ServiceProvider;
+        Assert.Same(services.GetRequiredService<IPosDatasource>(), services.GetRequiredService<IBaseEntityDatasource<string, Pos>>());
+        Assert.Same(services.GetRequiredService<ITransactionDatasource>(), services.GetRequiredService<IBaseEntityDatasource<string, Transaction>>());
     }
 
     [Fact]

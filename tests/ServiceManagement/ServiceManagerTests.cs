@@ -86,6 +86,7 @@ public class ServiceManagerTests
         // Start all starts the Auto service only.
         Assert.False((await mediator.Send(new StartAllAsyncCommand())).IsError);
         Assert.Equal(WorkerLoopState.Running, await WaitFor(mediator, "Test-Service", WorkerLoopState.Running));
+        Assert.Equal(1, sp.GetRequiredService<TestService>().Starts);
         var all = (await mediator.Send(new GetAllStatusesAsyncCommand())).Value;
         Assert.Equal(2, all.Count);
         Assert.Equal(WorkerLoopState.Idle, all["Manual-Service"].State);

@@ -170,8 +170,8 @@ public abstract class BaseEntityController<TId, TEntity, TDto> : ApiController
   public virtual async Task<ActionResult<TDto>> Modify([FromRoute] TId id, [FromBody] TDto dto)
   {
     var mapper = _mapperResolver.GetMapper<TEntity, TDto>();
-    // The command carries only the entity built from the body, so the id it updates is the body's
-    // own id, not the route id.
+    // The route id names the record, whatever id the body carries.
+    dto.Id = id;
     ErrorOr<TEntity> modified = await _sender
       .Send(new ModifyEntityCommand<TId, TEntity>(mapper.Build(dto)));
     return ErrorOrOkResponse(modified.Then(mapper.Project));
@@ -189,8 +189,9 @@ public abstract class BaseEntityController<TId, TEntity, TDto> : ApiController
     TEntity tEntity = mapper.Build(dto);
 
     // An id equal to default(TId) picks create, otherwise update: for an int key, 0 creates a
-    // record and 42 updates record 42, and for a Guid key, Guid.Empty creates one.
-    ErrorOr<TEntity> response = tEntity.Id!.Equals(default(TId))
+    // record and 42 updates record 42, for a Guid key, Guid.Empty creates one, and for a string
+    // key, a missing (null) id creates one.
+    ErrorOr<TEntity> response = EqualityComparer<TId>.Default.Equals(tEntity.Id, default)
       ? await _sender
         .Send(new CreateEntityCommand<TId, TEntity>(tEntity))
       : await _sender

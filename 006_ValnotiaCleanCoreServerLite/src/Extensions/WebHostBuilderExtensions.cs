@@ -136,9 +136,9 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
         }
 
         /// <summary>
-        /// Every failure ends in null: bad JSON, missing JsonSerializerOptions and even the
-        /// ArgumentException thrown for an empty body are all caught here. Whether null is
-        /// acceptable is left to the IsRequired check.
+        /// Bad JSON becomes an ArgumentException (a 400 response). Every other failure ends in
+        /// null: missing JsonSerializerOptions and even the ArgumentException thrown for an empty
+        /// body are caught here. Whether null is acceptable is left to the IsRequired check.
         /// </summary>
         internal static object? FindInBody(this string paramName, Type paramType, byte[] requestData)
         {
@@ -155,6 +155,10 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
                 {
                     throw new ArgumentException($"Parameter {paramName} cannot be converted to {paramType}", paramName);
                 }
+            }
+            catch (JsonException ex)
+            {
+                throw new ArgumentException($"Parameter {paramName} cannot be converted to {paramType}", paramName, ex);
             }
             catch (Exception)
             {
@@ -260,8 +264,10 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
         /// <returns></returns>
         public static WebHostBuilder MapController(this WebHostBuilder builder, Type controllerType)
         {
-            // Scoped registration gives ExecuteAction one controller instance per request scope.
-            builder.Services.AddScoped(controllerType);
+            // Transient registration gives ExecuteAction its own controller instance for every
+            // request, so overlapping requests from one address (which share a request scope) do
+            // not overwrite each other's HttpContext.
+            builder.Services.AddTransient(controllerType);
             // GetMethods returns public instance and static methods, inherited ones included.
             // Property accessors (special names) and statics are skipped below.
             var methods = controllerType.GetMethods();
@@ -400,8 +406,8 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
                     {
                         await task;
                         // A public Result property, found by reflection on the runtime task type,
-                        // supplies the value. If there is no such property, the value is null.
-                        taskLike = task.GetType().GetProperty("Result")?.GetValue(task);
+                        // supplies the value of a Task<T> action. A plain Task gives null.
+                        taskLike = method.ReturnType.IsGenericType ? task.GetType().GetProperty("Result")?.GetValue(task) : null;
                     }
 
                     if (taskLike is Models.IActionResult result)
@@ -420,7 +426,9 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
                         Field = ex.ParamName
                     });
                 }
-                catch (System.Reflection.TargetInvocationException ex)
+                // Only an ArgumentException thrown by the action is the caller's fault (400); any
+                // other exception falls through to the 500 below.
+                catch (System.Reflection.TargetInvocationException ex) when (ex.InnerException is ArgumentException)
                 {
                     return Models.Results.BadRequest(new Models.ValidationErrorResponse()
                     {
@@ -472,11 +480,14 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
             headers ??= ["Content-Type", "Authorization"];
 
             // This replaces any earlier preflight handler. The Access-Control headers set here go
-            // only on the preflight response.
+            // only on the preflight response; other responses carry the server's default headers.
             builder.Server.Routes.Preflight = async (ctx) =>
             {
                 ctx.Response.StatusCode = 204;
-                ctx.Response.Headers.Add("Access-Control-Allow-Origin", string.Join(", ", origins));
+                // Browsers take a single origin: the request's own when it is listed, else "*"
+                // when any origin is allowed.
+                var origin = ctx.Request.Headers["Origin"];
+                ctx.Response.Headers.Add("Access-Control-Allow-Origin", origins.Contains(origin) ? origin : origins.Contains("*") ? "*" : origins.FirstOrDefault());
                 ctx.Response.Headers.Add("Access-Control-Allow-Methods", string.Join(", ", methods));
                 ctx.Response.Headers.Add("Access-Control-Allow-Headers", string.Join(", ", headers));
                 await ctx.Response.Send();

@@ -100,11 +100,11 @@ internal sealed class HostServiceContext
         Stream? appSettingsStream = resourceAssembly.GetManifestResourceStream(appSettingsResourceName);
         if (appSettingsStream is null)
         {
-            // Falls back to the calling assembly's embedded appsettings.json when the executing
-            // assembly has none.
-            resourceAssembly = Assembly.GetCallingAssembly()!;
-            appSettingsResourceName = $"{resourceAssembly.GetName().Name}.appsettings.json";
-            appSettingsStream = resourceAssembly.GetManifestResourceStream(appSettingsResourceName);
+            // Falls back to the application's (entry assembly's) embedded appsettings.json when
+            // the executing assembly has none.
+            resourceAssembly = Assembly.GetEntryAssembly();
+            appSettingsResourceName = $"{resourceAssembly?.GetName().Name}.appsettings.json";
+            appSettingsStream = resourceAssembly?.GetManifestResourceStream(appSettingsResourceName);
         }
 
         if (appSettingsStream is not null)
@@ -131,7 +131,7 @@ internal sealed class HostServiceContext
     {
         // Requests from one address overlap, so counting and disposing run one at a time.
         lock (_scopes)
-        _scopes.AddOrUpdate(ip, new ValueTuple<IServiceScope, int>(ServiceProvider.CreateScope(), 1), (key, value) =>
+        _scopes.AddOrUpdate(ip, key => new ValueTuple<IServiceScope, int>(ServiceProvider.CreateScope(), 1), (key, value) =>
         {
             return new ValueTuple<IServiceScope, int> (value.Item1, value.Item2 + 1);
         });

@@ -5,7 +5,7 @@
  * JsonSerializerOptions is registered. Build runs once: it maps the swagger routes when the
  * document has Info, ties the server's request, response and exception events to the per-address
  * scope counting, and installs a serializer that uses the registered options. Start and StartAsync
- * call Build when needed, and Stop allows the next start to build again.
+ * call Build when needed; Stop keeps that setup, so a later start reuses it.
  */
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -145,9 +145,9 @@ public class WebHostBuilder : HostBuilder
     {
         if (_built)
         {
+            // The flag stays set: the next Start only starts the server again, so the swagger
+            // routes are not mapped and the event handlers not subscribed a second time.
             Server.Stop();
-            // Resetting the flag makes the next Start or Build run the whole setup again.
-            _built = false;
         }
     }
 

@@ -78,9 +78,10 @@ public class SecureQueryable<TId, TEntity> : ISecureQueryable<TId, TEntity>
     /// Records any validation errors in the shared list as a side effect, so callers may ignore the
     /// returned value and still have the gate refuse to run.
     /// </summary>
-    private ErrorOr<Success> ValidateExpression<TResult>(Expression<Func<TEntity, TResult>> expression)
+    private ErrorOr<Success> ValidateExpression(Expression expression)
     {
-        var validation = _validator.Validate(expression);
+        // The error-state instance has no validator: its preloaded errors already stop the gate.
+        var validation = _validator?.Validate(expression) ?? Result.Success;
         if (validation.IsError)
         {
             _accumulatedErrors.AddRange(validation.Errors);
@@ -311,6 +312,17 @@ public class SecureQueryable<TId, TEntity> : ISecureQueryable<TId, TEntity>
             if (localRoot == null)
             {
                 throw new InvalidOperationException("Impossibile trovare il parametro radice della query remota.");
+            }
+
+            // The caller's own predicates and selectors (every argument after the source) are
+            // checked against the rules, as those of the other terminal calls are.
+            foreach (var argument in (localExpression as MethodCallExpression)?.Arguments.Skip(1) ?? [])
+            {
+                ValidateExpression(argument);
+            }
+            if (_accumulatedErrors.Any())
+            {
+                return Task.FromResult<ErrorOr<object>>(_accumulatedErrors);
             }
 
             // 2. Utilizziamo il Visitor per sostituire il parametro locale
