@@ -1,3 +1,4 @@
+using System.Net;
 using Concordia;
 using ErrorOr;
 using LiteDB;
@@ -61,6 +62,13 @@ public class CleanCoreServicesTests
         Assert.Equal("Skip value cannot be negative.", translator.TranslateError(Error.Validation(CleanCoreErrors.SkipNegativeError.Code, "?")).Description);
         Assert.Equal("own text", translator.Translate(Error.Failure("Other.Code", "own text")));
     }
+
+    [Theory]
+    [InlineData(HttpStatusCode.TooManyRequests, "TooManyRequests")]
+    [InlineData(HttpStatusCode.PreconditionFailed, "PreconditionFailed")]
+    public void Http_request_errors_are_coded_by_their_status(HttpStatusCode status, string code)
+        => Assert.Equal("CleanCore.Application.Http.HttpGenericStatusCodeError." + code,
+            CleanCoreErrors.HttpRequestError(new HttpRequestException("remote", null, status)).Code);
 
     [Fact]
     public async Task Tabular_seed_and_fetch_go_through_the_callers_data_source()

@@ -248,10 +248,10 @@ public static class CleanCoreErrors
     /// <item><description>403 → <c>Forbidden</c></description></item>
     /// <item><description>404 → <c>NotFound</c></description></item>
     /// <item><description>409 → conflict (<c>Conflict</c>)</description></item>
-    /// <item><description>414 → <c>Failure</c> - <c>CleanCore.Application.Http.HttpGenericStatusCodeError.UnsupportedMediaType</c></description></item>
-    /// <item><description>419 → <c>Failure</c> - <c>CleanCore.Application.Http.HttpGenericStatusCodeError.TooManyRequests</c></description></item>
+    /// <item><description>412 → <c>Failure</c> - <c>CleanCore.Application.Http.HttpGenericStatusCodeError.PreconditionFailed</c></description></item>
+    /// <item><description>415 → <c>Failure</c> - <c>CleanCore.Application.Http.HttpGenericStatusCodeError.UnsupportedMediaType</c></description></item>
     /// <item><description>426 → <c>Failure</c> - <c>CleanCore.Application.Http.HttpGenericStatusCodeError.UpgradeRequired</c></description></item>
-    /// <item><description>429 → <c>Failure</c> - <c>CleanCore.Application.Http.HttpGenericStatusCodeError.PreconditionFailed</c></description></item>
+    /// <item><description>429 → <c>Failure</c> - <c>CleanCore.Application.Http.HttpGenericStatusCodeError.TooManyRequests</c></description></item>
     /// <item><description>500 → <c>Failure</c> - <c>CleanCore.Application.Http.HttpGenericStatusCodeError.InternalServerError</c></description></item>
     /// <item><description>other → <c>Unexpected</c> - <c>CleanCore.Application.Http.HttpGenericStatusCodeError.GenericError</c></description></item>
     /// </list>
@@ -302,7 +302,7 @@ public static class CleanCoreErrors
                 message ?? "The request could not be completed due to a conflict with the current state of the resource.",
                 metadata),
 
-            429 => Error.Failure(
+            412 => Error.Failure(
                 _http + ".HttpGenericStatusCodeError.PreconditionFailed",
                 message ?? "The server does not meet one of the preconditions that the requester put on the request.",
                 metadata),
@@ -312,12 +312,12 @@ public static class CleanCoreErrors
                 message ?? "The server encountered an unexpected condition which prevented it from fulfilling the request.",
                 metadata),
 
-            414 => Error.Failure(
+            415 => Error.Failure(
                 _http + ".HttpGenericStatusCodeError.UnsupportedMediaType",
                 message ?? "The server refuses to accept the request because the payload format is in an unsupported format.",
                 metadata),
 
-            419 => Error.Failure(
+            429 => Error.Failure(
                 _http + ".HttpGenericStatusCodeError.TooManyRequests",
                 message ?? "The user has sent too many requests in a given amount of time (rate limiting).",
                 metadata),
