@@ -117,12 +117,16 @@ public class CleanCoreServicesTests
     }
 
     [Fact]
-    public void Queryable_filter_joins_conditions_with_or()
+    public void Queryable_filter_joins_conditions_with_or_and_compares_nullable_properties()
     {
         var items = new[] { "alpha", "bravo", "charlie", "delta" }.Select((n, i) => new Item { Id = $"id{i}", Name = n, Qty = i + 1 }).ToList().AsQueryable();
         Filter F(string key, object value, FilterAction action) => new() { FieldKey = key, FieldValue = value, FilterAction = action, FilterLogic = FilterLogic.Or };
 
         var filtered = items.Filter([F("Qty", 2, FilterAction.LesserThan), F("Name", "arl", FilterAction.Contains)]);
         Assert.Equal(["alpha", "charlie"], filtered.Select(i => i.Name));
+
+        var day = new DateTimeOffset(2024, 5, 1, 0, 0, 0, TimeSpan.Zero);
+        items.ElementAt(1).Deleted(when: day);
+        Assert.Equal(["bravo"], items.Filter([F(nameof(Item.DeletedAt), day, FilterAction.Equals)]).Select(i => i.Name));
     }
 }

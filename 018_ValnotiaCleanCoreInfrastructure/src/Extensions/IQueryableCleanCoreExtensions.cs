@@ -120,8 +120,9 @@ public static class IQueryableCleanCoreExtensions
 
                     // Each comparison needs the value's runtime type to match the property type.
                     // For example, an int property compared with a long value makes
-                    // Expression.Equal throw InvalidOperationException. A JSON value from a
-                    // request body is therefore read as the property's type.
+                    // Expression.Constant throw ArgumentException. A JSON value from a request
+                    // body is therefore read as the property's type. The constant takes the
+                    // property's type, so an int value compares with an int? property.
                     if (value is JsonElement json)
                     {
                         value = json.Deserialize(prop.PropertyType);
@@ -129,27 +130,27 @@ public static class IQueryableCleanCoreExtensions
                     switch (filter.FilterAction)
                     {
                         case FilterAction.Equals:
-                            predicateBody = Expression.Equal(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.Equal(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.NotEquals:
-                            predicateBody = Expression.NotEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.NotEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.GreaterThan:
-                            predicateBody = Expression.GreaterThan(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.GreaterThan(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.GreaterThanOrEqual:
-                            predicateBody = Expression.GreaterThanOrEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.GreaterThanOrEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.LesserThan:
-                            predicateBody = Expression.LessThan(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.LessThan(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.LesserThanOrEqual:
-                            predicateBody = Expression.LessThanOrEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.LessThanOrEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.Contains:
@@ -175,7 +176,7 @@ public static class IQueryableCleanCoreExtensions
                             break;
                         // Any action not listed falls back to equality.
                         default:
-                            predicateBody = Expression.Equal(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.Equal(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                     }
