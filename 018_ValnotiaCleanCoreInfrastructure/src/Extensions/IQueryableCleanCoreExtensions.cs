@@ -21,9 +21,9 @@ namespace Valnotia.CleanCore.Infrastructure.Extensions;
 public static class IQueryableCleanCoreExtensions
 {
     /// <summary>
-    /// Returns the query unchanged when there are no filters; otherwise applies one combined
-    /// predicate with a single Where. A filter whose FieldKey matches no property contributes only
-    /// its nested filters.
+    /// Returns the query unchanged when there are no filters or every filter is skipped; otherwise
+    /// applies one combined predicate with a single Where. A filter whose FieldKey matches no
+    /// property contributes only its nested filters.
     /// </summary>
     public static IQueryable<TEntity> Filter<TEntity>(this IQueryable<TEntity> query,
             IEnumerable<Filter> filters) where TEntity : class
@@ -38,17 +38,18 @@ public static class IQueryableCleanCoreExtensions
         PropertyInfo[] entityProperties = typeof(TEntity).GetProperties();
 
         // The seed is neutral for the first filter's join: an always-true start for And, an
-        // always-false start for Or. If every filter is then skipped, an Or seed alone filters out
-        // all rows.
+        // always-false start for Or. If every filter is then skipped, the seed comes back alone
+        // and the query is returned unchanged, since an Or seed alone would filter out all rows.
         Expression<Func<TEntity, bool>> result = filters.FirstOrDefault()?.FilterLogic == FilterLogic.And
                 ? PredicateBuilder.True<TEntity>()
                 : PredicateBuilder.False<TEntity>();
+        var seed = result;
 
         // This one parameter is passed down the recursion, so every generated body refers to the
         // same x.
         var parameter = Expression.Parameter(typeof(TEntity), "x");
         result = FilterExpressionBuilder(filters, entityProperties, result, parameter);
-        return query.Where(result);
+        return result == seed ? query : query.Where(result);
     }
 
 
@@ -242,8 +243,8 @@ public static class IQueryableCleanCoreExtensions
     }
 
     /// <summary>
-    /// ORs a Contains test over every string property marked with SearchByAttribute. A null or
-    /// empty term, or an entity with no such property, returns the query unchanged.
+    /// ORs a Contains test over every string property marked with SearchByAttribute. A null, empty
+    /// or one-character term, or an entity with no such property, returns the query unchanged.
     /// </summary>
     public static IQueryable<TEntity> SearchBy<TEntity>(this IQueryable<TEntity> query, string value)
     {
@@ -265,8 +266,8 @@ public static class IQueryableCleanCoreExtensions
 
                 // search string with min 2 chars length
                 string valueExt = value;
-                // A one-character term adds no tests, so the result stays the False seed and the
-                // Where returns no rows.
+                // A one-character term adds no tests, so the query is returned unchanged rather
+                // than filtered by the False seed alone.
                 if (valueExt != null && valueExt.Length >= 2)
                 {
                     orFilters.Add(Expression.Lambda<Func<TEntity, bool>>(
@@ -284,7 +285,7 @@ public static class IQueryableCleanCoreExtensions
                 }
             }
 
-            query = query.Where(result);
+            query = orFilters.Count > 0 ? query.Where(result) : query;
         }
 
         return query;
