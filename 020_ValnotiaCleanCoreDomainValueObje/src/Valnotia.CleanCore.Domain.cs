@@ -614,13 +614,13 @@ namespace Valnotia.CleanCore.Domain.Extensions
                 return "";
             }
 
-            if (IsCollectionProperty(prop))
+            // A null collection falls through to the "" below.
+            if (IsCollectionProperty(prop) && prop.GetValue(model) is { } collection)
             {
-                var collection = prop.GetValue(model);
-                // IterateEnumerable is closed over the runtime type's first generic argument
-                // through reflection, because the element type is only known at run time.
+                // IterateEnumerable is closed over the runtime type's element type (an array's
+                // too) through reflection, because the element type is only known at run time.
                 var method = typeof(ReflectionExtensions).GetMethod(nameof(IterateEnumerable));
-                var genericMethod = method!.MakeGenericMethod(collection!.GetType().GetGenericArguments()[0]);
+                var genericMethod = method!.MakeGenericMethod(collection.GetType().GetTElementType());
                 if (genericMethod.Invoke(null, new[] { collection }) is IEnumerable<string> items)
                 {
                     return string.Join(", ", items);

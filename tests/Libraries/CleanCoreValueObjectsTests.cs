@@ -1,3 +1,4 @@
+using Valnotia.CleanCore.Domain.Extensions;
 using Valnotia.CleanCore.Domain.ValueObjects;
 
 namespace Valnotia.Net.Pay.Tests.Libraries;
@@ -8,6 +9,11 @@ public class CleanCoreValueObjectsTests
     private class TestNameId(string name, Guid? id = null) : NameId(name, id);
     private class TestNumberId(int number, DateTime dt, Guid id) : NumberDateTimeId(number, dt, id);
     private class OrderId : UlidId<OrderId>;
+    private class Basket
+    {
+        public int[] Numbers { get; set; } = [1, 2];
+        public List<string>? Tags { get; set; }
+    }
 
     [Fact]
     public void Value_objects_compare_by_components_and_runtime_type()
@@ -43,6 +49,12 @@ public class CleanCoreValueObjectsTests
         Assert.Throws<ArgumentException>(() => read.CompareTo((object)"text"));
         Assert.Throws<ArgumentException>(() => OrderId.FromString(" "));
     }
+
+    [Theory]
+    [InlineData(nameof(Basket.Numbers), "1, 2")]
+    [InlineData(nameof(Basket.Tags), "")]
+    public void Collection_properties_read_as_their_items_joined(string property, string expected)
+        => Assert.Equal(expected, typeof(Basket).GetProperty(property)!.GetStringRepresentation(new Basket()));
 
     [Fact]
     public void Ulid_ids_made_one_after_another_sort_in_time_order()
