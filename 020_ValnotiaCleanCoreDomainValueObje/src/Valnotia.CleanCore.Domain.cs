@@ -1016,7 +1016,7 @@ namespace Valnotia.CleanCore.Domain.Common
             // If when is omitted, the local clock is used, and by falls back to "system". The
             // creation values are also copied into the last-modified fields.
             CreatedAt = when ?? DateTimeOffset.Now;
-            LastModifiedAt = when ?? DateTimeOffset.Now;
+            LastModifiedAt = CreatedAt;
             CreatedBy = by ?? "system";
             LastModifiedBy = by ?? "system";
             // Each call queues another event; repeated calls are not merged.
