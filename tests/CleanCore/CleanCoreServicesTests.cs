@@ -2,14 +2,21 @@ using System.Net;
 using Concordia;
 using ErrorOr;
 using LiteDB;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using Valnotia.CleanCore.Application.Commands;
 using Valnotia.CleanCore.Application.Handlers;
+using Valnotia.CleanCore.Application.Services.QueryValidator;
 using Valnotia.CleanCore.Domain.Common;
 using Valnotia.CleanCore.Domain.DataSources.Interfaces;
+using Valnotia.CleanCore.Domain.Providers;
 using Valnotia.CleanCore.Errors;
+using Valnotia.CleanCore.Infrastructure.Data;
 using Valnotia.CleanCore.Infrastructure.Extensions;
+using Valnotia.CleanCore.Infrastructure.LiteDb.Data.DataSources;
 using Valnotia.CleanCore.Infrastructure.LiteDb.Factories;
+using Valnotia.CleanCore.Infrastructure.LiteDb.Providers;
 using Xunit;
 using static Valnotia.Net.Pay.Tests.CleanCore.CleanCoreHost;
 
@@ -29,7 +36,42 @@ public class ColorSource : ITabularDataSource<Color>
     }
 }
 
-/// <summary>Its tests run alone: one of them points the process's config folder elsewhere.</summary>
+/// <summary>A parent whose writes touch Item rows too, so its data sources list Item as related.</summary>
+public class Part : UuidEntity<Part>
+{
+    public override ErrorOr<Part> Validate() => this;
+    public override ErrorOr<Part> InnerUpdate(Part entity) => this;
+}
+
+public class PartModel : IModel
+{
+    public string Id { get; set; } = "";
+    public DateTimeOffset CreatedAt { get; set; }
+    public string CreatedBy { get; set; } = "";
+    public DateTimeOffset LastModifiedAt { get; set; }
+    public string LastModifiedBy { get; set; } = "";
+    public DateTimeOffset? DeletedAt { get; set; }
+    public string DeletedBy { get; set; } = "";
+    public int RowVersion { get; set; }
+}
+
+public class PartSource(ILogger<BaseEntityLiteDbDatasource> logger, IMemoryCache cache, IValidationRulesRegistry registry,
+    ILiteDbFactory factory, ILiteDbDatabaseNameProvider names, IMediator mediator)
+    : BaseEntityLiteDbDatasource<string, Part>(logger, cache, registry, factory, names, mediator)
+{
+    protected override IEnumerable<Type> RelatedEntityTypesToInvalidate => [typeof(Item)];
+}
+
+public class PartModelSource(ILogger<BaseEntityLiteDbDatasource> logger, IMemoryCache cache, IValidationRulesRegistry registry,
+    ILiteDbFactory factory, ILiteDbDatabaseNameProvider names, IMediator mediator)
+    : BaseEntityModelLiteDbDatasource<string, Part, PartModel>(p => new PartModel { Id = p.Id }, m => new Part { Id = m.Id },
+        logger, cache, registry, factory, names, mediator)
+{
+    protected override IEnumerable<Type> RelatedEntityTypesToInvalidate => [typeof(Item)];
+}
+
+/// <summary>Its tests run alone: two of them point the process's config folder elsewhere, and one
+/// counts on no other test writing an Item.</summary>
 [CollectionDefinition(nameof(CleanCoreServicesTests), DisableParallelization = true)]
 [Collection(nameof(CleanCoreServicesTests))]
 public class CleanCoreServicesTests
@@ -69,6 +111,24 @@ public class CleanCoreServicesTests
     public void Http_request_errors_are_coded_by_their_status(HttpStatusCode status, string code)
         => Assert.Equal("CleanCore.Application.Http.HttpGenericStatusCodeError." + code,
             CleanCoreErrors.HttpRequestError(new HttpRequestException("remote", null, status)).Code);
+
+    [Theory]
+    [InlineData(typeof(PartSource))]
+    [InlineData(typeof(PartModelSource))]
+    public async Task A_write_clears_the_cached_listings_of_the_related_entity_types(Type partSource)
+    {
+        using var sp = Build();
+        var items = sp.GetRequiredService<IBaseEntityDatasource<string, Item>>();
+        var parts = (IBaseEntityDatasource<string, Part>)ActivatorUtilities.CreateInstance(sp, partSource);
+        Assert.Empty((await items.FindMany()).Data);
+
+        // The part's write brings an item row with it.
+        var database = sp.GetRequiredService<ILiteDbDatabaseNameProvider>().GetDatabaseNameFor<Item>();
+        sp.GetRequiredService<ILiteDbFactory>().GetDatabase(database).GetCollection<Item>().Insert(new Item { Id = "bolt", Name = "bolt" });
+        await parts.Add(new Part());
+
+        Assert.Equal("bolt", Assert.Single((await items.FindMany()).Data).Name);
+    }
 
     [Fact]
     public async Task Tabular_seed_and_fetch_go_through_the_callers_data_source()

@@ -47,11 +47,11 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 	protected readonly string DatabaseName;
 	private readonly IMemoryCache _cache;
 	/// <summary>
-	/// Static, so one dictionary exists per closed TId/TEntity pair and is shared by all its
-	/// instances, keyed by entity type; the current source for a key is the version that new
-	/// FindMany entries attach to.
+	/// The base class's dictionary, shared by every data source whatever its TId and TEntity, keyed
+	/// by entity type; the current source for a key is the version that new FindMany entries attach
+	/// to.
 	/// </summary>
-	private static readonly ConcurrentDictionary<Type, CancellationTokenSource> _cacheInvalidationTokens = new();
+	private static readonly ConcurrentDictionary<Type, CancellationTokenSource> _cacheInvalidationTokens = CacheInvalidationTokens;
 	protected readonly Concordia.IMediator _mediator;
 	protected readonly ILiteDbFactory _liteDbFactory;
 	protected readonly IValidationRulesRegistry _registry;

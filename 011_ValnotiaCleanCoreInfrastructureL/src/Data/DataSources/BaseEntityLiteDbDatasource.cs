@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using Microsoft.Extensions.Logging;
 
 namespace Valnotia.CleanCore.Infrastructure.LiteDb.Data.DataSources;
@@ -13,4 +14,10 @@ public abstract class BaseEntityLiteDbDatasource(ILogger<BaseEntityLiteDbDatasou
     /// This is available to all derived classes.
     /// </summary>
     protected readonly ILogger<BaseEntityLiteDbDatasource> Logger = logger;
+
+    /// <summary>
+    /// The FindMany token source of each entity type, one for every data source in the process, so
+    /// a write that resets a related type's source evicts that type's listings wherever cached.
+    /// </summary>
+    private protected static readonly ConcurrentDictionary<Type, CancellationTokenSource> CacheInvalidationTokens = new();
 }

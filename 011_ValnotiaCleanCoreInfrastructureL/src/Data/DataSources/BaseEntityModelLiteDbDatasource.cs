@@ -87,7 +87,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
     where TModel : class, IModel
 {
     // --- Cache Invalidation Infrastructure ---
-    private static readonly ConcurrentDictionary<Type, CancellationTokenSource> _cacheInvalidationTokens = new();
+    private static readonly ConcurrentDictionary<Type, CancellationTokenSource> _cacheInvalidationTokens = CacheInvalidationTokens;
     /// <summary>
     /// Runs on every write path (Add, Update, both deletes, AddMany) to produce the document that
     /// LiteDB stores; its Id must match the string form of the entity Id, because lookups and hard
@@ -119,8 +119,8 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
     }
 
     /// <summary>
-    /// Static and keyed by Type; because the dictionary is a static field of a generic class, each
-    /// closed TId/TEntity/TModel combination has its own dictionary.
+    /// Static and keyed by Type; the dictionary is the base class's, shared by every data source,
+    /// so resetting a related type's source evicts that type's listings in its own data source.
     /// </summary>
     private static void InvalidateCacheForType(Type entityType, ILogger logger)
     {
