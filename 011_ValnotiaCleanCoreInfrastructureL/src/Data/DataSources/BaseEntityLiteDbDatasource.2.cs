@@ -532,10 +532,10 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 		IEnumerable<Filter> filter = default,
 		params string[] includes)
 	{
-		// The token source is read before the query runs, so a new entry attaches to the version
-		// current when the lookup began.
+		// The token is read before the query runs, so a new entry attaches to the version current
+		// when the lookup began; it is taken at once, as a write disposes the source it replaces.
 		var key = GenerateFindManyCacheKey(paginationFilter, sortBy, ascending, searchBy, filter);
-		var cancellationToken = GetCancellationTokenSource();
+		var cancellationToken = GetCancellationTokenSource().Token;
 
 		if (_cache.TryGetValue(key, out PagedResponse<TEntity>? cachedResponse))
 		{
@@ -579,7 +579,7 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 			_cache.Set(key, response, new MemoryCacheEntryOptions
 			{
 				SlidingExpiration = cacheDuration
-			}.AddExpirationToken(new CancellationChangeToken(cancellationToken.Token)));
+			}.AddExpirationToken(new CancellationChangeToken(cancellationToken)));
 
 			return response;
 		}

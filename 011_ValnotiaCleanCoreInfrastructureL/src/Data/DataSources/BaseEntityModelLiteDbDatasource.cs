@@ -844,8 +844,8 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
         // includes share a cache entry.
         var cacheKey = GenerateFindManyCacheKey(paginationFilter, sortBy, ascending, searchBy, filter);
         // Read before the database query; this source's token is attached to the entry stored
-        // below.
-        var cancellationTokenSource = GetCancellationTokenSource();
+        // below. It is taken at once, as a write disposes the source it replaces.
+        var cancellationToken = GetCancellationTokenSource().Token;
 
         // A hit returns the stored response object itself, so all callers share one instance.
         if (_cache.TryGetValue(cacheKey, out PagedResponse<TEntity>? cachedResult))
@@ -910,7 +910,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
             // key can live far longer than the duration, until a write cancels the token.
             _cache.Set(cacheKey, response,
                 new MemoryCacheEntryOptions { SlidingExpiration = cacheDuration }
-                    .AddExpirationToken(new CancellationChangeToken(cancellationTokenSource.Token)));
+                    .AddExpirationToken(new CancellationChangeToken(cancellationToken)));
 
             return response;
         }
