@@ -486,8 +486,9 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 				var notification = (INotification)Activator.CreateInstance(eventType, e)!;
 				await _mediator.Publish(notification);
 			}
-			catch
+			catch (Exception ex)
 			{
+				Logger.LogError(ex, "Publishing domain event {EventType} failed.", e!.GetType().Name);
 				// Continue with other events if one fails
 			}
 		}
@@ -515,8 +516,9 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 				var notification = (INotification)Activator.CreateInstance(eventType, e)!;
 				await _mediator.Publish(notification);
 			}
-			catch
+			catch (Exception ex)
 			{
+				Logger.LogError(ex, "Publishing domain event {EventType} failed.", e!.GetType().Name);
 				// Continue with other events if one fails
 			}
 		}

@@ -771,12 +771,13 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
                 // handlers registered for that concrete event type receive it.
                 var notificationType = typeof(DomainEventNotification<>).MakeGenericType(domainEvent.GetType());
                 var notification = (INotification)Activator.CreateInstance(notificationType, domainEvent)!;
-                // A failure for one event is ignored and the next event is still published; the
+                // A failure for one event is logged and the next event is still published; the
                 // entity's events were already cleared, so they are not kept for another attempt.
                 await _mediator.Publish(notification);
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.LogError(ex, "Publishing domain event {EventType} failed.", domainEvent.GetType().Name);
                 // Continue (don't fail the operation)
             }
         }
@@ -816,8 +817,9 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
                 // We publish them individually, which is simpler and consistent with other datasources
                 await _mediator.Publish(notification);
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.LogError(ex, "Publishing domain event {EventType} failed.", domainEvent.GetType().Name);
                 // Continue (don't fail the operation)
             }
         }
