@@ -177,6 +177,43 @@ public class CleanCoreServicesTests
     }
 
     [Fact]
+    public void Lite_db_factory_moves_a_legacy_database_once_for_simultaneous_first_requests()
+    {
+        var config = Path.Combine(Path.GetTempPath(), "config" + Guid.NewGuid().ToString("N"));
+        var saved = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+        var services = new ServiceCollection().AddLogging();
+        services.AddLiteDbContext("CleanCoreTestLegacy");
+        var factory = services.BuildServiceProvider().GetRequiredService<ILiteDbFactory>();
+        // Databases an older version kept under the working directory, each asked for by four callers at once.
+        var legacy = Directory.CreateDirectory("legacy" + Guid.NewGuid().ToString("N")).Name;
+        try
+        {
+            for (var round = 0; round < 50; round++)
+            {
+                var name = Path.Combine(legacy, $"{round}.lite");
+                using (var old = new LiteDatabase(name)) old.GetCollection("rows").Insert(new BsonDocument { ["n"] = round });
+                using var start = new Barrier(4);
+                var opened = Enumerable.Range(0, 4).Select(_ => Task.Factory.StartNew(() =>
+                {
+                    start.SignalAndWait();
+                    return factory.GetDatabase(name);
+                }, TaskCreationOptions.LongRunning)).ToArray();
+
+                Assert.All(opened, o => Assert.Same(opened[0].Result, o.Result));
+                Assert.Equal(1, opened[0].Result.GetCollection("rows").Count());
+            }
+        }
+        finally
+        {
+            factory.Dispose();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", saved);
+            Directory.Delete(config, true);
+            Directory.Delete(legacy, true);
+        }
+    }
+
+    [Fact]
     public void Queryable_filter_joins_conditions_with_or_and_compares_nullable_properties()
     {
         var items = new[] { "alpha", "bravo", "charlie", "delta" }.Select((n, i) => new Item { Id = $"id{i}", Name = n, Qty = i + 1 }).ToList().AsQueryable();

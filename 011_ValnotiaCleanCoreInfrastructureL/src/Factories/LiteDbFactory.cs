@@ -30,6 +30,8 @@ public class LiteDbFactory : ILiteDbFactory, IDisposable
 
     // A thread-safe cache to store one LiteDatabase instance per physical database file path.
     private readonly ConcurrentDictionary<string, LiteDatabase> _databases = new ConcurrentDictionary<string, LiteDatabase>();
+    // Held by GetDatabase, so concurrent first requests move a legacy file and open a path once.
+    private readonly Lock _resolving = new();
 
     /// <summary>
     /// Initializes a new instance of the <see cref="LiteDbFactory"/> class.
@@ -127,6 +129,7 @@ public class LiteDbFactory : ILiteDbFactory, IDisposable
     /// <returns>A <see cref="LiteDatabase"/> instance with a file path resolved according to the factory's rules.</returns>
     public LiteDatabase GetDatabase(string databaseName)
     {
+        using var resolving = _resolving.EnterScope();
         // The resolution logic now implements our standardization strategy with migration.
         var uniqueDatabasePath = ResolveDatabasePath(databaseName);
 
