@@ -97,7 +97,7 @@ public class LiteDbFactory : ILiteDbFactory, IDisposable
         sb.AppendLine($"* Bound Databases:{new string(' ', 76 - "Bound Databases:".Length)} *");
         if (options.Bindings.Count == 0)
         {
-            sb.AppendLine($"* - No specific bindings configured.{new string(' ', 40)} *");
+            sb.AppendLine($"* - No specific bindings configured.{new string(' ', 76 - "- No specific bindings configured.".Length)} *");
         }
         else
         {
