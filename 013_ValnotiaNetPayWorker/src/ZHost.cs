@@ -2,9 +2,9 @@
  * Drives a web server and the container's hosted services through a created, running, stopped,
  * disposed cycle. The constructor builds the server once. Run starts the server on a background
  * task, then starts each hosted service synchronously and records it in a shared list. Stop halts
- * the server and every recorded service, then empties the list. Dispose releases the server. Each
- * method checks the current status first and returns a Forbidden error instead of acting when the
- * transition is not allowed.
+ * the server and every recorded service, then empties the list, as a failed server start does too.
+ * Dispose releases the server. Each method checks the current status first and returns a Forbidden
+ * error instead of acting when the transition is not allowed.
  */
 using ErrorOr;
 using Microsoft.Extensions.DependencyInjection;
@@ -23,6 +23,11 @@ public class ZHost : IZHost
     /// Hosted service instances started by Run; Stop and Dispose empty it.
     /// </summary>
     private List<IHostedService> _hostedServices { get; set; } = new();
+    /// <summary>
+    /// Held while Run records and starts a hosted service and while a failed server start stops
+    /// them, so neither misses a service the other handles.
+    /// </summary>
+    private readonly Lock _recording = new();
     private WebserverBase? _webserver;
 
     public ZHost(WebHostBuilder host)
@@ -93,7 +98,8 @@ public class ZHost : IZHost
         {
             Status = ZHostServiceStatus.RUNNING;
             // Not awaited, so Run returns RUNNING before the server has started; a failed start
-            // later sets Status to STOPPED.
+            // later stops the host, with the hosted services recorded so far, and the loop below
+            // records no more.
             Task.Run(async () =>
             {
                 if (_webserver != null)
@@ -104,7 +110,7 @@ public class ZHost : IZHost
                     }
                     catch (Exception _)
                     {
-                        Status = ZHostServiceStatus.STOPPED;
+                        lock (_recording) Stop().GetAwaiter().GetResult();
                     }
                 }
             });
@@ -114,8 +120,10 @@ public class ZHost : IZHost
             {
                 // The list is always empty when this loop begins, because Run proceeds only from
                 // CREATED or STOPPED and Stop clears it; this check only drops an instance that
-                // GetServices yields more than once.
-                if (!_hostedServices.Contains(hostedService))
+                // GetServices yields more than once, or every one once a failed start stopped the
+                // host.
+                using var recording = _recording.EnterScope();
+                if (!_hostedServices.Contains(hostedService) && Status.IsRunning())
                 {
                     _hostedServices.Add(hostedService);
                     try

@@ -5,6 +5,8 @@
  */
 using System.Net;
 using System.Net.Sockets;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using WatsonWebserver.Core;
 using Valnotia.CleanCore.Server.Lite.Host;
 using Valnotia.Net.Pay.Worker;
@@ -15,6 +17,8 @@ public static class TestHost
 {
     private static readonly Lazy<(WebHostBuilder Builder, HttpClient Client)> _instance = new(Start);
 
+    /// <summary>Registered as the host's one hosted service, so the ZHost tests see it started and stopped.</summary>
+    public static CountingHostedService HostedService { get; } = new();
     public static WebHostBuilder Builder => _instance.Value.Builder;
     public static HttpClient Client => _instance.Value.Client;
 
@@ -34,6 +38,7 @@ public static class TestHost
         var builder = Program.CreateBuilder(["--litedb_database_name", database]);
         // The CleanCore tests' Item entity, served by their ItemsController (mapped with the program's).
         CleanCore.CleanCoreHost.AddItemServices(builder.Services);
+        builder.Services.AddSingleton<IHostedService>(HostedService);
         var host = new ZHost(builder);
         host.Run(new WebserverSettings("127.0.0.1", port));
         var client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") };

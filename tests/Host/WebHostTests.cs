@@ -1,5 +1,7 @@
 using System.Net;
+using System.Net.Sockets;
 using ErrorOr;
+using Microsoft.Extensions.Hosting;
 using WatsonWebserver.Core;
 using Valnotia.CleanCore.Server.Lite.Attributes;
 using Valnotia.CleanCore.Server.Lite.Controllers;
@@ -16,6 +18,14 @@ public class EchoController : ApiController
     [HttpGet("{name}")]
     public ActionResult<string> Get([FromRoute] string name, [FromQuery] int times = 1)
         => Ok(string.Concat(Enumerable.Repeat(name, times)));
+}
+
+/// <summary>Counts the stops ZHost gives it.</summary>
+public class CountingHostedService : IHostedService
+{
+    public int Stops;
+    public Task StartAsync(CancellationToken cancellationToken) => Task.CompletedTask;
+    public Task StopAsync(CancellationToken cancellationToken) => Task.FromResult(Interlocked.Increment(ref Stops));
 }
 
 public class WebHostTests
@@ -73,6 +83,28 @@ public class WebHostTests
 
         var unused = new ZHost(new WebHostBuilder(new WebserverSettings("127.0.0.1", port)));
         Assert.Equal(ZHostServiceStatus.DISPOSED, unused.Dispose().Value);
+    }
+
+    [Fact]
+    public async Task ZHost_whose_server_cannot_start_stops_the_hosted_services_it_started()
+    {
+        _ = TestHost.Client;
+        var taken = new TcpListener(IPAddress.Loopback, 0);
+        taken.Start();
+        try
+        {
+            var stops = TestHost.HostedService.Stops;
+            var host = new ZHost(new WebHostBuilder(new WebserverSettings("127.0.0.1", ((IPEndPoint)taken.LocalEndpoint).Port)));
+            host.Run();
+            for (var i = 0; i < 100 && TestHost.HostedService.Stops == stops; i++) await Task.Delay(50);
+
+            Assert.Equal(ZHostServiceStatus.STOPPED, host.Status);
+            Assert.Equal(stops + 1, TestHost.HostedService.Stops);
+        }
+        finally
+        {
+            taken.Stop();
+        }
     }
 
     private static void AssertForbidden(ErrorOr<ZHostServiceStatus> result, string code)
