@@ -614,13 +614,13 @@ namespace Valnotia.CleanCore.Domain.Extensions
                 return "";
             }
 
-            if (IsCollectionProperty(prop))
+            // A null collection falls through to the "" below.
+            if (IsCollectionProperty(prop) && prop.GetValue(model) is { } collection)
             {
-                var collection = prop.GetValue(model);
-                // IterateEnumerable is closed over the runtime type's first generic argument
-                // through reflection, because the element type is only known at run time.
+                // IterateEnumerable is closed over the runtime type's element type (an array's
+                // too) through reflection, because the element type is only known at run time.
                 var method = typeof(ReflectionExtensions).GetMethod(nameof(IterateEnumerable));
-                var genericMethod = method!.MakeGenericMethod(collection!.GetType().GetGenericArguments()[0]);
+                var genericMethod = method!.MakeGenericMethod(collection.GetType().GetTElementType());
                 if (genericMethod.Invoke(null, new[] { collection }) is IEnumerable<string> items)
                 {
                     return string.Join(", ", items);
@@ -1016,7 +1016,7 @@ namespace Valnotia.CleanCore.Domain.Common
             // If when is omitted, the local clock is used, and by falls back to "system". The
             // creation values are also copied into the last-modified fields.
             CreatedAt = when ?? DateTimeOffset.Now;
-            LastModifiedAt = when ?? DateTimeOffset.Now;
+            LastModifiedAt = CreatedAt;
             CreatedBy = by ?? "system";
             LastModifiedBy = by ?? "system";
             // Each call queues another event; repeated calls are not merged.

@@ -1,16 +1,23 @@
 using System.Linq.Expressions;
+using System.Net;
 using Concordia;
 using ErrorOr;
 using LiteDB;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using Valnotia.CleanCore.Application.Commands;
 using Valnotia.CleanCore.Application.Handlers;
 using Valnotia.CleanCore.Application.Services.QueryValidator;
 using Valnotia.CleanCore.Domain.Common;
 using Valnotia.CleanCore.Domain.DataSources.Interfaces;
+using Valnotia.CleanCore.Domain.Providers;
 using Valnotia.CleanCore.Errors;
+using Valnotia.CleanCore.Infrastructure.Data;
 using Valnotia.CleanCore.Infrastructure.Extensions;
+using Valnotia.CleanCore.Infrastructure.LiteDb.Data.DataSources;
 using Valnotia.CleanCore.Infrastructure.LiteDb.Factories;
+using Valnotia.CleanCore.Infrastructure.LiteDb.Providers;
 using Xunit;
 using static Valnotia.Net.Pay.Tests.CleanCore.CleanCoreHost;
 
@@ -30,7 +37,42 @@ public class ColorSource : ITabularDataSource<Color>
     }
 }
 
-/// <summary>Its tests run alone: one of them points the process's config folder elsewhere.</summary>
+/// <summary>A parent whose writes touch Item rows too, so its data sources list Item as related.</summary>
+public class Part : UuidEntity<Part>
+{
+    public override ErrorOr<Part> Validate() => this;
+    public override ErrorOr<Part> InnerUpdate(Part entity) => this;
+}
+
+public class PartModel : IModel
+{
+    public string Id { get; set; } = "";
+    public DateTimeOffset CreatedAt { get; set; }
+    public string CreatedBy { get; set; } = "";
+    public DateTimeOffset LastModifiedAt { get; set; }
+    public string LastModifiedBy { get; set; } = "";
+    public DateTimeOffset? DeletedAt { get; set; }
+    public string DeletedBy { get; set; } = "";
+    public int RowVersion { get; set; }
+}
+
+public class PartSource(ILogger<BaseEntityLiteDbDatasource> logger, IMemoryCache cache, IValidationRulesRegistry registry,
+    ILiteDbFactory factory, ILiteDbDatabaseNameProvider names, IMediator mediator)
+    : BaseEntityLiteDbDatasource<string, Part>(logger, cache, registry, factory, names, mediator)
+{
+    protected override IEnumerable<Type> RelatedEntityTypesToInvalidate => [typeof(Item)];
+}
+
+public class PartModelSource(ILogger<BaseEntityLiteDbDatasource> logger, IMemoryCache cache, IValidationRulesRegistry registry,
+    ILiteDbFactory factory, ILiteDbDatabaseNameProvider names, IMediator mediator)
+    : BaseEntityModelLiteDbDatasource<string, Part, PartModel>(p => new PartModel { Id = p.Id }, m => new Part { Id = m.Id },
+        logger, cache, registry, factory, names, mediator)
+{
+    protected override IEnumerable<Type> RelatedEntityTypesToInvalidate => [typeof(Item)];
+}
+
+/// <summary>Its tests run alone: two of them point the process's config folder elsewhere, and one
+/// counts on no other test writing an Item.</summary>
 [CollectionDefinition(nameof(CleanCoreServicesTests), DisableParallelization = true)]
 [Collection(nameof(CleanCoreServicesTests))]
 public class CleanCoreServicesTests
@@ -72,6 +114,31 @@ public class CleanCoreServicesTests
         Assert.Equal("Entity of type 'Item' with ID '7' was not found.", translator.Translate(Error.Custom((int)e.Type, e.Code, "?", e.Metadata)));
         Assert.Equal("Skip value cannot be negative.", translator.TranslateError(Error.Validation(CleanCoreErrors.SkipNegativeError.Code, "?")).Description);
         Assert.Equal("own text", translator.Translate(Error.Failure("Other.Code", "own text")));
+    }
+
+    [Theory]
+    [InlineData(HttpStatusCode.TooManyRequests, "TooManyRequests")]
+    [InlineData(HttpStatusCode.PreconditionFailed, "PreconditionFailed")]
+    public void Http_request_errors_are_coded_by_their_status(HttpStatusCode status, string code)
+        => Assert.Equal("CleanCore.Application.Http.HttpGenericStatusCodeError." + code,
+            CleanCoreErrors.HttpRequestError(new HttpRequestException("remote", null, status)).Code);
+
+    [Theory]
+    [InlineData(typeof(PartSource))]
+    [InlineData(typeof(PartModelSource))]
+    public async Task A_write_clears_the_cached_listings_of_the_related_entity_types(Type partSource)
+    {
+        using var sp = Build();
+        var items = sp.GetRequiredService<IBaseEntityDatasource<string, Item>>();
+        var parts = (IBaseEntityDatasource<string, Part>)ActivatorUtilities.CreateInstance(sp, partSource);
+        Assert.Empty((await items.FindMany()).Data);
+
+        // The part's write brings an item row with it.
+        var database = sp.GetRequiredService<ILiteDbDatabaseNameProvider>().GetDatabaseNameFor<Item>();
+        sp.GetRequiredService<ILiteDbFactory>().GetDatabase(database).GetCollection<Item>().Insert(new Item { Id = "bolt", Name = "bolt" });
+        await parts.Add(new Part());
+
+        Assert.Equal("bolt", Assert.Single((await items.FindMany()).Data).Name);
     }
 
     [Fact]
@@ -121,12 +188,53 @@ public class CleanCoreServicesTests
     }
 
     [Fact]
-    public void Queryable_filter_joins_conditions_with_or()
+    public void Lite_db_factory_moves_a_legacy_database_once_for_simultaneous_first_requests()
+    {
+        var config = Path.Combine(Path.GetTempPath(), "config" + Guid.NewGuid().ToString("N"));
+        var saved = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+        var services = new ServiceCollection().AddLogging();
+        services.AddLiteDbContext("CleanCoreTestLegacy");
+        var factory = services.BuildServiceProvider().GetRequiredService<ILiteDbFactory>();
+        // Databases an older version kept under the working directory, each asked for by four callers at once.
+        var legacy = Directory.CreateDirectory("legacy" + Guid.NewGuid().ToString("N")).Name;
+        try
+        {
+            for (var round = 0; round < 50; round++)
+            {
+                var name = Path.Combine(legacy, $"{round}.lite");
+                using (var old = new LiteDatabase(name)) old.GetCollection("rows").Insert(new BsonDocument { ["n"] = round });
+                using var start = new Barrier(4);
+                var opened = Enumerable.Range(0, 4).Select(_ => Task.Factory.StartNew(() =>
+                {
+                    start.SignalAndWait();
+                    return factory.GetDatabase(name);
+                }, TaskCreationOptions.LongRunning)).ToArray();
+
+                Assert.All(opened, o => Assert.Same(opened[0].Result, o.Result));
+                Assert.Equal(1, opened[0].Result.GetCollection("rows").Count());
+            }
+        }
+        finally
+        {
+            factory.Dispose();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", saved);
+            Directory.Delete(config, true);
+            Directory.Delete(legacy, true);
+        }
+    }
+
+    [Fact]
+    public void Queryable_filter_joins_conditions_with_or_and_compares_nullable_properties()
     {
         var items = new[] { "alpha", "bravo", "charlie", "delta" }.Select((n, i) => new Item { Id = $"id{i}", Name = n, Qty = i + 1 }).ToList().AsQueryable();
         Filter F(string key, object value, FilterAction action) => new() { FieldKey = key, FieldValue = value, FilterAction = action, FilterLogic = FilterLogic.Or };
 
         var filtered = items.Filter([F("Qty", 2, FilterAction.LesserThan), F("Name", "arl", FilterAction.Contains)]);
         Assert.Equal(["alpha", "charlie"], filtered.Select(i => i.Name));
+
+        var day = new DateTimeOffset(2024, 5, 1, 0, 0, 0, TimeSpan.Zero);
+        items.ElementAt(1).Deleted(when: day);
+        Assert.Equal(["bravo"], items.Filter([F(nameof(Item.DeletedAt), day, FilterAction.Equals)]).Select(i => i.Name));
     }
 }

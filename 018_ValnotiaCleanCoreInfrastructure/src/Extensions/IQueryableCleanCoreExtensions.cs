@@ -21,9 +21,9 @@ namespace Valnotia.CleanCore.Infrastructure.Extensions;
 public static class IQueryableCleanCoreExtensions
 {
     /// <summary>
-    /// Returns the query unchanged when there are no filters; otherwise applies one combined
-    /// predicate with a single Where. A filter whose FieldKey matches no property contributes only
-    /// its nested filters.
+    /// Returns the query unchanged when there are no filters or every filter is skipped; otherwise
+    /// applies one combined predicate with a single Where. A filter whose FieldKey matches no
+    /// property contributes only its nested filters.
     /// </summary>
     public static IQueryable<TEntity> Filter<TEntity>(this IQueryable<TEntity> query,
             IEnumerable<Filter> filters) where TEntity : class
@@ -38,17 +38,18 @@ public static class IQueryableCleanCoreExtensions
         PropertyInfo[] entityProperties = typeof(TEntity).GetProperties();
 
         // The seed is neutral for the first filter's join: an always-true start for And, an
-        // always-false start for Or. If every filter is then skipped, an Or seed alone filters out
-        // all rows.
+        // always-false start for Or. If every filter is then skipped, the seed comes back alone
+        // and the query is returned unchanged, since an Or seed alone would filter out all rows.
         Expression<Func<TEntity, bool>> result = filters.FirstOrDefault()?.FilterLogic == FilterLogic.And
                 ? PredicateBuilder.True<TEntity>()
                 : PredicateBuilder.False<TEntity>();
+        var seed = result;
 
         // This one parameter is passed down the recursion, so every generated body refers to the
         // same x.
         var parameter = Expression.Parameter(typeof(TEntity), "x");
         result = FilterExpressionBuilder(filters, entityProperties, result, parameter);
-        return query.Where(result);
+        return result == seed ? query : query.Where(result);
     }
 
 
@@ -120,8 +121,9 @@ public static class IQueryableCleanCoreExtensions
 
                     // Each comparison needs the value's runtime type to match the property type.
                     // For example, an int property compared with a long value makes
-                    // Expression.Equal throw InvalidOperationException. A JSON value from a
-                    // request body is therefore read as the property's type.
+                    // Expression.Constant throw ArgumentException. A JSON value from a request
+                    // body is therefore read as the property's type. The constant takes the
+                    // property's type, so an int value compares with an int? property.
                     if (value is JsonElement json)
                     {
                         value = json.Deserialize(prop.PropertyType);
@@ -129,27 +131,27 @@ public static class IQueryableCleanCoreExtensions
                     switch (filter.FilterAction)
                     {
                         case FilterAction.Equals:
-                            predicateBody = Expression.Equal(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.Equal(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.NotEquals:
-                            predicateBody = Expression.NotEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.NotEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.GreaterThan:
-                            predicateBody = Expression.GreaterThan(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.GreaterThan(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.GreaterThanOrEqual:
-                            predicateBody = Expression.GreaterThanOrEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.GreaterThanOrEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.LesserThan:
-                            predicateBody = Expression.LessThan(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.LessThan(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.LesserThanOrEqual:
-                            predicateBody = Expression.LessThanOrEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.LessThanOrEqual(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                         case FilterAction.Contains:
@@ -175,7 +177,7 @@ public static class IQueryableCleanCoreExtensions
                             break;
                         // Any action not listed falls back to equality.
                         default:
-                            predicateBody = Expression.Equal(Expression.Property(parameter, prop.Name), Expression.Constant(value));
+                            predicateBody = Expression.Equal(Expression.Property(parameter, prop.Name), Expression.Constant(value, prop.PropertyType));
                             hasPredicate = true;
                             break;
                     }
@@ -241,8 +243,8 @@ public static class IQueryableCleanCoreExtensions
     }
 
     /// <summary>
-    /// ORs a Contains test over every string property marked with SearchByAttribute. A null or
-    /// empty term, or an entity with no such property, returns the query unchanged.
+    /// ORs a Contains test over every string property marked with SearchByAttribute. A null, empty
+    /// or one-character term, or an entity with no such property, returns the query unchanged.
     /// </summary>
     public static IQueryable<TEntity> SearchBy<TEntity>(this IQueryable<TEntity> query, string value)
     {
@@ -264,8 +266,8 @@ public static class IQueryableCleanCoreExtensions
 
                 // search string with min 2 chars length
                 string valueExt = value;
-                // A one-character term adds no tests, so the result stays the False seed and the
-                // Where returns no rows.
+                // A one-character term adds no tests, so the query is returned unchanged rather
+                // than filtered by the False seed alone.
                 if (valueExt != null && valueExt.Length >= 2)
                 {
                     orFilters.Add(Expression.Lambda<Func<TEntity, bool>>(
@@ -283,7 +285,7 @@ public static class IQueryableCleanCoreExtensions
                 }
             }
 
-            query = query.Where(result);
+            query = orFilters.Count > 0 ? query.Where(result) : query;
         }
 
         return query;

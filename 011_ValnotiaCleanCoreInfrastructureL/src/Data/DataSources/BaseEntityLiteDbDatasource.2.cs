@@ -47,11 +47,11 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 	protected readonly string DatabaseName;
 	private readonly IMemoryCache _cache;
 	/// <summary>
-	/// Static, so one dictionary exists per closed TId/TEntity pair and is shared by all its
-	/// instances, keyed by entity type; the current source for a key is the version that new
-	/// FindMany entries attach to.
+	/// The base class's dictionary, shared by every data source whatever its TId and TEntity, keyed
+	/// by entity type; the current source for a key is the version that new FindMany entries attach
+	/// to.
 	/// </summary>
-	private static readonly ConcurrentDictionary<Type, CancellationTokenSource> _cacheInvalidationTokens = new();
+	private static readonly ConcurrentDictionary<Type, CancellationTokenSource> _cacheInvalidationTokens = CacheInvalidationTokens;
 	protected readonly Concordia.IMediator _mediator;
 	protected readonly ILiteDbFactory _liteDbFactory;
 	protected readonly IValidationRulesRegistry _registry;
@@ -486,8 +486,9 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 				var notification = (INotification)Activator.CreateInstance(eventType, e)!;
 				await _mediator.Publish(notification);
 			}
-			catch
+			catch (Exception ex)
 			{
+				Logger.LogError(ex, "Publishing domain event {EventType} failed.", e!.GetType().Name);
 				// Continue with other events if one fails
 			}
 		}
@@ -515,8 +516,9 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 				var notification = (INotification)Activator.CreateInstance(eventType, e)!;
 				await _mediator.Publish(notification);
 			}
-			catch
+			catch (Exception ex)
 			{
+				Logger.LogError(ex, "Publishing domain event {EventType} failed.", e!.GetType().Name);
 				// Continue with other events if one fails
 			}
 		}
@@ -532,10 +534,10 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 		IEnumerable<Filter> filter = default,
 		params string[] includes)
 	{
-		// The token source is read before the query runs, so a new entry attaches to the version
-		// current when the lookup began.
+		// The token is read before the query runs, so a new entry attaches to the version current
+		// when the lookup began; it is taken at once, as a write disposes the source it replaces.
 		var key = GenerateFindManyCacheKey(paginationFilter, sortBy, ascending, searchBy, filter);
-		var cancellationToken = GetCancellationTokenSource();
+		var cancellationToken = GetCancellationTokenSource().Token;
 
 		if (_cache.TryGetValue(key, out PagedResponse<TEntity>? cachedResponse))
 		{
@@ -579,7 +581,7 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 			_cache.Set(key, response, new MemoryCacheEntryOptions
 			{
 				SlidingExpiration = cacheDuration
-			}.AddExpirationToken(new CancellationChangeToken(cancellationToken.Token)));
+			}.AddExpirationToken(new CancellationChangeToken(cancellationToken)));
 
 			return response;
 		}

@@ -87,7 +87,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
     where TModel : class, IModel
 {
     // --- Cache Invalidation Infrastructure ---
-    private static readonly ConcurrentDictionary<Type, CancellationTokenSource> _cacheInvalidationTokens = new();
+    private static readonly ConcurrentDictionary<Type, CancellationTokenSource> _cacheInvalidationTokens = CacheInvalidationTokens;
     /// <summary>
     /// Runs on every write path (Add, Update, both deletes, AddMany) to produce the document that
     /// LiteDB stores; its Id must match the string form of the entity Id, because lookups and hard
@@ -119,8 +119,8 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
     }
 
     /// <summary>
-    /// Static and keyed by Type; because the dictionary is a static field of a generic class, each
-    /// closed TId/TEntity/TModel combination has its own dictionary.
+    /// Static and keyed by Type; the dictionary is the base class's, shared by every data source,
+    /// so resetting a related type's source evicts that type's listings in its own data source.
     /// </summary>
     private static void InvalidateCacheForType(Type entityType, ILogger logger)
     {
@@ -771,12 +771,13 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
                 // handlers registered for that concrete event type receive it.
                 var notificationType = typeof(DomainEventNotification<>).MakeGenericType(domainEvent.GetType());
                 var notification = (INotification)Activator.CreateInstance(notificationType, domainEvent)!;
-                // A failure for one event is ignored and the next event is still published; the
+                // A failure for one event is logged and the next event is still published; the
                 // entity's events were already cleared, so they are not kept for another attempt.
                 await _mediator.Publish(notification);
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.LogError(ex, "Publishing domain event {EventType} failed.", domainEvent.GetType().Name);
                 // Continue (don't fail the operation)
             }
         }
@@ -816,8 +817,9 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
                 // We publish them individually, which is simpler and consistent with other datasources
                 await _mediator.Publish(notification);
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.LogError(ex, "Publishing domain event {EventType} failed.", domainEvent.GetType().Name);
                 // Continue (don't fail the operation)
             }
         }
@@ -844,8 +846,8 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
         // includes share a cache entry.
         var cacheKey = GenerateFindManyCacheKey(paginationFilter, sortBy, ascending, searchBy, filter);
         // Read before the database query; this source's token is attached to the entry stored
-        // below.
-        var cancellationTokenSource = GetCancellationTokenSource();
+        // below. It is taken at once, as a write disposes the source it replaces.
+        var cancellationToken = GetCancellationTokenSource().Token;
 
         // A hit returns the stored response object itself, so all callers share one instance.
         if (_cache.TryGetValue(cacheKey, out PagedResponse<TEntity>? cachedResult))
@@ -910,7 +912,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
             // key can live far longer than the duration, until a write cancels the token.
             _cache.Set(cacheKey, response,
                 new MemoryCacheEntryOptions { SlidingExpiration = cacheDuration }
-                    .AddExpirationToken(new CancellationChangeToken(cancellationTokenSource.Token)));
+                    .AddExpirationToken(new CancellationChangeToken(cancellationToken)));
 
             return response;
         }
