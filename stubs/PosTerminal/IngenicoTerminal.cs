@@ -1,11 +1,11 @@
 /*
  * Stand-in for a payment terminal device speaking the Ingenico 17 protocol: one request frame,
- * one reply frame (the reply text ends with a filler character before ETX). It answers payment
- * ("P", reply "E"), refund ("A") and cancel ("S", by the STAN of a payment it made; a zero STAN,
- * as the program sends, cancels the terminal's last payment not yet cancelled) with replies built
- * from the request: the amount and payment type asked for, an authorisation code, the date, and a
- * STAN; per-terminal running totals are kept in memory, and a cancel books the reversal of the
- * cancelled payment's amount on them. With nothing to cancel it answers "TRANSAZIONE NON TROVATA".
+ * one reply frame. It answers payment ("P", reply "E"), refund ("A") and cancel ("S", by the STAN
+ * of a payment it made; a zero STAN, as the program sends, cancels the terminal's last payment not
+ * yet cancelled) with replies built from the request: the amount and payment type asked for, an
+ * authorisation code, the date, and a STAN; per-terminal running totals are kept in memory, and a
+ * cancel books the reversal of the cancelled payment's amount on them. With nothing to cancel it
+ * answers "TRANSAZIONE NON TROVATA".
  */
 namespace Valnotia.Stubs.PosTerminal;
 
@@ -31,7 +31,7 @@ public sealed class IngenicoTerminal : StandInTerminal
                 _ => null
             };
             if (reply == null) await link.Nack();
-            else await link.Frame(reply + " ");
+            else await link.Frame(reply);
         }
     }
 

@@ -87,6 +87,7 @@ public sealed class TerminalTransactionTests : IDisposable
         // The API's requests carry no STAN: the terminal cancels its last payment, then has none left.
         var cancel = await PayApiTests.Start(pos, PosTransactionType.Cancel, 4321, new { terminal_id = "12345678" });
         Assert.True(cancel.Success, cancel.Error);
+        Assert.Equal("000", cancel.ActionCode);
         var again = await PayApiTests.Start(pos, PosTransactionType.Cancel, 4321, new { terminal_id = "12345678" });
         Assert.False(again.Success);
         Assert.Equal("TRANSAZIONE NON TROVATA", again.Error?.Trim());

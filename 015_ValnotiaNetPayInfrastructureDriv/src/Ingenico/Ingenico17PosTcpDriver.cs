@@ -367,10 +367,9 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
     }
 
     /// <summary>
-    /// Takes the last STX before the first ETX that follows it, then returns the bytes after STX up
-    /// to two before ETX. For example, STX at 0 and ETX at 10 give Skip(1).Take(8), so the bytes at
-    /// 1 to 8 are returned and the byte at 9 is not. With no ETX after an STX, the count is
-    /// negative and the result is empty.
+    /// Takes the last STX before the first ETX that follows it, then returns the bytes strictly
+    /// between them. For example, STX at 0 and ETX at 10 give Skip(1).Take(9), so the bytes at 1 to
+    /// 9 are returned. With no ETX after an STX, the count is negative and the result is empty.
     /// </summary>
     private static byte[] ReadBody(byte[] data)
     {
@@ -385,7 +384,7 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
         }
 
         // Extract the interior
-        return data.Skip(inicio + 1).Take(fin - inicio - 2).ToArray();
+        return data.Skip(inicio + 1).Take(fin - inicio - 1).ToArray();
     }
 
     /// <summary>
