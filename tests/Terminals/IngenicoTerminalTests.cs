@@ -1,10 +1,12 @@
 /*
- * The Ingenico 17 driver's error path that the HTTP API tests (tests/Pay), which run its payment,
- * refund and cancel against the stand-in terminal, do not reach: a refused connection.
+ * The Ingenico 17 driver's paths that the HTTP API tests (tests/Pay), which run its payment,
+ * refund and cancel against the stand-in terminal, do not reach: a refused connection, and a
+ * payment after a pre-authorisation on the same driver.
  */
 using Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico.Requests;
 using Valnotia.Net.Pay.Tests.Host;
+using Valnotia.Stubs.PosTerminal;
 
 namespace Valnotia.Net.Pay.Tests.Terminals;
 
@@ -16,5 +18,15 @@ public sealed class IngenicoTerminalTests
         using var driver = new Ingenico17PosTcpDriver(ArgenteaTerminalTests.Config([TestHost.FreePort(), 0, 0, 0, 0]));
 
         Assert.True((await driver.Payment(new Ingenico17PaymentRequest { TerminalId = "87654321", CashierId = "01", Value = 100 }, false)).IsError);
+    }
+
+    [Fact(Timeout = 20000)]
+    public async Task A_payment_after_a_pre_authorisation_goes_to_the_payment_port()
+    {
+        using var terminal = new IngenicoTerminal().Start(0);
+        using var driver = new Ingenico17PosTcpDriver(ArgenteaTerminalTests.Config([terminal.Ports[0], TestHost.FreePort(), 0, 0, 0]));
+
+        Assert.True((await driver.PreAuthPayment(new Domain.Entities.TransactionRequest { Value = 100 }, false)).IsError);
+        Assert.True((await driver.Payment(new Ingenico17PaymentRequest { TerminalId = "87654321", CashierId = "01", Value = 100 }, false)).Value.Success);
     }
 }

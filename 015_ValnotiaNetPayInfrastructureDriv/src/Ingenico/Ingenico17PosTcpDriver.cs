@@ -213,11 +213,13 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
         var response = (ErrorOr<IPreAuthPaymentResponse>)Error.Failure("General.Failure", "pre authorization payment failed");
 
         //Configura el puerto de pre autorizacion (const.DeviceConnectionConstants.TcpPreAuthPort) y abre la conexion
+        var port = Config.Port;
         Config.Port = (Config as PosTcpDriverConfig)!.PreAuthPort;
-        // Config.Port now holds PreAuthPort, and nothing here restores it. The cast above throws
-        // NullReferenceException if Config is not a PosTcpDriverConfig.
+        // Config.Port holds PreAuthPort until the connection is closed, then gets its former value
+        // back. The cast above throws NullReferenceException if Config is not a PosTcpDriverConfig.
         await Open();
         await Close();
+        Config.Port = port;
 
         return response;
     }
