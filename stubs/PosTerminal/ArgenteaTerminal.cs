@@ -61,7 +61,7 @@ public sealed class ArgenteaTerminal : StandInTerminal
                     await link.Ack();
                     int points;
                     lock (Sync) points = _loyalty.GetValueOrDefault(text[11..]) / 100;
-                    await link.Write($"GRAZIE PER LA SPESA\n1PUNTI CARTA: {points}");
+                    await link.Write($"GRAZIE PER LA SPESA\n\n1PUNTI CARTA: {points}");
                     break;
                 case "DP" or "BP" or "DS" or "BS":
                     await link.Ack();

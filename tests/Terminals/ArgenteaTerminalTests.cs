@@ -42,8 +42,8 @@ public sealed class ArgenteaTerminalTests : IDisposable
         Assert.True(r.Success);
         Assert.Equal(2000, r.Value);
         Assert.Contains($"AUT. N.: {r.HostAuthCode}", r.Receipt);
-        Assert.Equal(2, r.ExtraLines!.Count);
-        Assert.Equal(Domain.Responses.ExtraLineType.DoubleHeight, r.ExtraLines![1].Type);
+        Assert.Equal(["GRAZIE PER LA SPESA", "", "PUNTI CARTA: 19"], r.ExtraLines!.Select(l => l.Line));
+        Assert.Equal(Domain.Responses.ExtraLineType.DoubleHeight, r.ExtraLines![2].Type);
     }
 
     [Fact(Timeout = 20000)]

@@ -135,7 +135,9 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                                 // anything else Normal. Only 1, 2 and 9 are stripped,
                                                 // so "1Card refused" becomes a DoubleHeight line "Card
                                                 // refused", while "0Hello" stays "0Hello" as Normal.
-                                                var firstChar = e.Substring(0, 1);
+                                                // An empty line has no flag and stays an empty Normal
+                                                // line.
+                                                var firstChar = e.Substring(0, Math.Min(1, e.Length));
                                                 var line = new List<string>(3) { "1", "2", "9" }.Contains(firstChar)
                                                     ? e.Substring(1)
                                                     : e;

@@ -770,7 +770,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                         // A single read is split on newlines, and the first char of each line
                         // picks its type: 0 Normal, 1 DoubleHeight, 2 Condensed, 9 BarCode, anything
                         // else Normal. The prefix is stripped only for 1, 2 and 9, so 1TOTAL becomes
-                        // DoubleHeight TOTAL while 0TITLE stays 0TITLE as Normal.
+                        // DoubleHeight TOTAL while 0TITLE stays 0TITLE as Normal. An empty line has
+                        // no type char and stays an empty Normal line.
                         await ReceiveMessageAsync<bool>(data =>
                             {
                                 var result = Encoding.UTF8.GetString(data);
@@ -779,7 +780,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                     .Select(e =>
                                     {
                                         var extraLineTypeChar = new List<string>(3) { "1", "2", "9" };
-                                        var prevChar = e.Substring(0, 1);
+                                        var prevChar = e.Substring(0, Math.Min(1, e.Length));
                                         var line = extraLineTypeChar.Contains(prevChar) ? e.Substring(1) : e;
                                         var type = prevChar switch
                                         {

@@ -40,9 +40,9 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                 .Select(e =>
                                 {
                                     var type = new[] { "1", "2", "9" };
-                                    // The first character is the line's flag, so every line must
-                                    // have at least one character.
-                                    var flag = e[..1];
+                                    // The first character is the line's flag; an empty line has
+                                    // none and stays an empty Normal line.
+                                    var flag = e[..Math.Min(1, e.Length)];
                                     // Only flags 1, 2 and 9 are stripped. For example, "2ABC"
                                     // gives "ABC" as Condensed, while "0XYZ" keeps "0XYZ" as
                                     // Normal.
