@@ -1,8 +1,12 @@
 /*
  * The Argentea driver's jobs that the HTTP API tests (tests/Pay) do not run, from its public
  * methods over TCP against the stand-in terminal started on free loopback ports: loyalty card,
- * alternative channel and meal ticket payments and refunds, and a refused connection.
+ * alternative channel and meal ticket payments and refunds, and a refused connection; and the
+ * closure and totals exchanges that read message after message, against a terminal scripted here
+ * that announces a second message and then sends none.
  */
+using System.Net;
+using System.Net.Sockets;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Requests;
@@ -72,6 +76,31 @@ public sealed class ArgenteaTerminalTests : IDisposable
         var ticket = (await _driver.Refund(new ArgenteaRefundRequest { Value = 300, PaymentType = PosPaymentType.Ticket })).Value;
         Assert.True(ticket.Success);
         Assert.Contains("BUONI PASTO STORNO\nIMPORTO EUR 3,00", ticket.Receipt);
+    }
+
+    [Theory(Timeout = 20000)]
+    [InlineData("0C")]
+    [InlineData("1T")]
+    public async Task A_report_message_that_never_comes_gives_an_error(string command)
+    {
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var config = Config([((IPEndPoint)listener.LocalEndpoint).Port, 0, 0, 0, 0]);
+        config.ReadTimeout = 500;
+        using var driver = new ArgenteaPosTcpDriver(config);
+        _ = Task.Run(async () =>
+        {
+            using var client = await listener.AcceptTcpClientAsync();
+            var link = new StandInTerminal.Link(client.GetStream());
+            await link.Read();
+            await link.Ack();
+            await link.Frame($"12345678{command}OK{1250:D16}10000");
+            while (await link.Read() != null) { }
+        });
+
+        var failed = command == "0C" ? (await driver.SendClosureRequestAsync("12345678")).IsError : (await driver.SendTotalsRequestAsync("12345678")).IsError;
+
+        Assert.True(failed);
     }
 
     [Fact(Timeout = 20000)]

@@ -2,8 +2,9 @@
  * Runs two exchanges with a payment terminal over the base class's TCP connection: the end-of-day
  * closure and the running totals. Each method opens the connection, sends its request and requires
  * a positive acknowledgement. It then reads report messages one at a time, acknowledging each,
- * until one says no more follow. The parsed messages are returned in arrival order, and the
- * connection is closed before a normal return.
+ * until one says no more follow. The parsed messages are returned in arrival order; a message
+ * that cannot be received or parsed ends the exchange with its errors. Once the connection is
+ * open, it is closed before every return.
  */
 using ErrorOr;
 using Valnotia.Net.Framework.Enums;
@@ -41,6 +42,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // failure is built for it.
             if (ackResult.IsError || !ackResult.Value)
             {
+                await Close();
                 return ackResult.IsError
                     ? ackResult.Errors
                     : Error.Failure(description: "Error while cancel request");
@@ -62,6 +64,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                 // the last.
                 await SendAck();
 
+                if (result.IsError) { await Close(); return result.Errors; }
             } while (closureResponse.HasNext);
         }
 
@@ -90,6 +93,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             
             if (ackResult.IsError || !ackResult.Value)
             {
+                await Close();
                 return ackResult.IsError
                     ? ackResult.Errors
                     : Error.Failure(description: "Error while cancel request");
@@ -106,6 +110,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                     .Else(errors => errors);
                 
                 await SendAck();
+
+                if (result.IsError) { await Close(); return result.Errors; }
             } while (totalsResponse.HasNext);
         }
 
