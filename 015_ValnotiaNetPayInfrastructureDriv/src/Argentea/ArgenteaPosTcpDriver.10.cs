@@ -41,7 +41,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     {
         try
         {
-            terminalId = "99999999";
+            terminalId ??= "99999999";
             
             var wd = (string.IsNullOrEmpty(terminalId) ? "99999999" : terminalId) + "0S";
             

@@ -339,7 +339,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     {
         try
         {
-            terminalId = "99999999";
+            terminalId ??= "99999999";
             
             // The message is the terminal id followed by "0S". PackMessage frames it before it is
             // written.
