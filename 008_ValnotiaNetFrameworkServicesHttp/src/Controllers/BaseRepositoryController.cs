@@ -96,8 +96,9 @@ public abstract class BaseRepositoryController<TId, TEntity, TDto, TRepository> 
     public virtual async Task<ActionResult<TDto>> Update([FromRoute] TId id, [FromBody] TDto dto)
     {
         var mapper = _mapperResolver.GetMapper<TEntity, TDto>();
-        // As in Add, the update's outcome is projected or its errors are translated within one
-        // awaited chain.
+        // The route id names the record, whatever id the body carries. As in Add, the update's
+        // outcome is projected or its errors are translated within one awaited chain.
+        dto.Id = id;
         return ErrorOrOkResponse(await _repository.Update(mapper.Build(dto))
             .Then(mapper.Project)
             .Else(errors => errors
