@@ -75,7 +75,7 @@ public abstract class StandInTerminal : IDisposable
         /// <summary>
         /// Reads the next message, or null once the peer has closed. A frame's check byte is
         /// verified (a wrong one is answered with NACK and skipped); the driver's HANDSHAKE frame
-        /// and its two-byte NACK carry none.
+        /// carries none.
         /// </summary>
         public async Task<Message?> Read()
         {
@@ -90,7 +90,7 @@ public abstract class StandInTerminal : IDisposable
                     if (next < 0) return null;
                     bytes.Add((byte)next);
                 }
-                if (first == ACK) await ReadByte();
+                if (first is ACK or NACK) await ReadByte();
                 if (first != STX) return new Message((byte)first, null);
                 var text = Encoding.UTF8.GetString(bytes.ToArray(), 1, bytes.Count - 2);
                 if (text == "HANDSHAKE") return new Message(STX, text);

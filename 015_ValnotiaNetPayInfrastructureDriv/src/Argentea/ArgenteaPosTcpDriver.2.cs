@@ -115,7 +115,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                             // Extra lines are read only after the terminal ACKs the request; if no
                             // ACK arrives, ExtraLines stays unset.
                             var viewredResult = await ReceiveMessageAsync<bool>(ReadAck, e => false, 3);
-                            if (!viewredResult.IsError)
+                            if (!viewredResult.IsError && viewredResult.Value)
                             {
                                 // Any exception while reading or parsing the extra lines is only
                                 // logged, so the payment response is still returned, possibly

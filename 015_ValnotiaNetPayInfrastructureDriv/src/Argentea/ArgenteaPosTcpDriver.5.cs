@@ -702,12 +702,14 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     {
         try
         {
-            // The NACK is two bytes, unlike the three-byte ACK. Exceptions are logged and
-            // swallowed, so the catch blocks that call this still reach their return.
+            // The NACK is three bytes, like the ACK, and the same three that CheckNack expects.
+            // Exceptions are logged and swallowed, so the catch blocks that call this still reach
+            // their return.
             var nack = new byte[]
             {
                 0x15, // NACK control character
-                0x03 // End of transmission
+                0x03, // End of transmission
+                0x69 // Check byte
             };
             
             await WriteAsync(nack, 0, nack.Length);
@@ -760,10 +762,10 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             var sentExtraMessages = await SendQuatarenExtraMessagesAsync(_.AdditionalInfo);
             if (sentExtraMessages)
             {
-                // This is one read with a three-byte buffer. Because ReadAck reports a NACK as
-                // false rather than an error, the extra lines are read after a NACK too.
+                // This is one read with a three-byte buffer. ReadAck reports a NACK as false rather
+                // than an error, so the extra lines are read only when it reads true.
                 var sentAck = await ReceiveMessageAsync(ReadAck, _ => false, 3);
-                if (sentAck.IsError == false)
+                if (sentAck.IsError == false && sentAck.Value)
                 {
                     try
                     {

@@ -26,7 +26,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // The extra lines are read only if sending succeeded and an acknowledgement arrived
             // within 3 tries.
             if (await SendQuatarenExtraMessagesAsync(response.AdditionalInfo)
-                && !(await ReceiveMessageAsync<bool>(ReadAck, _ => false, 3)).IsError)
+                && (await ReceiveMessageAsync<bool>(ReadAck, _ => false, 3)) is { IsError: false, Value: true })
             {
                 // A parsing or receive exception is only logged, so the response is still
                 // returned, without ExtraLines being set.
