@@ -12,7 +12,7 @@ using Valnotia.Net.Pay.Domain.Responses;
 
 namespace Valnotia.Net.Pay.Application.Dtos;
 
-public class TransactionDto : EntityDto<string, TransactionDto>
+public class TransactionDto : EntityDto<string, TransactionDto>, IEntityDto<string, TransactionDto>
 {
     public string? ZTUid { get; set; }
     /// <summary>
@@ -49,8 +49,9 @@ public class TransactionDto : EntityDto<string, TransactionDto>
     public string? ProviderName { get; set; }
     public string? AdditionalInfo { get; set; }
     /// <summary>
-    /// Hides the base entity's Id with a nullable one. TransactionMapper reads and writes this
-    /// property, and a null value makes building generate a new Ulid.
+    /// Hides the base entity's Id with a nullable one, which is also the IEntityDto Id (so the
+    /// route id that an update sets reaches it). TransactionMapper reads and writes this property,
+    /// and a null value makes building generate a new Ulid.
     /// </summary>
     public new string? Id { get; set; }
     /// <summary>
