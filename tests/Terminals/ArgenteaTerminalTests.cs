@@ -1,9 +1,10 @@
 /*
  * The Argentea driver's jobs that the HTTP API tests (tests/Pay) do not run, from its public
  * methods over TCP against the stand-in terminal started on free loopback ports: loyalty card,
- * alternative channel and meal ticket payments and refunds, and a refused connection; and the
- * closure and totals exchanges that read message after message, against a terminal scripted here
- * that announces a second message and then sends none.
+ * alternative channel and meal ticket payments and refunds, and a refused connection; and, against
+ * a terminal scripted here, the closure and totals exchanges that read message after message when
+ * a second message is announced and never sent, and a payment whose connection the terminal closes
+ * after acknowledging the request.
  */
 using System.Net;
 using System.Net.Sockets;
@@ -81,7 +82,8 @@ public sealed class ArgenteaTerminalTests : IDisposable
     [Theory(Timeout = 20000)]
     [InlineData("0C")]
     [InlineData("1T")]
-    public async Task A_report_message_that_never_comes_gives_an_error(string command)
+    [InlineData("0P")]
+    public async Task A_reply_that_never_comes_gives_an_error(string command)
     {
         using var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -94,11 +96,17 @@ public sealed class ArgenteaTerminalTests : IDisposable
             var link = new StandInTerminal.Link(client.GetStream());
             await link.Read();
             await link.Ack();
+            if (command == "0P") return;
             await link.Frame($"12345678{command}OK{1250:D16}10000");
             while (await link.Read() != null) { }
         });
 
-        var failed = command == "0C" ? (await driver.SendClosureRequestAsync("12345678")).IsError : (await driver.SendTotalsRequestAsync("12345678")).IsError;
+        var failed = command switch
+        {
+            "0C" => (await driver.SendClosureRequestAsync("12345678")).IsError,
+            "1T" => (await driver.SendTotalsRequestAsync("12345678")).IsError,
+            _ => (await driver.Payment(new ArgenteaPaymentRequest { TerminalId = "12345678", Value = 100, PaymentType = PosPaymentType.Debit }, false)).IsError
+        };
 
         Assert.True(failed);
     }

@@ -1,8 +1,11 @@
 /*
  * The Ingenico 17 driver's paths that the HTTP API tests (tests/Pay), which run its payment,
- * refund and cancel against the stand-in terminal, do not reach: a refused connection, and a
- * payment after a pre-authorisation on the same driver.
+ * refund and cancel against the stand-in terminal, do not reach: a refused connection, one that the
+ * terminal closes after reading the request, and a payment after a pre-authorisation on the same
+ * driver.
  */
+using System.Net;
+using System.Net.Sockets;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico.Requests;
 using Valnotia.Net.Pay.Tests.Host;
@@ -12,10 +15,22 @@ namespace Valnotia.Net.Pay.Tests.Terminals;
 
 public sealed class IngenicoTerminalTests
 {
-    [Fact(Timeout = 20000)]
-    public async Task A_terminal_refusing_the_connection_gives_an_error()
+    [Theory(Timeout = 20000)]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task A_terminal_refusing_or_closing_the_connection_gives_an_error(bool accepts)
     {
-        using var driver = new Ingenico17PosTcpDriver(ArgenteaTerminalTests.Config([TestHost.FreePort(), 0, 0, 0, 0]));
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        if (accepts)
+        {
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                using var client = await listener.AcceptTcpClientAsync();
+                await new StandInTerminal.Link(client.GetStream()).Read();
+            });
+        }
+        using var driver = new Ingenico17PosTcpDriver(ArgenteaTerminalTests.Config([accepts ? ((IPEndPoint)listener.LocalEndpoint).Port : TestHost.FreePort(), 0, 0, 0, 0]));
 
         Assert.True((await driver.Payment(new Ingenico17PaymentRequest { TerminalId = "87654321", CashierId = "01", Value = 100 }, false)).IsError);
     }

@@ -606,11 +606,12 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             var buffer = new byte[bufferSize ?? BufferSize];
             var read = await ReadAsync(buffer, 0);
 
-            // A read error short-circuits Then and ends the loop with that error. Otherwise the
-            // loop repeats while loopCondition holds for the parsed value, so a condition of _ =>
-            // false means exactly one read.
+            // A read error, or a read of no bytes (the terminal has closed the connection),
+            // ends the loop with an error. Otherwise the loop repeats while loopCondition holds
+            // for the parsed value, so a condition of _ => false means exactly one read.
             response = read.Then(data =>
             {
+                if (data == 0) return Error.Failure("General.Failure", "Connection closed by the terminal");
                 messageBuffer.AddRange(buffer.Take(data));
                 return handler(messageBuffer.ToArray());
             });

@@ -360,8 +360,9 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
             var buffer = new byte[bufferSize ?? base.BufferSize];
             var readResult = await base.ReadAsync(buffer);
             // The handler receives the whole buffer rather than the read result, so its length
-            // check sees the buffer size. A read error skips the handler and ends the loop.
-            result = readResult.Then(data => handler.Invoke(buffer));
+            // check sees the buffer size. A read error, or a read of no bytes (the terminal has
+            // closed the connection), skips the handler and ends the loop with an error.
+            result = readResult.Then(data => data == 0 ? Error.Failure("General.Failure", "Connection closed by the terminal") : handler.Invoke(buffer));
         }
         while (!result.IsError && loopCondition.Invoke(result.Value));
 
