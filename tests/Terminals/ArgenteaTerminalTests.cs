@@ -1,8 +1,13 @@
 /*
  * The Argentea driver's jobs that the HTTP API tests (tests/Pay) do not run, from its public
  * methods over TCP against the stand-in terminal started on free loopback ports: loyalty card,
- * alternative channel and meal ticket payments and refunds, and a refused connection.
+ * alternative channel and meal ticket payments and refunds, and a refused connection; and, against
+ * a terminal scripted here, the closure and totals exchanges that read message after message when
+ * a second message is announced and never sent, and a payment whose connection the terminal closes
+ * after acknowledging the request.
  */
+using System.Net;
+using System.Net.Sockets;
 using Valnotia.Net.Pay.Drivers.Base.Enums;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea;
 using Valnotia.Net.Pay.Infrastructure.Drivers.Argentea.Requests;
@@ -42,8 +47,8 @@ public sealed class ArgenteaTerminalTests : IDisposable
         Assert.True(r.Success);
         Assert.Equal(2000, r.Value);
         Assert.Contains($"AUT. N.: {r.HostAuthCode}", r.Receipt);
-        Assert.Equal(2, r.ExtraLines!.Count);
-        Assert.Equal(Domain.Responses.ExtraLineType.DoubleHeight, r.ExtraLines![1].Type);
+        Assert.Equal(["GRAZIE PER LA SPESA", "", "PUNTI CARTA: 19"], r.ExtraLines!.Select(l => l.Line));
+        Assert.Equal(Domain.Responses.ExtraLineType.DoubleHeight, r.ExtraLines![2].Type);
     }
 
     [Fact(Timeout = 20000)]
@@ -72,6 +77,38 @@ public sealed class ArgenteaTerminalTests : IDisposable
         var ticket = (await _driver.Refund(new ArgenteaRefundRequest { Value = 300, PaymentType = PosPaymentType.Ticket })).Value;
         Assert.True(ticket.Success);
         Assert.Contains("BUONI PASTO STORNO\nIMPORTO EUR 3,00", ticket.Receipt);
+    }
+
+    [Theory(Timeout = 20000)]
+    [InlineData("0C")]
+    [InlineData("1T")]
+    [InlineData("0P")]
+    public async Task A_reply_that_never_comes_gives_an_error(string command)
+    {
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var config = Config([((IPEndPoint)listener.LocalEndpoint).Port, 0, 0, 0, 0]);
+        config.ReadTimeout = 500;
+        using var driver = new ArgenteaPosTcpDriver(config);
+        _ = Task.Run(async () =>
+        {
+            using var client = await listener.AcceptTcpClientAsync();
+            var link = new StandInTerminal.Link(client.GetStream());
+            await link.Read();
+            await link.Ack();
+            if (command == "0P") return;
+            await link.Frame($"12345678{command}OK{1250:D16}10000");
+            while (await link.Read() != null) { }
+        });
+
+        var failed = command switch
+        {
+            "0C" => (await driver.SendClosureRequestAsync("12345678")).IsError,
+            "1T" => (await driver.SendTotalsRequestAsync("12345678")).IsError,
+            _ => (await driver.Payment(new ArgenteaPaymentRequest { TerminalId = "12345678", Value = 100, PaymentType = PosPaymentType.Debit }, false)).IsError
+        };
+
+        Assert.True(failed);
     }
 
     [Fact(Timeout = 20000)]

@@ -115,7 +115,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                             // Extra lines are read only after the terminal ACKs the request; if no
                             // ACK arrives, ExtraLines stays unset.
                             var viewredResult = await ReceiveMessageAsync<bool>(ReadAck, e => false, 3);
-                            if (!viewredResult.IsError)
+                            if (!viewredResult.IsError && viewredResult.Value)
                             {
                                 // Any exception while reading or parsing the extra lines is only
                                 // logged, so the payment response is still returned, possibly
@@ -135,7 +135,9 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                                 // anything else Normal. Only 1, 2 and 9 are stripped,
                                                 // so "1Card refused" becomes a DoubleHeight line "Card
                                                 // refused", while "0Hello" stays "0Hello" as Normal.
-                                                var firstChar = e.Substring(0, 1);
+                                                // An empty line has no flag and stays an empty Normal
+                                                // line.
+                                                var firstChar = e.Substring(0, Math.Min(1, e.Length));
                                                 var line = new List<string>(3) { "1", "2", "9" }.Contains(firstChar)
                                                     ? e.Substring(1)
                                                     : e;

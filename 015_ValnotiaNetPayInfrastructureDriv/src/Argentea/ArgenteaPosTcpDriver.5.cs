@@ -606,11 +606,12 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             var buffer = new byte[bufferSize ?? BufferSize];
             var read = await ReadAsync(buffer, 0);
 
-            // A read error short-circuits Then and ends the loop with that error. Otherwise the
-            // loop repeats while loopCondition holds for the parsed value, so a condition of _ =>
-            // false means exactly one read.
+            // A read error, or a read of no bytes (the terminal has closed the connection),
+            // ends the loop with an error. Otherwise the loop repeats while loopCondition holds
+            // for the parsed value, so a condition of _ => false means exactly one read.
             response = read.Then(data =>
             {
+                if (data == 0) return Error.Failure("General.Failure", "Connection closed by the terminal");
                 messageBuffer.AddRange(buffer.Take(data));
                 return handler(messageBuffer.ToArray());
             });
@@ -702,12 +703,14 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     {
         try
         {
-            // The NACK is two bytes, unlike the three-byte ACK. Exceptions are logged and
-            // swallowed, so the catch blocks that call this still reach their return.
+            // The NACK is three bytes, like the ACK, and the same three that CheckNack expects.
+            // Exceptions are logged and swallowed, so the catch blocks that call this still reach
+            // their return.
             var nack = new byte[]
             {
                 0x15, // NACK control character
-                0x03 // End of transmission
+                0x03, // End of transmission
+                0x69 // Check byte
             };
             
             await WriteAsync(nack, 0, nack.Length);
@@ -760,17 +763,18 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             var sentExtraMessages = await SendQuatarenExtraMessagesAsync(_.AdditionalInfo);
             if (sentExtraMessages)
             {
-                // This is one read with a three-byte buffer. Because ReadAck reports a NACK as
-                // false rather than an error, the extra lines are read after a NACK too.
+                // This is one read with a three-byte buffer. ReadAck reports a NACK as false rather
+                // than an error, so the extra lines are read only when it reads true.
                 var sentAck = await ReceiveMessageAsync(ReadAck, _ => false, 3);
-                if (sentAck.IsError == false)
+                if (sentAck.IsError == false && sentAck.Value)
                 {
                     try
                     {
                         // A single read is split on newlines, and the first char of each line
                         // picks its type: 0 Normal, 1 DoubleHeight, 2 Condensed, 9 BarCode, anything
                         // else Normal. The prefix is stripped only for 1, 2 and 9, so 1TOTAL becomes
-                        // DoubleHeight TOTAL while 0TITLE stays 0TITLE as Normal.
+                        // DoubleHeight TOTAL while 0TITLE stays 0TITLE as Normal. An empty line has
+                        // no type char and stays an empty Normal line.
                         await ReceiveMessageAsync<bool>(data =>
                             {
                                 var result = Encoding.UTF8.GetString(data);
@@ -779,7 +783,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                     .Select(e =>
                                     {
                                         var extraLineTypeChar = new List<string>(3) { "1", "2", "9" };
-                                        var prevChar = e.Substring(0, 1);
+                                        var prevChar = e.Substring(0, Math.Min(1, e.Length));
                                         var line = extraLineTypeChar.Contains(prevChar) ? e.Substring(1) : e;
                                         var type = prevChar switch
                                         {

@@ -213,11 +213,13 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
         var response = (ErrorOr<IPreAuthPaymentResponse>)Error.Failure("General.Failure", "pre authorization payment failed");
 
         //Configura el puerto de pre autorizacion (const.DeviceConnectionConstants.TcpPreAuthPort) y abre la conexion
+        var port = Config.Port;
         Config.Port = (Config as PosTcpDriverConfig)!.PreAuthPort;
-        // Config.Port now holds PreAuthPort, and nothing here restores it. The cast above throws
-        // NullReferenceException if Config is not a PosTcpDriverConfig.
+        // Config.Port holds PreAuthPort until the connection is closed, then gets its former value
+        // back. The cast above throws NullReferenceException if Config is not a PosTcpDriverConfig.
         await Open();
         await Close();
+        Config.Port = port;
 
         return response;
     }
@@ -358,8 +360,9 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
             var buffer = new byte[bufferSize ?? base.BufferSize];
             var readResult = await base.ReadAsync(buffer);
             // The handler receives the whole buffer rather than the read result, so its length
-            // check sees the buffer size. A read error skips the handler and ends the loop.
-            result = readResult.Then(data => handler.Invoke(buffer));
+            // check sees the buffer size. A read error, or a read of no bytes (the terminal has
+            // closed the connection), skips the handler and ends the loop with an error.
+            result = readResult.Then(data => data == 0 ? Error.Failure("General.Failure", "Connection closed by the terminal") : handler.Invoke(buffer));
         }
         while (!result.IsError && loopCondition.Invoke(result.Value));
 
@@ -367,10 +370,9 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
     }
 
     /// <summary>
-    /// Takes the last STX before the first ETX that follows it, then returns the bytes after STX up
-    /// to two before ETX. For example, STX at 0 and ETX at 10 give Skip(1).Take(8), so the bytes at
-    /// 1 to 8 are returned and the byte at 9 is not. With no ETX after an STX, the count is
-    /// negative and the result is empty.
+    /// Takes the last STX before the first ETX that follows it, then returns the bytes strictly
+    /// between them. For example, STX at 0 and ETX at 10 give Skip(1).Take(9), so the bytes at 1 to
+    /// 9 are returned. With no ETX after an STX, the count is negative and the result is empty.
     /// </summary>
     private static byte[] ReadBody(byte[] data)
     {
@@ -385,7 +387,7 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
         }
 
         // Extract the interior
-        return data.Skip(inicio + 1).Take(fin - inicio - 2).ToArray();
+        return data.Skip(inicio + 1).Take(fin - inicio - 1).ToArray();
     }
 
     /// <summary>
