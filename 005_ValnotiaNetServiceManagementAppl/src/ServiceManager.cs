@@ -313,6 +313,15 @@ public class ServiceManager : IServiceManager, IAsyncDisposable
             _logger.LogInformation("Attempting to start service's worker loop {ServiceId}...", serviceId);
             try
             {
+                // Any restart counter and pending timer are cleared on every call, including one
+                // made from a restart timer callback. This happens before the start is queued, so
+                // the restart that a service faulting at once schedules is not cancelled here.
+                if (_restartAttempts.TryRemove(serviceId, out int attemptsMade))
+                {
+                    _logger.LogDebug("Restart attempts counter reset for service {ServiceId} after start command.", serviceId);
+                }
+                CancelAndRemoveActiveRestartTimer(serviceId);
+
                 // StartAsync runs on a LongRunning task whose result is not awaited, so Success
                 // means only that the start was queued. Exceptions thrown later by StartAsync do
                 // not reach the catch below.
@@ -324,14 +333,6 @@ public class ServiceManager : IServiceManager, IAsyncDisposable
                 ).Unwrap();
 
                 _logger.LogInformation("StartAsync command successfully processed for service {ServiceId}.", serviceId);
-
-                // Any restart counter and pending timer are cleared on every successful call,
-                // including one made from a restart timer callback.
-                if (_restartAttempts.TryRemove(serviceId, out int attemptsMade))
-                {
-                    _logger.LogDebug("Restart attempts counter reset for service {ServiceId} after start command.", serviceId);
-                }
-                CancelAndRemoveActiveRestartTimer(serviceId);
 
                 return ErrorOr.Result.Success;
             }

@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using ErrorOr;
 using Microsoft.Extensions.Hosting;
 using WatsonWebserver.Core;
@@ -31,11 +30,11 @@ public class EchoController : ApiController
     }
 }
 
-/// <summary>Counts the stops ZHost gives it.</summary>
+/// <summary>Counts the starts and stops ZHost gives it.</summary>
 public class CountingHostedService : IHostedService
 {
-    public int Stops;
-    public Task StartAsync(CancellationToken cancellationToken) => Task.CompletedTask;
+    public int Starts, Stops;
+    public Task StartAsync(CancellationToken cancellationToken) => Task.FromResult(Interlocked.Increment(ref Starts));
     public Task StopAsync(CancellationToken cancellationToken) => Task.FromResult(Interlocked.Increment(ref Stops));
 }
 
@@ -124,23 +123,17 @@ public class WebHostTests
     [Fact]
     public async Task ZHost_whose_server_cannot_start_stops_the_hosted_services_it_started()
     {
-        _ = TestHost.Client;
-        var taken = new TcpListener(IPAddress.Loopback, 0);
-        taken.Start();
-        try
-        {
-            var stops = TestHost.HostedService.Stops;
-            var host = new ZHost(new WebHostBuilder(new WebserverSettings("127.0.0.1", ((IPEndPoint)taken.LocalEndpoint).Port)));
-            host.Run();
-            for (var i = 0; i < 100 && TestHost.HostedService.Stops == stops; i++) await Task.Delay(50);
+        // The test host already serves on its port, so a second server there cannot start. The
+        // failed start may come before or after Run starts the service; either way none is left
+        // running.
+        var (starts, stops) = (TestHost.HostedService.Starts, TestHost.HostedService.Stops);
+        var host = new ZHost(new WebHostBuilder(new WebserverSettings("127.0.0.1", TestHost.Client.BaseAddress!.Port)));
+        host.Run();
+        int Running() => TestHost.HostedService.Starts - starts - (TestHost.HostedService.Stops - stops);
+        for (var i = 0; i < 100 && (host.Status != ZHostServiceStatus.STOPPED || Running() != 0); i++) await Task.Delay(50);
 
-            Assert.Equal(ZHostServiceStatus.STOPPED, host.Status);
-            Assert.Equal(stops + 1, TestHost.HostedService.Stops);
-        }
-        finally
-        {
-            taken.Stop();
-        }
+        Assert.Equal(ZHostServiceStatus.STOPPED, host.Status);
+        Assert.Equal(0, Running());
     }
 
     private static void AssertForbidden(ErrorOr<ZHostServiceStatus> result, string code)
