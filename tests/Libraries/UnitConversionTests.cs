@@ -33,7 +33,7 @@ public class UnitConversionTests
         foreach (var unit in Enum.GetValues<Unit>())
         {
             Assert.Equal(unit, unit.StringKey().ParseUnit());
-            Assert.Equal(unit.GetUnitType(), unit.FindSmallestUnit().GetUnitType());
+            Assert.Equal(unit.GetUnitType(), unit.NextSmallerUnit().GetUnitType());
             Assert.NotEmpty(unit.StringValue());
         }
         Assert.Equal(Unit.Each, "EA".ParseUnit());

@@ -19,23 +19,23 @@ public static class DateTimeExtensions
 		// Month and day packed into one number, month plus day/100: 15 July gives 7.15, not below
 		// 6.21 but below 9.23, so summer (1); 31 December gives 12.31, winter (3), which wraps
 		// over the year end, hence the two-sided test.
-		var day = dt.Month + dt.Day / 100.0;
-		if (day < 3.21 || day >= 12.22)
+		var monthDay = dt.Month + dt.Day / 100.0;
+		if (monthDay < 3.21 || monthDay >= 12.22)
 			return 3;
-		if (day < 6.21)
+		if (monthDay < 6.21)
 			return 0;
-		if (day < 9.23)
+		if (monthDay < 9.23)
 			return 1;
 		return 2;
 	}
 	public static int Season(this DateTimeOffset dt)
 	{
-		var day = dt.Month + dt.Day / 100.0;
-		if (day < 3.21 || day >= 12.22)
+		var monthDay = dt.Month + dt.Day / 100.0;
+		if (monthDay < 3.21 || monthDay >= 12.22)
 			return 3;
-		if (day < 6.21)
+		if (monthDay < 6.21)
 			return 0;
-		if (day < 9.23)
+		if (monthDay < 9.23)
 			return 1;
 		return 2;
 	}
@@ -200,12 +200,12 @@ public static class DateTimeExtensions
 	// 3 winter (inverno)
 	public static int Season(this DateOnly dt)
 	{
-		var day = dt.Month + dt.Day / 100.0;
-		if (day < 3.21 || day >= 12.22)
+		var monthDay = dt.Month + dt.Day / 100.0;
+		if (monthDay < 3.21 || monthDay >= 12.22)
 			return 3;
-		if (day < 6.21)
+		if (monthDay < 6.21)
 			return 0;
-		if (day < 9.23)
+		if (monthDay < 9.23)
 			return 1;
 		return 2;
 	}

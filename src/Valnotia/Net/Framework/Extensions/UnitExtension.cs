@@ -3,7 +3,7 @@
  * its kind's base unit plus a short code and a display name. ParseUnit and StringKey map between
  * units and their short codes in opposite directions. ConvertToBase and ConvertToSmallest turn a
  * Measure into its base unit or into a whole amount of a smaller unit. All of them rely on
- * GetUnitType, ConversionFactor and FindSmallestUnit agreeing on the same groups of units.
+ * GetUnitType, ConversionFactor and NextSmallerUnit agreeing on the same groups of units.
  */
 using Valnotia.Net.Framework.Enums;
 
@@ -453,7 +453,7 @@ public static class UnitExtension
     /// Milligram, Milliliter, Minute, Centimeter and every unit without a listed step map to
     /// themselves, and ConvertToSmallest stops when that happens.
     /// </summary>
-    public static Unit FindSmallestUnit(this Unit unit)
+    public static Unit NextSmallerUnit(this Unit unit)
     {
         return unit switch
         {
@@ -486,7 +486,7 @@ public static class UnitExtension
     /// </summary>
     public static Measure ConvertToSmallest(this Measure measure)
     {
-        var smallest = measure.Unit.FindSmallestUnit();
+        var smallerUnit = measure.Unit.NextSmallerUnit();
 
         // Stops the recursion. Units that cannot be converted (counts of items) return untouched.
         // Whole values and units with no smaller step return at once. At the bottom unit a
@@ -496,7 +496,7 @@ public static class UnitExtension
         {
             return measure;
         }
-        if (measure.Value % 1 is 0 || smallest == measure.Unit)
+        if (measure.Value % 1 is 0 || smallerUnit == measure.Unit)
         {
             return measure with { Value = measure.IntValue };
         }
@@ -510,7 +510,7 @@ public static class UnitExtension
         // Each call moves one step closer to the bottom unit, where the stop test above must
         // succeed. The quotient is rounded to 20 decimals, so a repeating factor such as Hour's
         // 1/24 still gives whole values (0.5 day is 12 hours, not 11.999...).
-        return (baseMeasure with { Value = Math.Round(baseMeasure.Value / smallest.ConversionFactor(), 20), Unit = smallest })
+        return (baseMeasure with { Value = Math.Round(baseMeasure.Value / smallerUnit.ConversionFactor(), 20), Unit = smallerUnit })
             .ConvertToSmallest();
     }
 }
