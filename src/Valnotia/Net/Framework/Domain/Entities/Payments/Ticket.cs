@@ -10,9 +10,9 @@ public struct Ticket
 {
     public int Denomination { get; set; }
     public int Quantity { get; set; }
-    public Ticket(int size, int quantity)
+    public Ticket(int denomination, int quantity)
     {
-        Denomination = size;
+        Denomination = denomination;
         Quantity = quantity;
     }
 
@@ -22,7 +22,7 @@ public struct Ticket
     }
     /// <summary>
     /// The text puts the quantity first, so "3|500" gives Quantity 3 and Denomination 500; the
-    /// parts are swapped to fit the constructor's (size, quantity) order. Fewer than two parts or
+    /// parts are swapped to fit the constructor's (denomination, quantity) order. Fewer than two parts or
     /// non-numeric text throws, and any part past the second is ignored.
     /// </summary>
     public static Ticket FromString(string ticket)
