@@ -57,27 +57,27 @@ namespace Valnotia.CleanCore.Application.Services.QueryValidator
             }
 
             // Get the declaring type of the member.
-            Type typeDefinition = node.Member.DeclaringType;
+            Type declaringType = node.Member.DeclaringType;
 
             // Check if the type is allowed.
-            if (typeDefinition == null || !this._rules.AllowedTypes.Contains(typeDefinition))
+            if (declaringType == null || !this._rules.AllowedTypes.Contains(declaringType))
             {
-                this._errors.Add(CleanCoreErrors.QueryOnTypeNotAllowedError(typeDefinition?.Name ?? string.Empty));
+                this._errors.Add(CleanCoreErrors.QueryOnTypeNotAllowedError(declaringType?.Name ?? string.Empty));
             }
             else
             {
                 // If the type is allowed, check the allowed properties for that type.
-                if (this._rules.AllowedProperties.TryGetValue(typeDefinition, out HashSet<string> allowedPropsForType))
+                if (this._rules.AllowedProperties.TryGetValue(declaringType, out HashSet<string> allowedPropsForType))
                 {
                     if (!allowedPropsForType.Contains(node.Member.Name))
                     {
-                        this._errors.Add(CleanCoreErrors.QueryAccessToPropertyNotAllowedError(node.Member.Name, typeDefinition.Name));
+                        this._errors.Add(CleanCoreErrors.QueryAccessToPropertyNotAllowedError(node.Member.Name, declaringType.Name));
                     }
                 }
                 else
                 {
                     // No rules defined for the actual type; deny access by default.
-                    this._errors.Add(CleanCoreErrors.QueryAccessToPropertyNotAllowedError(node.Member.Name, typeDefinition.Name));
+                    this._errors.Add(CleanCoreErrors.QueryAccessToPropertyNotAllowedError(node.Member.Name, declaringType.Name));
                 }
             }
 

@@ -70,8 +70,7 @@ public class SecureQueryable<TId, TEntity> : ISecureQueryable<TId, TEntity>
         {
             return _accumulatedErrors;
         }
-        var result = await operation(_currentQuery);
-        return result;
+        return await operation(_currentQuery);
     }
 
     /// <summary>
