@@ -301,9 +301,7 @@ public class ServiceManager : IServiceManager, IAsyncDisposable
         // the result. The snapshot keys are unique, so ToDictionary cannot meet a duplicate.
         var statusTasks = _services.ToArray().Select(GetServiceStatusAsync);
         var results = await Task.WhenAll(statusTasks);
-        var statuses = results.ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
-
-        return statuses;
+        return results.ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
     }
 
     public async Task<ErrorOr<Success>> StartServiceAsync(string serviceId, CancellationToken cancellationToken = default)
