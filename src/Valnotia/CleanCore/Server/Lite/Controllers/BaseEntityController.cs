@@ -151,11 +151,11 @@ public abstract class BaseEntityController<TId, TEntity, TDto> : ApiController
     var mapper = _mapperResolver.GetMapper<TEntity, TDto>();
     // The DTO becomes an entity before the command is sent, so the command handler never sees the
     // transfer type.
-    TEntity tEntity = mapper.Build(dto);
+    TEntity entity = mapper.Build(dto);
     // Then here continues the awaited command result, so the DTO is built only when creation
     // succeeded.
     ErrorOr<TDto> response = await _sender
-      .Send(new CreateEntityCommand<TId, TEntity>(tEntity))
+      .Send(new CreateEntityCommand<TId, TEntity>(entity))
       .Then(mapper.Project);
     return ErrorOrOkResponse(response);
   }
@@ -186,16 +186,16 @@ public abstract class BaseEntityController<TId, TEntity, TDto> : ApiController
   public virtual async Task<ActionResult<TDto>> Upsert([FromBody] TDto dto)
   {
     var mapper = _mapperResolver.GetMapper<TEntity, TDto>();
-    TEntity tEntity = mapper.Build(dto);
+    TEntity entity = mapper.Build(dto);
 
     // An id equal to default(TId) picks create, otherwise update: for an int key, 0 creates a
     // record and 42 updates record 42, for a Guid key, Guid.Empty creates one, and for a string
     // key, a missing (null) id creates one.
-    ErrorOr<TEntity> response = EqualityComparer<TId>.Default.Equals(tEntity.Id, default)
+    ErrorOr<TEntity> response = EqualityComparer<TId>.Default.Equals(entity.Id, default)
       ? await _sender
-        .Send(new CreateEntityCommand<TId, TEntity>(tEntity))
+        .Send(new CreateEntityCommand<TId, TEntity>(entity))
       : await _sender
-        .Send(new ModifyEntityCommand<TId, TEntity>(tEntity));
+        .Send(new ModifyEntityCommand<TId, TEntity>(entity));
 
     return ErrorOrOkResponse(response.Then(mapper.Project));
   }
@@ -212,10 +212,10 @@ public abstract class BaseEntityController<TId, TEntity, TDto> : ApiController
     var mapper = _mapperResolver.GetMapper<TEntity, TDto>();
     // Select is lazy, so Build runs for each DTO only when the sync handler enumerates this
     // sequence, and again on every further enumeration.
-    var tEntities = dtos.Select(dto => mapper.Build(dto));
+    var entities = dtos.Select(dto => mapper.Build(dto));
 
     ErrorOr<IEnumerable<TEntity>> results = await _sender
-      .Send(new UpsertManyEntityCommand<TId, TEntity>(tEntities));
+      .Send(new UpsertManyEntityCommand<TId, TEntity>(entities));
     // The projection is also lazy, so each record is turned into a DTO only when the result is
     // enumerated, after the command has finished.
     return ErrorOrOkResponse(results.Then(records => records.Select(record => mapper.Project(record))));

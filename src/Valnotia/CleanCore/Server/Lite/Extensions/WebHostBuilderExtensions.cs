@@ -172,8 +172,7 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
             // Without a scope or a registration the result is null, since GetService does not
             // throw.
             var serviceProvider = HostServiceContext.Current.GetRequestScope(ctx.Request.Source.IpAddress)?.ServiceProvider;
-            var service = serviceProvider?.GetService(paramType);
-            return service;
+            return serviceProvider?.GetService(paramType);
         }
 
         internal static ActionParameterInfo[] GetParametersInfo(this System.Reflection.MethodInfo method)
@@ -401,22 +400,22 @@ namespace Valnotia.CleanCore.Server.Lite.Extensions
                 {
                     // Binding runs inside the try, so conversion errors and missing required
                     // values become 400 responses.
-                    object? taskLike = method.Invoke(controller, context.ResolveMethodParameters(method));
-                    if (taskLike is Task task)
+                    object? returnValue = method.Invoke(controller, context.ResolveMethodParameters(method));
+                    if (returnValue is Task task)
                     {
                         await task;
                         // A public Result property, found by reflection on the runtime task type,
                         // supplies the value of a Task<T> action. A plain Task gives null.
-                        taskLike = method.ReturnType.IsGenericType ? task.GetType().GetProperty("Result")?.GetValue(task) : null;
+                        returnValue = method.ReturnType.IsGenericType ? task.GetType().GetProperty("Result")?.GetValue(task) : null;
                     }
 
-                    if (taskLike is Models.IActionResult result)
+                    if (returnValue is Models.IActionResult result)
                     {
                         return result;
                     }
                     // Any value that is not an IActionResult, null included, is wrapped in an Ok
                     // result.
-                    return Models.Results.Ok(taskLike!);
+                    return Models.Results.Ok(returnValue!);
                 }
                 catch (ArgumentException ex)
                 {

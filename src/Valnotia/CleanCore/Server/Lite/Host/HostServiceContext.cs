@@ -110,13 +110,13 @@ internal sealed class HostServiceContext
         if (appSettingsStream is not null)
         {
             using Stream appSettings = appSettingsStream;
-            var defaultConfigCfgSource = new ConfigurationBuilder()
+            var appSettingsConfiguration = new ConfigurationBuilder()
                 .AddJsonStream(appSettings)
                 .Build();
 
             // The stream is read in the constructor, so the settings are already loaded when the
             // constructor returns. Without an embedded file the configuration starts empty.
-            Configuration.AddConfiguration(defaultConfigCfgSource);
+            Configuration.AddConfiguration(appSettingsConfiguration);
         }
     }
 
