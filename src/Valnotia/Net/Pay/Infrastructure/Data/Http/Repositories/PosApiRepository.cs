@@ -60,13 +60,13 @@ public class PosApiRepository :
 
         // Any error, whether NotFound or Failure, collapses into an empty sequence, so callers
         // cannot tell a failed request from an empty list.
-        return result.MatchFirst<IEnumerable<Pos>>(result =>
+        return result.MatchFirst<IEnumerable<Pos>>(dtos =>
             {
-                List<Pos> result_ = new List<Pos>();
+                List<Pos> poses = new List<Pos>();
 
-                result_.AddRange(result.Select(mapper.Build));
+                poses.AddRange(dtos.Select(mapper.Build));
 
-                return result_;
+                return poses;
             },
              _ => Array.Empty<Pos>()
         );
