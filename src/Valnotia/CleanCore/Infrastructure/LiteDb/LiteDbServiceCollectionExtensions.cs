@@ -85,15 +85,15 @@ public static class LiteDbServiceCollectionExtensions
             // If ILogger<LiteDbFactory> cannot be built, GetRequiredService throws only at that
             // point.
             var logger = sp.GetRequiredService<ILogger<LiteDbFactory>>();
-            // Despite its name, this carries the whole options object, the same instance the name
+            // This carries the whole options object, the same instance the name
             // provider reads. The factory's summary therefore lists exactly the bindings the
             // provider will answer with.
-            var loggingOptions = sp.GetRequiredService<IOptions<LiteDbOptions>>();
+            var options = sp.GetRequiredService<IOptions<LiteDbOptions>>();
             // The closure captures applicationName, which becomes a folder under the per-user
             // application data root; for example "Notes" gives Valnotia/Notes/LiteData. The
             // singleton lifetime means one factory, and so one cache of open databases, per
             // container.
-            return new LiteDbFactory(applicationName, logger, loggingOptions);
+            return new LiteDbFactory(applicationName, logger, options);
         });
 
         // Returning the same collection lets further registrations chain after this call.

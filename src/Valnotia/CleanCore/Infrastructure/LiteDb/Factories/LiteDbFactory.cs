@@ -69,17 +69,17 @@ public class LiteDbFactory : ILiteDbFactory, IDisposable
         // --- Header ---
         sb.AppendLine();
         sb.AppendLine();
-        sb.AppendLine(new string('*', 80));
+        sb.AppendLine(new string('*', totalWidth));
         var headerText = "LiteDB Configuration Summary";
         // Centres the title in the 76-character content area. The title is 28 characters, so 48
         // spaces remain and 24 go on each side.
         var padding = (76 - headerText.Length) / 2;
-        var paddedHeader = new string(' ', padding);
+        var leftPadding = new string(' ', padding);
         // The right side takes whatever is left after the left padding, so an odd remainder still
         // adds up to exactly 76.
-        var paddedHeader2 = new string(' ', 76 - headerText.Length - padding);
-        sb.AppendLine($"* {paddedHeader}{headerText}{paddedHeader2} *");
-        sb.AppendLine(new string('*', 80));
+        var rightPadding = new string(' ', 76 - headerText.Length - padding);
+        sb.AppendLine($"* {leftPadding}{headerText}{rightPadding} *");
+        sb.AppendLine(new string('*', totalWidth));
 
         // --- Core Info Section ---
         AppendWrappedLine(sb, "Application Name:", applicationName, 23, totalWidth);
@@ -116,7 +116,7 @@ public class LiteDbFactory : ILiteDbFactory, IDisposable
         }
 
         // --- Footer ---
-        sb.AppendLine(new string('*', 80));
+        sb.AppendLine(new string('*', totalWidth));
         sb.AppendLine();
 
         this._logger.LogInformation(sb.ToString());

@@ -5,6 +5,7 @@
  * places relative names under its own base folder.
  */
 using Valnotia.CleanCore.Domain.Common;
+using Valnotia.CleanCore.Infrastructure.LiteDb.Data.DataSources;
 
 namespace Valnotia.CleanCore.Infrastructure.LiteDb.Options;
 
@@ -30,7 +31,7 @@ public class LiteDbOptions
     /// This filename will be resolved relative to the standard per-user application data folder in the current environment.
     /// (e.g., C:\Users\foo\AppData\Roaming\Valnotia\{ApplicationName}\LiteData on [Win], ~/.config/Valnotia/{ApplicationName}/LiteData on Linux, ).
     /// </remarks>
-    public string DefaultDatabaseName { get; set; } = "work.lite";
+    public string DefaultDatabaseName { get; set; } = LiteDbConstants.WorkDatabaseName;
 
     /// <summary>
     /// Gets or sets the filename (or relative path) for the internal synchronization queue database.

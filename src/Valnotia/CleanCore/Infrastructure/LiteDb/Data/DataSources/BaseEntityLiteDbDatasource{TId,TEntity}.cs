@@ -274,8 +274,7 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 			keyBuilder.Append($"_Ascending_{ascending ?? true}");
 		}
 
-		var key = keyBuilder.ToString();
-		return key;
+		return keyBuilder.ToString();
 	}
 
 	public virtual async Task<ErrorOr<TEntity>> Add(TEntity entity)
@@ -474,7 +473,7 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 	{
 		// Emit domain events for this entity
 		var events = entity.DomainEvents.ToList();
-		(entity as IEntity<TId, TEntity>)!.ClearDomainEvents();
+		entity.ClearDomainEvents();
 
 		foreach (var e in events)
 		{
@@ -505,7 +504,7 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 		// Clear domain events from context to avoid re-emission
 		foreach (var entity in entities)
 		{
-			(entity as IEntity<TId, TEntity>)!.ClearDomainEvents();
+			entity.ClearDomainEvents();
 		}
 
 		foreach (var e in events)
@@ -611,8 +610,7 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 			// an upsert.
 			if (item.IsError)
 			{
-				var addResult = await Add(entity);
-				return addResult;
+				return await Add(entity);
 			}
 
 			// The stored copy's Update is called with the incoming entity, and its result is what
@@ -656,7 +654,7 @@ public class BaseEntityLiteDbDatasource<TId, TEntity> :
 					.Then(e => e.Update(entity))
 					.ThenDoAsync(async e =>
 					{
-						(e as IEntity<TId, TEntity>)!.Modified("system");
+						e.Modified("system");
 
 						try
 						{

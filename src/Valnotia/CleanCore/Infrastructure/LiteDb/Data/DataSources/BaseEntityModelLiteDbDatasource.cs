@@ -354,9 +354,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
             keyBuilder.Append($"_Ascending_{ascending ?? true}");
         }
 
-        var key = keyBuilder.ToString();
-
-        return key;
+        return keyBuilder.ToString();
     }
 
     // -------------------------------
@@ -376,7 +374,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
                 // Side effects: Database insert
                 .Then(b =>
                 {
-                    ((IEntity)entity).Created(); // System modification
+                    entity.Created(); // System modification
 
                     // Generate ID if not provided
                     if (entity.Id is null)
@@ -413,7 +411,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
             return await FindById(id)
                 .ThenAsync(async entity =>
                 {
-                    ((IEntity)entity).Deleted(); // System modification
+                    entity.Deleted(); // System modification
 
                     // Soft delete rewrites the whole model with the DeletedAt value set by
                     // Deleted(); FindMany and FetchUpdatedSince then exclude it, but FindById
@@ -500,8 +498,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
             {
                 // Returns straight away, so the update-specific steps below never run for a new
                 // record.
-                var addResult = await Add(entity);
-                return addResult;
+                return await Add(entity);
             }
 
             if (itemResult.IsError)
@@ -650,7 +647,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
                 if (entity.Id is null)
                     entity.Id = entity.GenerateId();
 
-                ((IEntity)entity).Created(); // System modification
+                entity.Created(); // System modification
 
                 // Id is generated before Created() here, the reverse of Add's order.
                 models.Add(_toModel(entity));
@@ -709,7 +706,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
 
                 var entity = entityResult.Value;
 
-                ((IEntity)entity).Deleted(); // System modification
+                entity.Deleted(); // System modification
 
                 // Same split as the single Delete: soft delete rewrites the model with DeletedAt
                 // set, hard delete removes the document by its string key.
@@ -758,7 +755,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
         // Get events from entity
         var events = ((ITrackableEntity)entity).DomainEvents.ToList();
 
-        ((IEntity)entity).ClearDomainEvents();
+        entity.ClearDomainEvents();
 
         // Publish events (SideEffect: Event Emission)
         // ⚠️ This part isn't transactional with LiteDB.
@@ -800,7 +797,7 @@ public abstract class BaseEntityModelLiteDbDatasource<TId, TEntity, TModel>
 
         // Clear all events at once
         foreach (var entity in entities)
-            ((IEntity)entity).ClearDomainEvents();
+            entity.ClearDomainEvents();
 
         // Events keep entity order: all of the first entity's events, then the second's, and so
         // on.
