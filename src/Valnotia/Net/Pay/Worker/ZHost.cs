@@ -11,7 +11,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using WatsonWebserver.Core;
 using WatsonWebserver.Lite.Extensions.HostBuilderExtension;
-using HostBuilder = WatsonWebserver.Lite.Extensions.HostBuilderExtension.HostBuilder;
 using Valnotia.CleanCore.Server.Lite.Host;
 
 namespace Valnotia.Net.Pay.Worker;
@@ -86,7 +85,7 @@ public class ZHost : IZHost
     {
         if (webserverSettings != null)
         {
-            ((HostBuilder)_host).Settings = webserverSettings;
+            _host.Settings = webserverSettings;
         }
 
         if (_webserver == null)
