@@ -24,7 +24,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         {
             // This preset frame is written as is and does not go through PackMessage, unlike the
             // other commands.
-            List<byte> message = [ 2, 72, 65, 78, 68, 83, 72, 65, 75, 69, 3 ];
+            List<byte> message = [ PosMessageStructureBytes.STX, 72, 65, 78, 68, 83, 72, 65, 75, 69, PosMessageStructureBytes.ETX ];
 
             // MatchFirst looks only at the first error, and every error gives false, so callers
             // cannot tell one kind of failure from another.

@@ -175,7 +175,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             var messageText = $"{(string.IsNullOrEmpty(terminalId) ? "99999999" : terminalId)}0p{preAuthPaymentType}0";
             // Null values count as empty. The id is space-padded to 9 characters and each data
             // block to 128, but longer values are not cut, so they shift the rest of the message.
-            messageText += $"{(idPreAuth ?? "").PadRight(9, ' ')}{(additionalData ?? "").PadRight(128, ' ')}{(additionalDataGT ?? "").PadRight(128, ' ')}";
+            messageText += $"{(idPreAuth ?? "").PadRight((int)PosMessageSizes.PreAuthIdPreAuth, ' ')}{(additionalData ?? "").PadRight((int)PosMessageSizes.AdditionalDyanmicData, ' ')}{(additionalDataGT ?? "").PadRight((int)PosMessageSizes.AdditionalDyanmicData, ' ')}";
             var byteToSend = PackMessage(messageText);
 
             return await WriteAsync(byteToSend, 0, byteToSend.Length).MatchFirst(
@@ -205,8 +205,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             messageText += $"{value.ToString().PadLeft(8, '0')}1";
             // Both 128-character blocks are always sent filled with '0', whatever the arguments
             // hold.
-            messageText += $"{"".PadRight(128, '0')}";
-            messageText += $"{"".PadRight(128, '0')}";
+            messageText += $"{"".PadRight((int)PosMessageSizes.AdditionalDyanmicData, '0')}";
+            messageText += $"{"".PadRight((int)PosMessageSizes.AdditionalDyanmicData, '0')}";
 
             var byteToSend = PackMessage(messageText);
 

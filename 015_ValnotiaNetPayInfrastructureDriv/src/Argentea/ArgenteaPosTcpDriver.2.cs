@@ -100,22 +100,22 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // and, when an extra-message id is present, adds the extra lines to the same response
             // object.
             var result = await ReceiveMessageAsync(ReadQuatarenPaymentResponse, r => !r.Completed)
-                .ThenAsync(async _ =>
+                .ThenAsync(async paymentResponse =>
                 {
                     // The ACK result is not checked; the response is returned either way.
                     await SendAck();
-                    if (_.AdditionalInfo != null)
+                    if (paymentResponse.AdditionalInfo != null)
                     {
                         // The extra-message request goes over a freshly reopened connection.
                         await Close();
                         await Open();
-                        var ackSent = await SendQuatarenExtraMessagesAsync(_.AdditionalInfo);
-                        if (ackSent)
+                        var sentExtraMessages = await SendQuatarenExtraMessagesAsync(paymentResponse.AdditionalInfo);
+                        if (sentExtraMessages)
                         {
                             // Extra lines are read only after the terminal ACKs the request; if no
                             // ACK arrives, ExtraLines stays unset.
-                            var viewredResult = await ReceiveMessageAsync<bool>(ReadAck, e => false, 3);
-                            if (!viewredResult.IsError && viewredResult.Value)
+                            var ackResult = await ReceiveMessageAsync<bool>(ReadAck, e => false, 3);
+                            if (!ackResult.IsError && ackResult.Value)
                             {
                                 // Any exception while reading or parsing the extra lines is only
                                 // logged, so the payment response is still returned, possibly
@@ -152,7 +152,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                                     });
                                             })
                                             .ToList();
-                                        _.ExtraLines = lines;
+                                        paymentResponse.ExtraLines = lines;
                                         return true;
                                     }, r => false);
                                 }
@@ -164,7 +164,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                         }
                     }
 
-                    return _;
+                    return paymentResponse;
                 });
 
             // A successful decode whose upper-cased outcome text matches the card read error text
@@ -277,11 +277,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             return false;
         }
 
-        // A full amount request must start with byte 2 and contain bytes 3 and 73 somewhere; a
-        // longer frame that lacks any of these is a decode error.
-        var completed = data[0] == (byte)2
-                          && data.Contains((byte)3)
-                          && data.Contains((byte)73);
+        // A full amount request must start with STX and contain ETX and the I command somewhere;
+        // a longer frame that lacks any of these is a decode error.
+        var completed = data[0] == PosMessageStructureBytes.STX
+                          && data.Contains(PosMessageStructureBytes.ETX)
+                          && data.Contains(PosMessageStructureBytes.I_COMMAND);
 
         if (!completed)
         {
@@ -316,10 +316,10 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
         // Bytes 2 and 3 may sit anywhere in the frame; without both, the response is returned
         // undecoded and not Completed.
-        var header = data.Contains((byte)2);
-        var completed = data.Contains((byte)3);
+        var hasStx = data.Contains(PosMessageStructureBytes.STX);
+        var hasEtx = data.Contains(PosMessageStructureBytes.ETX);
 
-        if (header && completed)
+        if (hasStx && hasEtx)
         {
             response.Completed = true;
             try
@@ -331,16 +331,16 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                 // 00 means success, anything else is copied to Error), 12-47 outcome text, 48-70
                 // skipped, 71-74 the length of the extra data that starts at 75. A body too short
                 // for these reads throws, and the outer catch turns that into a decode failure.
-                response.TerminalId = Encoding.UTF8.GetString(body, 0, 8);
-                response.CommandCode = Encoding.UTF8.GetString(body, 9, 1);
-                response.Success = Encoding.UTF8.GetString(body, 10, 2) == "OK"
-                                        || Encoding.UTF8.GetString(body, 10, 2) == "00";
+                response.TerminalId = Encoding.UTF8.GetString(body, 0, (int)PosMessageSizes.TerminalId);
+                response.CommandCode = Encoding.UTF8.GetString(body, 9, (int)PosMessageSizes.CommandCode);
+                response.Success = Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse) == "OK"
+                                        || Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse) == "00";
                 if (!response.Success)
                 {
-                    response.Error = Encoding.UTF8.GetString(body, 10, 2);
+                    response.Error = Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse);
                 }
 
-                response.OutcomeDescription = Encoding.UTF8.GetString(body, 12, 36).Trim();
+                response.OutcomeDescription = Encoding.UTF8.GetString(body, 12, (int)PosMessageSizes.DescriptionResponse).Trim();
                 _ = Encoding.UTF8.GetString(body, 48, 23);
                 try
                 {

@@ -40,8 +40,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         }
 
         // When either frame marker is missing, the response goes back with Completed still unset.
-        var startPresent = data.Contains((byte)0x02);
-        var endPresent = data.Contains((byte)0x03);
+        var startPresent = data.Contains(PosMessageStructureBytes.STX);
+        var endPresent = data.Contains(PosMessageStructureBytes.ETX);
 
         return startPresent && endPresent
             ? ContinuePaymentResponse(data, response)
@@ -64,12 +64,12 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // Offsets count bytes in the body: terminal id 0–7, command code 9, result 10–11, PAN
             // 12–30, type flag 31, STAN 33–38, acquirer 39–46, receipt length 47–50, receipt from
             // 51. Any field reaching past a short body throws and is reported by the catch below.
-            response.TerminalId = Encoding.UTF8.GetString(body, 0, 8);
-            response.CommandCode = Encoding.UTF8.GetString(body, 8 + 1, 1);
+            response.TerminalId = Encoding.UTF8.GetString(body, 0, (int)PosMessageSizes.TerminalId);
+            response.CommandCode = Encoding.UTF8.GetString(body, 8 + 1, (int)PosMessageSizes.CommandCode);
             // "OK" and "00" both mean success; any other two characters are kept as the error
             // code.
-            response.Success = Encoding.UTF8.GetString(body, 8 + 2, 2) == "OK" || Encoding.UTF8.GetString(body, 8 + 2, 2) == "00";
-            if (!response.Success) { response.Error = Encoding.UTF8.GetString(body, 8 + 2, 2); }
+            response.Success = Encoding.UTF8.GetString(body, 8 + 2, (int)PosMessageSizes.CommandStatusResponse) == "OK" || Encoding.UTF8.GetString(body, 8 + 2, (int)PosMessageSizes.CommandStatusResponse) == "00";
+            if (!response.Success) { response.Error = Encoding.UTF8.GetString(body, 8 + 2, (int)PosMessageSizes.CommandStatusResponse); }
 
             response.Pan = Encoding.UTF8.GetString(body, 12, 19);
             // Only a type flag of "2" selects Debit; every other value is treated as
@@ -78,11 +78,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             response.Stan = Encoding.UTF8.GetString(body, 33, 6);
             response.IdAcquirer = Encoding.UTF8.GetString(body, 39, 8);
 
-            var s = Encoding.UTF8.GetString(body, 47, 4);
+            var receiptLengthText = Encoding.UTF8.GetString(body, 47, 4);
             var receiptLength = 0;
             // A length field that does not parse leaves receiptLength at 0, so the receipt, tip
             // and receipt date are all skipped.
-            int.TryParse(s, out receiptLength);
+            int.TryParse(receiptLengthText, out receiptLength);
             if (receiptLength > 0)
             {
                 // Clamps the receipt to the bytes that are actually present. For example, a
@@ -144,8 +144,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         for (var i = 0; i < data.Length; i++)
         {
             var b = data[i];
-            if (b == 0x02) { startIndex = i; }
-            if (b == 0x03 && startIndex != -1) { endIndex = i; }
+            if (b == PosMessageStructureBytes.STX) { startIndex = i; }
+            if (b == PosMessageStructureBytes.ETX && startIndex != -1) { endIndex = i; }
             if (startIndex != -1 && endIndex != -1) { break; }
         }
 
@@ -156,7 +156,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     {
         // Matches "DATA dd/mm/yyyy ORA hh:mm" with spaces between the parts. Seconds are always
         // set to 0.
-        var rx = new Regex(@"DATA +(?<Day>[0-9]{2})\/(?<Month>[0-9]{2})\/(?<Year>[0-9]{4}) +ORA +(?<Hours>[0-9]{2})\:(?<Minutes>[0-9]{2}){1}");
+        var rx = new Regex(ResponsePatterns.PaymentResponseDatePattern);
         var match = rx.Match(response.Receipt ?? "");
         if (match.Success)
         {
@@ -277,10 +277,10 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // This response is replaced by either outcome of the read that follows.
             response = new ArgenteaCancelResponse { Success = true };
 
-            var statusEvt = await ReceiveMessageAsync(ReadCancelResponse, _ => { return false; });
+            var cancelResult = await ReceiveMessageAsync(ReadCancelResponse, _ => { return false; });
 
-            if (!statusEvt.IsError)
-            { response = statusEvt.Value; }
+            if (!cancelResult.IsError)
+            { response = cancelResult.Value; }
             else
             {
                 // A decode error becomes a response with Success false carrying the first error's
@@ -288,7 +288,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                 response = new ArgenteaCancelResponse
                 {
                     Success = false,
-                    Error = statusEvt.Errors.First().Description
+                    Error = cancelResult.Errors.First().Description
                 };
             }
 
@@ -316,16 +316,16 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
             response = new ArgenteaRefundResponse { Success = true };
 
-            var statusEvt = await ReceiveMessageAsync(ReadRefundResponse, _ => { return false; });
+            var refundResult = await ReceiveMessageAsync(ReadRefundResponse, _ => { return false; });
 
-            if (!statusEvt.IsError)
-            { response = statusEvt.Value; }
+            if (!refundResult.IsError)
+            { response = refundResult.Value; }
             else
             {
                 response = new ArgenteaRefundResponse
                 {
                     Success = false,
-                    Error = statusEvt.Errors.First().Description
+                    Error = refundResult.Errors.First().Description
                 };
             }
 
@@ -344,10 +344,10 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // The message is the terminal id followed by "0S". PackMessage frames it before it is
             // written.
             var message = $"{(string.IsNullOrEmpty(terminalId) ? "99999999" : terminalId)}0S";
-            var datax = PackMessage(message);
+            var packedMessage = PackMessage(message);
 
             // Any error from the write becomes false.
-            return await WriteAsync(datax, 0, datax.Length).MatchFirst(_ => true, _ => false);
+            return await WriteAsync(packedMessage, 0, packedMessage.Length).MatchFirst(_ => true, _ => false);
         }
         catch (Exception e)
         {
@@ -373,8 +373,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             return response;
         }
 
-        var startPresent = data.Contains((byte)0x02);
-        var endPresent = data.Contains((byte)0x03);
+        var startPresent = data.Contains(PosMessageStructureBytes.STX);
+        var endPresent = data.Contains(PosMessageStructureBytes.ETX);
 
         // A frame missing a marker returns with Completed and Success unset.
         if (!startPresent || !endPresent) return response;
@@ -385,16 +385,16 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         {
             var body = ReadBody(data);
 
-            response.TerminalId = Encoding.UTF8.GetString(body, 0, 8);
-            response.CommandCode = Encoding.UTF8.GetString(body, 8 + 1, 1);
-            response.Success = Encoding.UTF8.GetString(body, 8 + 2, 2) == "OK" || Encoding.UTF8.GetString(body, 8 + 2, 2) == "00";
-            if (!response.Success) { response.Error =  Encoding.UTF8.GetString(body, 8 + 2, 2); }
+            response.TerminalId = Encoding.UTF8.GetString(body, 0, (int)PosMessageSizes.TerminalId);
+            response.CommandCode = Encoding.UTF8.GetString(body, 8 + 1, (int)PosMessageSizes.CommandCode);
+            response.Success = Encoding.UTF8.GetString(body, 8 + 2, (int)PosMessageSizes.CommandStatusResponse) == "OK" || Encoding.UTF8.GetString(body, 8 + 2, (int)PosMessageSizes.CommandStatusResponse) == "00";
+            if (!response.Success) { response.Error =  Encoding.UTF8.GetString(body, 8 + 2, (int)PosMessageSizes.CommandStatusResponse); }
 
             response.Date = DateTime.Now;
 
-            var s = Encoding.UTF8.GetString(body, 31, 4);
+            var receiptLengthText = Encoding.UTF8.GetString(body, 31, (int)PosMessageSizes.ReceiptResponseTotalLength);
             
-            if (int.TryParse(s, out var receiptLength) && receiptLength > 0)
+            if (int.TryParse(receiptLengthText, out var receiptLength) && receiptLength > 0)
             {
                 // Clamps the receipt length the same way: a declared 300 in a 200-byte body reads
                 // 165 bytes.
@@ -432,8 +432,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             return response;
         }
 
-        var startPresent = data.Contains((byte)0x02);
-        var endPresent = data.Contains((byte)0x03);
+        var startPresent = data.Contains(PosMessageStructureBytes.STX);
+        var endPresent = data.Contains(PosMessageStructureBytes.ETX);
 
         if (!startPresent || !endPresent) return response;
 
@@ -443,14 +443,14 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         {
             var body = ReadBody(data);
 
-            response.TerminalId = Encoding.UTF8.GetString(body, 0, 8);
-            response.CommandCode = Encoding.UTF8.GetString(body, 8 + 1, 1);
-            response.Success = Encoding.UTF8.GetString(body, 8 + 2, 2) == "OK" || Encoding.UTF8.GetString(body, 8 + 2, 2) == "00";
+            response.TerminalId = Encoding.UTF8.GetString(body, 0, (int)PosMessageSizes.TerminalId);
+            response.CommandCode = Encoding.UTF8.GetString(body, 8 + 1, (int)PosMessageSizes.CommandCode);
+            response.Success = Encoding.UTF8.GetString(body, 8 + 2, (int)PosMessageSizes.CommandStatusResponse) == "OK" || Encoding.UTF8.GetString(body, 8 + 2, (int)PosMessageSizes.CommandStatusResponse) == "00";
             response.Date = DateTime.Now;
 
-            var s = Encoding.UTF8.GetString(body, 31, 4);
+            var receiptLengthText = Encoding.UTF8.GetString(body, 31, (int)PosMessageSizes.ReceiptResponseTotalLength);
             
-            if (int.TryParse(s, out var receiptLength) && receiptLength > 0)
+            if (int.TryParse(receiptLengthText, out var receiptLength) && receiptLength > 0)
             {
                 var length = receiptLength <= body.Length - 35 ? receiptLength : body.Length - 35;
                 response.Receipt = Encoding.UTF8.GetString(body, 35, length)

@@ -81,34 +81,34 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         try
         {
             // Invia una richiesta di pagamento al POS con valore "value"
-            var altPaymentChannelType = channeltype.ToArgenteaProtocol();
+            var channelCode = channeltype.ToArgenteaProtocol();
 
             // Build payment message
-            var tempValue = $"999999990DP{value.ToString().PadLeft(8, '0')}{altPaymentChannelType.ToString().PadLeft(3, '0')}";
+            var message = $"999999990DP{value.ToString().PadLeft(8, '0')}{channelCode.PadLeft(3, '0')}";
 
             // An empty or null field is still sent as a "0000" length. This keeps the next field
             // at the position the terminal expects.
             if (!string.IsNullOrEmpty(fidelityCode))
             {
                 var cardLenght = fidelityCode.Length;
-                tempValue += $"{cardLenght.ToString().PadLeft(4, '0')}{fidelityCode}";
+                message += $"{cardLenght.ToString().PadLeft(4, '0')}{fidelityCode}";
             }
             else
             {
-                tempValue += "".PadLeft(4, '0');
+                message += "".PadLeft(4, '0');
             }
 
             if (!string.IsNullOrEmpty(additionalData))
             {
-                var cardLenght = additionalData.Length;
-                tempValue += $"{cardLenght.ToString().PadLeft(4, '0')}{additionalData}";
+                var additionalDataLength = additionalData.Length;
+                message += $"{additionalDataLength.ToString().PadLeft(4, '0')}{additionalData}";
             }
             else
             {
-                tempValue += "".PadLeft(4, '0');
+                message += "".PadLeft(4, '0');
             }
 
-            byte[] payment = PackMessage(tempValue);
+            byte[] payment = PackMessage(message);
 
             // Write message
             return await WriteAsync(payment).MatchFirst(_ => true, _ => false);
@@ -155,21 +155,21 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             {
                 var body = ReadBody(data);
 
-                var response = UTF8Encoding.UTF8.GetString(body);
-                LogInfo(response);
+                var responseString = UTF8Encoding.UTF8.GetString(body);
+                LogInfo(responseString);
 
-                paymentResponse.TerminalId = UTF8Encoding.UTF8.GetString(body, 0, 8);
+                paymentResponse.TerminalId = UTF8Encoding.UTF8.GetString(body, 0, (int)PosMessageSizes.TerminalId);
                 // Byte 8 is skipped. The command code is the single byte at position 9.
-                paymentResponse.CommandCode = UTF8Encoding.UTF8.GetString(body, 9, 1);
+                paymentResponse.CommandCode = UTF8Encoding.UTF8.GetString(body, 9, (int)PosMessageSizes.CommandCode);
                 // OK - Success
                 // 00 - Canceled
                 // 01..99 - ErrorCode
-                paymentResponse.Success = UTF8Encoding.UTF8.GetString(body, 10, 2) == "OK" ||
-                                          UTF8Encoding.UTF8.GetString(body, 10, 2) == "00";
+                paymentResponse.Success = UTF8Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse) == "OK" ||
+                                          UTF8Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse) == "00";
                 if (!paymentResponse.Success)
-                    paymentResponse.Error = UTF8Encoding.UTF8.GetString(body, 10, 2);
+                    paymentResponse.Error = UTF8Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse);
 
-                paymentResponse.OutcomeDescription = UTF8Encoding.UTF8.GetString(body, 12, 36).Trim();
+                paymentResponse.OutcomeDescription = UTF8Encoding.UTF8.GetString(body, 12, (int)PosMessageSizes.DescriptionResponse).Trim();
 
                 // Worked offsets with a voucher length field of "0010": the voucher is read from
                 // 52-61, the provider code from 62-64 and the name from 65-79. The amount follows
@@ -323,18 +323,18 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     {
         try
         {
-            var tempValue = $"{(string.IsNullOrEmpty(terminalId) ? "99999999" : terminalId)}0DS";
+            var message = $"{(string.IsNullOrEmpty(terminalId) ? "99999999" : terminalId)}0DS";
             if (!string.IsNullOrEmpty(additionalData))
             {
-                var cardLenght = additionalData.Length;
-                tempValue += $"{cardLenght.ToString().PadLeft(4, '0')}{additionalData}";
+                var additionalDataLength = additionalData.Length;
+                message += $"{additionalDataLength.ToString().PadLeft(4, '0')}{additionalData}";
             }
             else
             {
-                tempValue += "".PadLeft(4, '0');
+                message += "".PadLeft(4, '0');
             }
 
-            byte[] refundPayment = PackMessage(tempValue);
+            byte[] refundPayment = PackMessage(message);
 
             // Write message
             return await WriteAsync(refundPayment).MatchFirst(_ => true, _ => false);
@@ -376,17 +376,17 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             {
                 var body = ReadBody(data);
 
-                response.TerminalId = UTF8Encoding.UTF8.GetString(body, 0, 8);
-                response.CommandCode = UTF8Encoding.UTF8.GetString(body, 9, 1);
+                response.TerminalId = UTF8Encoding.UTF8.GetString(body, 0, (int)PosMessageSizes.TerminalId);
+                response.CommandCode = UTF8Encoding.UTF8.GetString(body, 9, (int)PosMessageSizes.CommandCode);
                 // OK - Success
                 // 00 - Canceled
                 // 01..99 - ErrorCode
-                response.Success = UTF8Encoding.UTF8.GetString(body, 10, 2) == "OK" ||
-                                   UTF8Encoding.UTF8.GetString(body, 10, 2) == "00";
+                response.Success = UTF8Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse) == "OK" ||
+                                   UTF8Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse) == "00";
                 if (!response.Success)
-                    response.Error = UTF8Encoding.UTF8.GetString(body, 10, 2);
+                    response.Error = UTF8Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse);
 
-                response.OutcomeDescription = UTF8Encoding.UTF8.GetString(body, 12, 36).Trim();
+                response.OutcomeDescription = UTF8Encoding.UTF8.GetString(body, 12, (int)PosMessageSizes.DescriptionResponse).Trim();
 
                 //Dettaglio
                 var offset = 48;
@@ -487,17 +487,17 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             if (await SendHandshake())
             {
                 // Ricevo Response
-                var alternativepaymentResponse = await ReceiveMessageAsync(ReadTicketPaymentResponse, r => !r.Completed, null);
+                var ticketPaymentResponse = await ReceiveMessageAsync(ReadTicketPaymentResponse, r => !r.Completed, null);
 
                 // This read passes a predicate that is true for replies whose framing was
                 // incomplete (Completed false). The other handlers pass one that is always false.
-                if (!alternativepaymentResponse.IsError)
+                if (!ticketPaymentResponse.IsError)
                 {
                     // Rispondo con Ack alla risposta ricevuta
                     await SendAck();
 
                     // The decoded reply is returned after acking, whatever its outcome code.
-                    return alternativepaymentResponse;
+                    return ticketPaymentResponse;
                 }
             }
         }
@@ -514,20 +514,20 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         try
         {
             // Build payment message
-            var tempValue = $"999999990BP{value.ToString().PadLeft(8, '0')}";
+            var message = $"999999990BP{value.ToString().PadLeft(8, '0')}";
 
             // An empty field is still sent as a "0000" length.
             if (!string.IsNullOrEmpty(additionalData))
             {
-                var cardLenght = additionalData.Length;
-                tempValue += $"{cardLenght.ToString().PadLeft(4, '0')}{additionalData}";
+                var additionalDataLength = additionalData.Length;
+                message += $"{additionalDataLength.ToString().PadLeft(4, '0')}{additionalData}";
             }
             else
             {
-                tempValue += "".PadLeft(4, '0');
+                message += "".PadLeft(4, '0');
             }
 
-            byte[] payment = PackMessage(tempValue);
+            byte[] payment = PackMessage(message);
 
             // Write message
             return await WriteAsync(payment).MatchFirst(_ => true, _ => false);
@@ -572,17 +572,17 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             {
                 var body = ReadBody(data);
 
-                paymentResponse.TerminalId = UTF8Encoding.UTF8.GetString(body, 0, 8);
-                paymentResponse.CommandCode = UTF8Encoding.UTF8.GetString(body, 9, 1);
+                paymentResponse.TerminalId = UTF8Encoding.UTF8.GetString(body, 0, (int)PosMessageSizes.TerminalId);
+                paymentResponse.CommandCode = UTF8Encoding.UTF8.GetString(body, 9, (int)PosMessageSizes.CommandCode);
                 // OK - Success
                 // 00 - Canceled
                 // 01..99 - ErrorCode
-                paymentResponse.Success = UTF8Encoding.UTF8.GetString(body, 10, 2) == "OK" ||
-                                          UTF8Encoding.UTF8.GetString(body, 10, 2) == "00";
+                paymentResponse.Success = UTF8Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse) == "OK" ||
+                                          UTF8Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse) == "00";
                 if (!paymentResponse.Success)
-                    paymentResponse.Error = UTF8Encoding.UTF8.GetString(body, 10, 2);
+                    paymentResponse.Error = UTF8Encoding.UTF8.GetString(body, 10, (int)PosMessageSizes.CommandStatusResponse);
 
-                paymentResponse.OutcomeDescription = UTF8Encoding.UTF8.GetString(body, 12, 36).Trim();
+                paymentResponse.OutcomeDescription = UTF8Encoding.UTF8.GetString(body, 12, (int)PosMessageSizes.DescriptionResponse).Trim();
 
                 //Dettaglio
                 var offset = 48;

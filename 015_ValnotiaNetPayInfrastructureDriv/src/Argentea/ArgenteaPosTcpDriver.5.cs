@@ -11,6 +11,7 @@
 using System.Buffers.Binary;
 using System.Text;
 using System.Text.RegularExpressions;
+using Valnotia.Net.Framework.Infrastructure.Driver;
 using ErrorOr;
 using Microsoft.Extensions.Logging;
 using Valnotia.Net.Pay.Domain.Responses;
@@ -60,13 +61,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             
             // A write error maps to false. Only exceptions reach the catch, which also sends a
             // NACK to the terminal.
-            var bytesSent = await WriteAsync(packedMessage, 0, packedMessage.Length).MatchFirst(_ => true,
+            return await WriteAsync(packedMessage, 0, packedMessage.Length).MatchFirst(_ => true,
                 _ =>
                 {
                     return false;
                 });
-
-            return bytesSent;
         }
         catch (Exception e)
         {
@@ -93,8 +92,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             return refundResponse;
         }
 
-        bool hasStx = data.Contains((byte)0x02);
-        bool hasEtx = data.Contains((byte)0x03);
+        bool hasStx = data.Contains(PosMessageStructureBytes.STX);
+        bool hasEtx = data.Contains(PosMessageStructureBytes.ETX);
 
         if (hasStx && hasEtx)
         {
@@ -109,17 +108,17 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                 // Body layout: the terminal id is at 0–7 and a one-char code at 9. The two-char
                 // result is at 10, where OK or 00 mean success and any other pair is kept as
                 // Error. A 36-char description follows at 12–47.
-                refundResponse.TerminalId = Encoding.UTF8.GetString(buffer, 0, 8);
-                refundResponse.CommandCode = Encoding.UTF8.GetString(buffer, 9, 1);
-                refundResponse.Success = Encoding.UTF8.GetString(buffer, 10, 2) == "OK" ||
-                                         Encoding.UTF8.GetString(buffer, 10, 2) == "00";
+                refundResponse.TerminalId = Encoding.UTF8.GetString(buffer, 0, (int)PosMessageSizes.TerminalId);
+                refundResponse.CommandCode = Encoding.UTF8.GetString(buffer, 9, (int)PosMessageSizes.CommandCode);
+                refundResponse.Success = Encoding.UTF8.GetString(buffer, 10, (int)PosMessageSizes.CommandStatusResponse) == "OK" ||
+                                         Encoding.UTF8.GetString(buffer, 10, (int)PosMessageSizes.CommandStatusResponse) == "00";
 
                 if (!refundResponse.Success)
                 {
-                    refundResponse.Error = Encoding.UTF8.GetString(buffer, 10, 2);
+                    refundResponse.Error = Encoding.UTF8.GetString(buffer, 10, (int)PosMessageSizes.CommandStatusResponse);
                 }
 
-                refundResponse.OutcomeDescription = Encoding.UTF8.GetString(buffer, 12, 36).Trim();
+                refundResponse.OutcomeDescription = Encoding.UTF8.GetString(buffer, 12, (int)PosMessageSizes.DescriptionResponse).Trim();
 
                 // The variable part starts at 48 with a four-digit voucher length. Example: 0010
                 // puts the voucher at 52–61, the provider code at 62–64, the provider name at
@@ -195,7 +194,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         // has a terminal id, Success and HasNext, so every round adds one entry to the list.
         do
         {
-            var complete = await SendClosureAsync(terminalId);
+            var requestSent = await SendClosureAsync(terminalId);
             // The generic receive keeps reading until a framed reply has given the terminal id,
             // and stops on an error.
             var closure = await ReceiveMessageAsync(CheckClosure, r => r.TerminalId == null);
@@ -223,8 +222,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
     private ErrorOr<ArgenteaClosureResponse> ReadClosure(byte[] buffer, ArgenteaClosureResponse closureResponse)
     {
-        bool hasEtx = buffer.Contains((byte)0x03);
-        bool hasStx = buffer.Contains((byte)0x02);
+        bool hasEtx = buffer.Contains(PosMessageStructureBytes.ETX);
+        bool hasStx = buffer.Contains(PosMessageStructureBytes.STX);
 
         // A buffer missing STX or ETX returns the response exactly as the caller passed it in.
         if (hasStx && hasEtx)
@@ -237,17 +236,17 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // The header matches the refund reply: terminal id at 0–7, code at 9 and result at
             // 10–11. On failure the result pair goes to Error and HasNext is cleared, so ZReport
             // stops looping.
-            var terminalId = Encoding.UTF8.GetString(retorno, 0, 8);
-            var codigoProduto = Encoding.UTF8.GetString(retorno, 9, 1);
-            var success = Encoding.UTF8.GetString(retorno, 10, 2) == "OK" ||
-                                  Encoding.UTF8.GetString(retorno, 10, 2) == "00";
+            var terminalId = Encoding.UTF8.GetString(retorno, 0, (int)PosMessageSizes.TerminalId);
+            var commandCode = Encoding.UTF8.GetString(retorno, 9, (int)PosMessageSizes.CommandCode);
+            var success = Encoding.UTF8.GetString(retorno, 10, (int)PosMessageSizes.CommandStatusResponse) == "OK" ||
+                                  Encoding.UTF8.GetString(retorno, 10, (int)PosMessageSizes.CommandStatusResponse) == "00";
 
             closureResponse.TerminalId = terminalId;
             closureResponse.Success = success;
 
             if (!success)
             {
-                closureResponse.Error = Encoding.UTF8.GetString(retorno, 10, 2);
+                closureResponse.Error = Encoding.UTF8.GetString(retorno, 10, (int)PosMessageSizes.CommandStatusResponse);
                 closureResponse.Success = false;
                 closureResponse.HasNext = false;
                 return closureResponse;
@@ -313,13 +312,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
             var packedMessage = PackMessage(message);
             
-            var bytesSent = await WriteAsync(packedMessage, 0, packedMessage.Length).MatchFirst(_ => true,
+            return await WriteAsync(packedMessage, 0, packedMessage.Length).MatchFirst(_ => true,
                 _ =>
                 {
                     return false;
                 });
-
-            return bytesSent;
         }
         catch (Exception e)
         {
@@ -348,7 +345,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         // ends the loop. A read error returns at once without an ACK and discards earlier entries.
         do
         {
-            var complete = await SendTotalsAsync(terminalId);
+            var requestSent = await SendTotalsAsync(terminalId);
             var totals = await ReceiveMessageAsync(CheckTotals, r => r.TerminalId == null);
 
             if (totals.IsError)
@@ -374,8 +371,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     
     private ErrorOr<ArgenteaTotalsResponse> ReadTotals(byte[] buffer, ArgenteaTotalsResponse totalsResponse)
     {
-        bool hasEtx = buffer.Contains((byte)0x03);
-        bool hasStx = buffer.Contains((byte)0x02);
+        bool hasEtx = buffer.Contains(PosMessageStructureBytes.ETX);
+        bool hasStx = buffer.Contains(PosMessageStructureBytes.STX);
 
         if (hasStx && hasEtx)
         {
@@ -384,10 +381,10 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             var resultado = Encoding.UTF8.GetString(retorno);
             LogInfo(resultado);
 
-            var terminalId = Encoding.UTF8.GetString(retorno, 0, 8);
-            var codigoProduto = Encoding.UTF8.GetString(retorno, 9, 1);
-            var success = Encoding.UTF8.GetString(retorno, 10, 2) == "OK" ||
-                                  Encoding.UTF8.GetString(retorno, 10, 2) == "00";
+            var terminalId = Encoding.UTF8.GetString(retorno, 0, (int)PosMessageSizes.TerminalId);
+            var commandCode = Encoding.UTF8.GetString(retorno, 9, (int)PosMessageSizes.CommandCode);
+            var success = Encoding.UTF8.GetString(retorno, 10, (int)PosMessageSizes.CommandStatusResponse) == "OK" ||
+                                  Encoding.UTF8.GetString(retorno, 10, (int)PosMessageSizes.CommandStatusResponse) == "00";
 
             totalsResponse.TerminalId = terminalId;
             totalsResponse.Success = success;
@@ -454,13 +451,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
             var packedMessage = PackMessage(message);
 
-            var bytesSent = await WriteAsync(packedMessage, 0, packedMessage.Length).MatchFirst(_ => true,
+            return await WriteAsync(packedMessage, 0, packedMessage.Length).MatchFirst(_ => true,
                 _ =>
                 {
                     return false;
                 });
-
-            return bytesSent;
         }
         catch (Exception e)
         {
@@ -484,18 +479,18 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         // sent before returning.
         var open = await Open();
         if (open.IsError) return open.Errors;
-        var complete = await SendReprintReceiptAsync(terminalId);
-        var closure = await ReceiveMessageAsync(CheckReprintReceipt, r => !r.Success);
+        var requestSent = await SendReprintReceiptAsync(terminalId);
+        var reprintResult = await ReceiveMessageAsync(CheckReprintReceipt, r => !r.Success);
 
-        if (closure.IsError)
+        if (reprintResult.IsError)
         {
             await SendAck();
             await Close();
-            return closure.Errors;
+            return reprintResult.Errors;
         }
 
         await Close();
-        return closure.Value;
+        return reprintResult.Value;
     }
 
     private ErrorOr<ArgenteaReprintReceiptResponse> CheckReprintReceipt(byte[] buffer) => ReadReprintReceipt(buffer, new ArgenteaReprintReceiptResponse());
@@ -503,8 +498,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     private ErrorOr<ArgenteaReprintReceiptResponse> ReadReprintReceipt(byte[] buffer,
         ArgenteaReprintReceiptResponse reprintResponse)
     {
-        bool hasEtx = buffer.Contains((byte)0x03);
-        bool hasStx = buffer.Contains((byte)0x02);
+        bool hasEtx = buffer.Contains(PosMessageStructureBytes.ETX);
+        bool hasStx = buffer.Contains(PosMessageStructureBytes.STX);
 
         if (hasStx && hasEtx)
         {
@@ -513,8 +508,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             var resultado = Encoding.UTF8.GetString(retorno);
             LogInfo($"CheckReadClosure - {resultado}");
 
-            var terminalId = Encoding.UTF8.GetString(retorno, 0, 8);
-            var codigoProduto = Encoding.UTF8.GetString(retorno, 9, 1);
+            var terminalId = Encoding.UTF8.GetString(retorno, 0, (int)PosMessageSizes.TerminalId);
+            var commandCode = Encoding.UTF8.GetString(retorno, 9, (int)PosMessageSizes.CommandCode);
             
             reprintResponse.TerminalId = terminalId;
             // Any framed reply is marked successful because no result code is read. The receipt
@@ -567,13 +562,11 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
             var packedMessage = PackMessage(message);
             
-            var bytesSent = await WriteAsync(packedMessage, 0, packedMessage.Length).MatchFirst(_ => true,
+            return await WriteAsync(packedMessage, 0, packedMessage.Length).MatchFirst(_ => true,
                 _ =>
                 {
                     return false;
                 });
-
-            return bytesSent;
         }
         catch (Exception e)
         {
@@ -609,10 +602,10 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // A read error, or a read of no bytes (the terminal has closed the connection),
             // ends the loop with an error. Otherwise the loop repeats while loopCondition holds
             // for the parsed value, so a condition of _ => false means exactly one read.
-            response = read.Then(data =>
+            response = read.Then(bytesRead =>
             {
-                if (data == 0) return Error.Failure("General.Failure", "Connection closed by the terminal");
-                messageBuffer.AddRange(buffer.Take(data));
+                if (bytesRead == 0) return Error.Failure("General.Failure", "Connection closed by the terminal");
+                messageBuffer.AddRange(buffer.Take(bytesRead));
                 return handler(messageBuffer.ToArray());
             });
         } while (!response.IsError && loopCondition(response.Value));
@@ -635,7 +628,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             lrc ^= @byte;
         }
 
-        return Convert.ToByte(lrc);
+        return lrc;
     }
 
     private ErrorOr<bool> ReadAck(byte[] data)
@@ -655,10 +648,10 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     /// Only the first three bytes are compared, and trailing bytes are ignored.
     /// </summary>
     private bool CheckAck(byte[] data) =>
-        data.Length >= 3 && data[0] == 0x06 && data[1] == 0x03 && data[2] == 0x7a;
+        data.Length >= 3 && data[0] == ProtocolConst.CHR_ACK && data[1] == PosMessageStructureBytes.ETX && data[2] == 0x7a;
 
     private bool CheckNack(byte[] data) =>
-        data.Length >= 3 && data[0] == 0x15 && data[1] == 0x03 && data[2] == 0x69;
+        data.Length >= 3 && data[0] == ProtocolConst.CHR_NACK && data[1] == PosMessageStructureBytes.ETX && data[2] == 0x69;
 
     private async Task<bool> SendAck()
     {
@@ -666,7 +659,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         {
             // The ACK is the same three bytes that CheckAck expects. Write errors and exceptions
             // both give false.
-            var response = await WriteAsync([0x06, 0x03, 0x7a], 0, 3);
+            var response = await WriteAsync([ProtocolConst.CHR_ACK, PosMessageStructureBytes.ETX, 0x7a], 0, 3);
             return response.MatchFirst(_ => true, _ => false);
         }
         catch (Exception e)
@@ -682,9 +675,9 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // <STX>HANDSHAKE<ETX>
             List<byte> resultMessageStructure =
             [
-                0x02, // STX
+                PosMessageStructureBytes.STX, // STX
                 0x48, 0x41, 0x4e, 0x44, 0x53, 0x48, 0x41, 0x4b, 0x45, // HANDSHAKE message body
-                0x03  // ETX
+                PosMessageStructureBytes.ETX  // ETX
             ];
 
             // The handshake is written as is, without PackMessage, so no check byte follows ETX.
@@ -708,8 +701,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // their return.
             var nack = new byte[]
             {
-                0x15, // NACK control character
-                0x03, // End of transmission
+                ProtocolConst.CHR_NACK, // NACK control character
+                PosMessageStructureBytes.ETX, // End of transmission
                 0x69 // Check byte
             };
             
@@ -727,10 +720,10 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         // included. Example: the text A gives 02 41 03 3F.
         var structuredMessage = new List<byte>
         {
-            0x02 // Start of transmission
+            PosMessageStructureBytes.STX // Start of transmission
         };
         structuredMessage.AddRange(Encoding.UTF8.GetBytes(message));
-        structuredMessage.Add(0x03); //End of transmission
+        structuredMessage.Add(PosMessageStructureBytes.ETX); //End of transmission
 
         structuredMessage.Add(CalculateLRC(structuredMessage.ToArray()));
 
@@ -749,24 +742,24 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
     /// </summary>
     public static Regex AuthCodeRegex = new Regex(@"(CODICE AUTORIZZAZIONE +|AUT\. ?|AUT\. N\.: ?|AUT\. N\. ?)(?<authcode>\d+)");
     
-    private async Task<IPaymentResponse> ConfirmPaymentAsync(IPaymentResponse _)
+    private async Task<IPaymentResponse> ConfirmPaymentAsync(IPaymentResponse paymentResponse)
     {
         // The payment is acknowledged first in every case; the rest runs only when AdditionalInfo
         // is set.
         await SendAck();
         
-        if (_.AdditionalInfo != null)
+        if (paymentResponse.AdditionalInfo != null)
         {
             // The connection is closed and reopened before the extra messages are sent.
             await Close();
             await Open();
-            var sentExtraMessages = await SendQuatarenExtraMessagesAsync(_.AdditionalInfo);
+            var sentExtraMessages = await SendQuatarenExtraMessagesAsync(paymentResponse.AdditionalInfo);
             if (sentExtraMessages)
             {
                 // This is one read with a three-byte buffer. ReadAck reports a NACK as false rather
                 // than an error, so the extra lines are read only when it reads true.
-                var sentAck = await ReceiveMessageAsync(ReadAck, _ => false, 3);
-                if (sentAck.IsError == false && sentAck.Value)
+                var ackResult = await ReceiveMessageAsync(ReadAck, _ => false, 3);
+                if (ackResult.IsError == false && ackResult.Value)
                 {
                     try
                     {
@@ -783,9 +776,9 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                     .Select(e =>
                                     {
                                         var extraLineTypeChar = new List<string>(3) { "1", "2", "9" };
-                                        var prevChar = e.Substring(0, Math.Min(1, e.Length));
-                                        var line = extraLineTypeChar.Contains(prevChar) ? e.Substring(1) : e;
-                                        var type = prevChar switch
+                                        var firstChar = e.Substring(0, Math.Min(1, e.Length));
+                                        var line = extraLineTypeChar.Contains(firstChar) ? e.Substring(1) : e;
+                                        var type = firstChar switch
                                         {
                                             "0" => ExtraLineType.Normal,
                                             "1" => ExtraLineType.DoubleHeight,
@@ -796,7 +789,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                         return new ExtraLine(line, type);
                                     })
                                     .ToList();
-                                _.ExtraLines = extraLines;
+                                paymentResponse.ExtraLines = extraLines;
                                 return true;
                             }, r => false);
                     }
@@ -811,6 +804,6 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         }
         // The same object that was passed in is returned, with ExtraLines filled when the extra
         // read succeeded.
-        return _;
+        return paymentResponse;
     }
 }

@@ -39,15 +39,15 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                             var extraLines = extraInfo.Split('\n')
                                 .Select(e =>
                                 {
-                                    var type = new[] { "1", "2", "9" };
+                                    var typeFlags = new[] { "1", "2", "9" };
                                     // The first character is the line's flag; an empty line has
                                     // none and stays an empty Normal line.
                                     var flag = e[..Math.Min(1, e.Length)];
                                     // Only flags 1, 2 and 9 are stripped. For example, "2ABC"
                                     // gives "ABC" as Condensed, while "0XYZ" keeps "0XYZ" as
                                     // Normal.
-                                    var value = type.Contains(flag) ? e[1..] : e;
-                                    var option = flag switch
+                                    var value = typeFlags.Contains(flag) ? e[1..] : e;
+                                    var lineType = flag switch
                                     {
                                         "0" => ExtraLineType.Normal,
                                         "1" => ExtraLineType.DoubleHeight,
@@ -55,7 +55,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                                         "9" => ExtraLineType.BarCode,
                                         _ => ExtraLineType.Normal
                                     };
-                                    return new ExtraLine(value, option);
+                                    return new ExtraLine(value, lineType);
                                 }).ToList();
                             response.ExtraLines = extraLines;
 

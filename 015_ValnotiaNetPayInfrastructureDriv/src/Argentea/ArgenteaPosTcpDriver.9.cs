@@ -31,9 +31,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         {
             // Writes the three bytes ACK, ETX and 'z'; a write error maps to false, and an
             // exception is logged and also yields false.
-            var result = await WriteAsync([ProtocolConst.CHR_ACK, ProtocolConst.CHR_ETX, (byte)'z'], 0, 3).MatchFirst(_ => true, _ => false);
-
-            response = result;
+            response = await WriteAsync([ProtocolConst.CHR_ACK, ProtocolConst.CHR_ETX, (byte)'z'], 0, 3).MatchFirst(_ => true, _ => false);
         }
         catch (Exception ex)
         {
@@ -50,7 +48,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             var channelCode = channeltype.ToArgenteaProtocol();
 
             // Fixed-width header: value 1250 with channel code 7 gives "999999990DP00001250007".
-            var message = $"999999990DP{value.ToString().PadLeft(8, '0')}{channelCode.ToString().PadLeft(3, '0')}";
+            var message = $"999999990DP{value.ToString().PadLeft(8, '0')}{channelCode.PadLeft(3, '0')}";
 
             // Optional fields carry a four-digit length prefix, so "ABC" becomes "0003ABC" and a
             // missing value becomes "0000".
@@ -67,9 +65,7 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
             // The text is framed by PackMessage into the byte array that is written.
             var request = PackMessage(message);
 
-            var result = await WriteAsync(request, 0, request.Length).MatchFirst(_ => true, _ => false);
-
-            return result;
+            return await WriteAsync(request, 0, request.Length).MatchFirst(_ => true, _ => false);
         }
         catch (Exception ex)
         {

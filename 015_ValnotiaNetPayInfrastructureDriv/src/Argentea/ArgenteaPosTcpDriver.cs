@@ -142,8 +142,8 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
                 // After a failed ack or amount send, another ack is tried. If it goes out, the
                 // terminal's ack is read and the reply is decoded by the receipt-only parser,
                 // which reads a length-prefixed receipt and an auth code matched inside it.
-                var content = await SendAck();
-                if (content)
+                var fallbackAckSent = await SendAck();
+                if (fallbackAckSent)
                 {
                     responseAck = await ReceiveMessageAsync(
                     (byte[] data) => ReadAck(data),
@@ -183,13 +183,13 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
         try
         {
             // A null or empty terminal id is sent as an eight-character all-nines id.
-            var pt = string.IsNullOrEmpty(terminalId) ? "99999999" : terminalId;
+            var terminalIdOrDefault = string.IsNullOrEmpty(terminalId) ? "99999999" : terminalId;
 
             // The body is the terminal id, the characters 0p, the two-digit type and a 0, then
             // three space-padded fields; for terminal 12345678 and type 01 it starts
             // "123456780p010". PadRight never truncates, so a longer id or data string lengthens
             // the message.
-            var messageContent = pt + "0p" + preAuthPaymentType + "0";
+            var messageContent = terminalIdOrDefault + "0p" + preAuthPaymentType + "0";
             messageContent += (idPreAuth ?? "").PadRight((int)PosMessageSizes.PreAuthIdPreAuth, ' '); 
             messageContent += additionalData.PadRight((int)PosMessageSizes.AdditionalDyanmicData, ' ');
             messageContent += additionalDataGT.PadRight((int)PosMessageSizes.AdditionalDyanmicData, ' ');
@@ -306,17 +306,17 @@ public partial class ArgenteaPosTcpDriver : PosTcpDriver
 
                 // The terminal id is read as eight characters, while the offset advances by the
                 // TerminalId and Separator sizes, which skips the separator.
-                response.TerminalId = Encoding.UTF8.GetString(body, offset, 8);
+                response.TerminalId = Encoding.UTF8.GetString(body, offset, (int)PosMessageSizes.TerminalId);
                 offset += (int)PosMessageSizes.TerminalId + (int)PosMessageSizes.Separator;
 
-                response.CommandCode = Encoding.UTF8.GetString(body, offset, 1);
+                response.CommandCode = Encoding.UTF8.GetString(body, offset, (int)PosMessageSizes.CommandCode);
                 offset += (int)PosMessageSizes.CommandCode + (int)PosMessageSizes.CommandResponseType;
 
                 // The status field sits right after the command code and response type. Success
                 // means either OK in its first two characters or 00 over the full status width,
                 // both read at that same position, and on failure the raw status text becomes
                 // Error.
-                response.Success = Encoding.UTF8.GetString(body, offset, 2) == "OK" || Encoding.UTF8.GetString(body, (int)PosMessageSizes.TerminalId + (int)PosMessageSizes.Separator + (int)PosMessageSizes.CommandCode + (int)PosMessageSizes.CommandResponseType, (int)PosMessageSizes.CommandStatusResponse) == "00";
+                response.Success = Encoding.UTF8.GetString(body, offset, (int)PosMessageSizes.CommandStatusResponse) == "OK" || Encoding.UTF8.GetString(body, (int)PosMessageSizes.TerminalId + (int)PosMessageSizes.Separator + (int)PosMessageSizes.CommandCode + (int)PosMessageSizes.CommandResponseType, (int)PosMessageSizes.CommandStatusResponse) == "00";
                 if (!response.Success)
                     response.Error = Encoding.UTF8.GetString(body, (int)PosMessageSizes.TerminalId + (int)PosMessageSizes.Separator + (int)PosMessageSizes.CommandCode + (int)PosMessageSizes.CommandResponseType, (int)PosMessageSizes.CommandStatusResponse);
                 offset += (int)PosMessageSizes.CommandStatusResponse;

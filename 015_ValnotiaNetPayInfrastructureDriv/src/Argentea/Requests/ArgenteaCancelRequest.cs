@@ -18,6 +18,6 @@ public class ArgenteaCancelRequest : ICancelRequest, IProtocolRequest
 	{
 		// Pads TerminalId with leading zeros to 8 and appends 0S, so 1234 gives 000012340S. A
 		// longer id is not cut, and a null id throws.
-		return TerminalId!.PadLeft(8,'0') + "0S";
+		return TerminalId!.PadLeft((int)PosMessageSizes.TerminalId,'0') + "0S";
 	}
 }

@@ -27,6 +27,6 @@ public class ArgenteaPaymentRequest : IPaymentRequest, IProtocolRequest
         // TerminalId and Value are each zero-padded to 8 with 0I between them, then come 0 and 35
         // zeros: TerminalId 12 and Value 1050 give 000000120I000010500 and 35 zeros, 54
         // characters. A Value of over 8 digits makes the string longer.
-        return $"{TerminalId!.PadLeft(8, '0')}0I{Value.ToString().PadLeft(8, '0')}0{"".PadLeft(9, '0')}{"".PadLeft(26, '0')}";
+        return $"{TerminalId!.PadLeft((int)PosMessageSizes.TerminalId, '0')}0I{Value.ToString().PadLeft(8, '0')}0{"".PadLeft(9, '0')}{"".PadLeft(26, '0')}";
     }
 }

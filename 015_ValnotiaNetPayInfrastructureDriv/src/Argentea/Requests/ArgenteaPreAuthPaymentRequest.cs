@@ -21,6 +21,6 @@ public class ArgenteaPreAuthPaymentRequest : IPreAuthPaymentRequest, IProtocolRe
         // Matches the payment layout up to Value, then adds 1 and both data fields right-padded
         // with zeros to 128, for 275 characters. Both fields must be non-null, and longer values
         // are not cut.
-        return $"{TerminalId!.PadLeft(8, '0')}0I{Value.ToString().PadLeft(8, '0')}1{AdditionalData!.PadRight(128, '0')}{AdditionalDataGT!.PadRight(128, '0')}";
+        return $"{TerminalId!.PadLeft((int)PosMessageSizes.TerminalId, '0')}0I{Value.ToString().PadLeft(8, '0')}1{AdditionalData!.PadRight((int)PosMessageSizes.AdditionalDyanmicData, '0')}{AdditionalDataGT!.PadRight((int)PosMessageSizes.AdditionalDyanmicData, '0')}";
     }
 }

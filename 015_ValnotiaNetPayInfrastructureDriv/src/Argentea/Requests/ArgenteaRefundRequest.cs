@@ -17,6 +17,6 @@ public class ArgenteaRefundRequest : IRefundRequest, IProtocolRequest
     {
         // Same layout as the cancel string: the zero-padded 8-digit TerminalId plus 0S, so 1234
         // gives 000012340S.
-        return TerminalId!.PadLeft(8, '0') + "0S";
+        return TerminalId!.PadLeft((int)PosMessageSizes.TerminalId, '0') + "0S";
     }
 }
