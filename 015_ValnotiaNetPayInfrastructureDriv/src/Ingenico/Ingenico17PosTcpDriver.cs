@@ -326,24 +326,24 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
         // bytes 0x02, 0x41, 0x03 starting at STX this gives 0x43, then 0x40, then 0x3F. Bytes
         // before STX are ignored, and the XOR never exceeds 255, so Convert.ToByte cannot
         // overflow.
-        int num = 0;
+        int bcc = 0;
         byte stx = ProtocolConst.CHR_STX;
-        bool num2 = false;
+        bool stxFound = false;
         for (int i = 0; i < byteSend.Length; i++)
         {
             if (byteSend[i] == stx)
             {
-                num2 = true;
+                stxFound = true;
             }
 
-            if (num2)
+            if (stxFound)
             {
-                num ^= byteSend[i];
+                bcc ^= byteSend[i];
             }
         }
 
-        num ^= 127;
-        return Convert.ToByte(num);
+        bcc ^= 127;
+        return Convert.ToByte(bcc);
     }
 
     /// <summary>
@@ -362,7 +362,7 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
             // The handler receives the whole buffer rather than the read result, so its length
             // check sees the buffer size. A read error, or a read of no bytes (the terminal has
             // closed the connection), skips the handler and ends the loop with an error.
-            result = readResult.Then(data => data == 0 ? Error.Failure("General.Failure", "Connection closed by the terminal") : handler.Invoke(buffer));
+            result = readResult.Then(bytesRead => bytesRead == 0 ? Error.Failure("General.Failure", "Connection closed by the terminal") : handler.Invoke(buffer));
         }
         while (!result.IsError && loopCondition.Invoke(result.Value));
 
@@ -381,8 +381,8 @@ public class Ingenico17PosTcpDriver(PosTcpDriverConfig config) : PosTcpDriver(co
         for (int i = 0; i < data.Length; i++)
         {
             var b = data[i];
-            if (b == 0x02) inicio = i;
-            if (b == 0x03 && inicio != -1) fin = i;
+            if (b == ProtocolConst.CHR_STX) inicio = i;
+            if (b == ProtocolConst.CHR_ETX && inicio != -1) fin = i;
             if (inicio != -1 && fin != -1) break;
         }
 

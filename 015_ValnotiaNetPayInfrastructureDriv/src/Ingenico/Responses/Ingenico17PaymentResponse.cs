@@ -15,7 +15,7 @@ using Valnotia.Net.Pay.Drivers.Base.Enums;
 namespace Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico.Responses
 {
     /// <summary>
-    /// Implementazione dell'interfaccia <see cref="IPaymentResponse"/> per il driver <see cref="Ingenico17Driver"/>
+    /// Implementazione dell'interfaccia <see cref="IPaymentResponse"/> per il driver <see cref="Ingenico17PosTcpDriver"/>
     /// </summary> 
     public class Ingenico17PaymentResponse : IPaymentResponse
     {

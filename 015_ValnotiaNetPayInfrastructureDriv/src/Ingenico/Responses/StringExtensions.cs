@@ -39,8 +39,8 @@ namespace Valnotia.Net.Pay.Infrastructure.Drivers.Ingenico.Responses
                 var day = s.Substring(0, 3);
                 var minute = s.Substring(3, 2);
                 var hour = s.Substring(5, 2);
-                var now = new DateTime(DateTime.Now.Year, 1, 1, hour.ToInt() ?? 0, minute.ToInt() ?? 0, 0);
-                return now.Add(TimeSpan.FromDays(day.ToInt() ?? 0));
+                var yearStart = new DateTime(DateTime.Now.Year, 1, 1, hour.ToInt() ?? 0, minute.ToInt() ?? 0, 0);
+                return yearStart.Add(TimeSpan.FromDays(day.ToInt() ?? 0));
             }
             catch
             {
