@@ -2,7 +2,7 @@
  * Lists paired request and response command codes as string constants, grouped as plain,
  * alternative-channel and ticket payments.
  */
-namespace Valnotia.Net.Pay.Drivers.Argentea.Enums.Valnotia.Net.Pay.Drivers.Base.enums;
+namespace Valnotia.Net.Pay.Drivers.Argentea.Enums;
 
 public static class CommandCode
 {

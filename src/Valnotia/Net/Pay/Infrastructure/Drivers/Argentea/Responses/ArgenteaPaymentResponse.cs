@@ -3,7 +3,8 @@
  * snake_case JSON name through System.Text.Json attributes so those keys are used when the types
  * are serialized or deserialized. These are further members of ArgenteaPaymentResponse. The
  * loyalty-card decoder fills DiscountedValue, HostAuthCode, OutcomeDescription, Pan and the fields
- * declared in ArgenteaPaymentResponse.2.cs, and leaves the others here null on that path.
+ * declared in ArgenteaPaymentResponse.IPaymentResponse.cs, and leaves the others here null on
+ * that path.
  */
 using System.Text.Json.Serialization;
 using Valnotia.Net.Pay.Domain.Responses;
