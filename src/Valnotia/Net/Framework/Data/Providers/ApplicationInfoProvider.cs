@@ -41,7 +41,7 @@ public class ApplicationInfoProvider : IApplicationInfoProvider
 
         // The build date is the assembly file's last write time, not a value stamped into the
         // assembly.
-        var file = File.GetLastWriteTime(assembly!.Location);
+        var releaseDate = File.GetLastWriteTime(assembly!.Location);
 
         // When the environment setting is missing it is treated as "Production".
         var environment = configuration.GetValue<string>("ASPNETCORE_ENVIRONMENT") ?? "Production";
@@ -49,7 +49,7 @@ public class ApplicationInfoProvider : IApplicationInfoProvider
         return new ApplicationInfo(
             assemblyName,
             version,
-            file,
+            releaseDate,
             companyName,
             environment
         );

@@ -60,8 +60,8 @@ ILogger<SoltaRixEmailSender> logger) : IEmailSender
 
             // Each recipient is added one at a time, and a malformed address throws, which becomes
             // a failure result.
-            foreach (string toString in to)
-                email.To.Add(toString);
+            foreach (string recipient in to)
+                email.To.Add(recipient);
 
             email.Subject = subject;
             email.Body = message;
