@@ -53,7 +53,7 @@ public class ResxTranslationSource<TResource> : IErrorTranslationSource
     public string? GetTranslation(Error error)
     {
         // 1. Check for Params (Args)
-        if (error.Metadata is not null && error.Metadata.TryGetValue("Params", out var paramsObj))
+        if (error.Metadata is not null && error.Metadata.TryGetValue(CleanCoreErrors.ParamsKey, out var paramsObj))
         {
             // Only an object array counts as arguments, and a Params value of any other type falls
             // through to the plain lookup. For example, the template "Order {0} is late" with
