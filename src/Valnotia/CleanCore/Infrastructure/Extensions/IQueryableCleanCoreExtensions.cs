@@ -265,15 +265,15 @@ public static class IQueryableCleanCoreExtensions
                 var customAttribute = prop.GetCustomAttribute<SearchByAttribute>();
 
                 // search string with min 2 chars length
-                string valueExt = value;
+                string searchTerm = value;
                 // A one-character term adds no tests, so the query is returned unchanged rather
                 // than filtered by the False seed alone.
-                if (valueExt != null && valueExt.Length >= 2)
+                if (searchTerm != null && searchTerm.Length >= 2)
                 {
                     orFilters.Add(Expression.Lambda<Func<TEntity, bool>>(
                             Expression.Call(Expression.Property(parameter, prop.Name),
                             typeof(string).GetMethod("Contains", new[] { typeof(string) }),
-                            Expression.Constant(valueExt)), parameter));
+                            Expression.Constant(searchTerm)), parameter));
                 }
             }
 
@@ -304,17 +304,16 @@ public static class IQueryableCleanCoreExtensions
         var parameter = Expression.Parameter(type, "x");
         var propertyAccess = Expression.Property(parameter, propertyName);
         var orderByExp = Expression.Lambda(propertyAccess, parameter);
-        var x = typeof(Queryable);
-        var xx = x.GetMethods();
-        var xxx = xx.Where(m => m.Name == "OrderBy" && m.IsGenericMethodDefinition);
-        var xxxx = xxx.Where(m => m.GetParameters().ToList().Count == 2);
-        var genericMethodCreate = xxxx.Single();
-        MethodInfo genericMethod = genericMethodCreate
+        var queryableType = typeof(Queryable);
+        var queryableMethods = queryableType.GetMethods();
+        var orderByDefinitions = queryableMethods.Where(m => m.Name == "OrderBy" && m.IsGenericMethodDefinition);
+        var twoParameterDefinitions = orderByDefinitions.Where(m => m.GetParameters().ToList().Count == 2);
+        var genericMethodDefinition = twoParameterDefinitions.Single();
+        MethodInfo genericMethod = genericMethodDefinition
             .MakeGenericMethod(type, property.PropertyType);
         // Queryable.OrderBy is static, so the first Invoke argument is ignored as the target.
-        var ret = (IOrderedQueryable<TSource>)genericMethod
+        return (IOrderedQueryable<TSource>)genericMethod
             .Invoke(genericMethod, new object[] { query, orderByExp });
-        return ret;
     }
 
     /// <summary>
@@ -328,16 +327,15 @@ public static class IQueryableCleanCoreExtensions
         var parameter = Expression.Parameter(type, "x");
         var propertyAccess = Expression.Property(parameter, propertyName);
         var orderByExp = Expression.Lambda(propertyAccess, parameter);
-        var x = typeof(Queryable);
-        var xx = x.GetMethods();
-        var xxx = xx.Where(m => m.Name == "OrderByDescending" && m.IsGenericMethodDefinition);
-        var xxxx = xxx.Where(m => m.GetParameters().ToList().Count == 2);
-        var genericMethodCreate = xxxx.Single();
-        MethodInfo genericMethod = genericMethodCreate
+        var queryableType = typeof(Queryable);
+        var queryableMethods = queryableType.GetMethods();
+        var orderByDescendingDefinitions = queryableMethods.Where(m => m.Name == "OrderByDescending" && m.IsGenericMethodDefinition);
+        var twoParameterDefinitions = orderByDescendingDefinitions.Where(m => m.GetParameters().ToList().Count == 2);
+        var genericMethodDefinition = twoParameterDefinitions.Single();
+        MethodInfo genericMethod = genericMethodDefinition
             .MakeGenericMethod(type, property.PropertyType);
-        var ret = (IOrderedQueryable<TSource>)genericMethod
+        return (IOrderedQueryable<TSource>)genericMethod
             .Invoke(genericMethod, new object[] { query, orderByExp });
-        return ret;
     }
 
 
@@ -352,18 +350,18 @@ public static class IQueryableCleanCoreExtensions
         {
             try
             {
-                var camelCasePropertyName = value?.ToPascalCase();
-                PropertyInfo prop = typeof(TEntity).GetProperty(camelCasePropertyName);
+                var pascalCasePropertyName = value?.ToPascalCase();
+                PropertyInfo prop = typeof(TEntity).GetProperty(pascalCasePropertyName);
                 if (prop != null)
                 {
                     // search by other properties provided by sortBy
                     if (ascending)
                     {
-                        query = query.OrderBy(camelCasePropertyName);
+                        query = query.OrderBy(pascalCasePropertyName);
                     }
                     else
                     {
-                        query = query.OrderByDescending(camelCasePropertyName);
+                        query = query.OrderByDescending(pascalCasePropertyName);
                     }
                 }
             }
@@ -408,10 +406,8 @@ public static class IQueryableCleanCoreExtensions
             where TEntity : class, IEntity<TId, TEntity>
     {
         var entityList = query.ToList();
-        var response = new PagedResponse<TEntity>(entityList,
+        return new PagedResponse<TEntity>(entityList,
                 paginationFilter?.PageNumber ?? 1, paginationFilter?.PageSize ?? entityList.Count);
-
-        return response;
     }
 
     public static PagedResponse<TEntity> FillTotals<TId, TEntity>(this PagedResponse<TEntity> response, PaginationFilter paginationFilter, IQueryable<TEntity> context)
