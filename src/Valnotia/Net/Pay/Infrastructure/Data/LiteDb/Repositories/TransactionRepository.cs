@@ -55,23 +55,21 @@ public class TransactionRepository(
             .Then(GetPosDriver)
             .ThenAsync(async driver =>
             {
-                // Each case casts the stored request to the interface its type implies, so a
-                // request that does not implement it throws instead of returning an error. A null
-                // Extended flag is passed as false.
+                // A null Extended flag is passed as false.
                 switch (transaction.Value.Request?.Type)
                 {
                     case PosTransactionType.Payment:
-                        return (await driver.Payment((IPaymentRequest)transaction.Value.Request,
+                        return (await driver.Payment(transaction.Value.Request,
                                 transaction.Value.Request.Extended ?? false))
                             .Then(transaction.Value.UpdateFromPaymentResponse);
                     case PosTransactionType.Refund:
-                        return (await driver.Refund((IRefundRequest)transaction.Value.Request))
+                        return (await driver.Refund(transaction.Value.Request))
                             .Then(transaction.Value.UpdateFromRefundResponse);
                     case PosTransactionType.Cancel:
-                        return (await driver.Cancel((ICancelRequest)transaction.Value.Request))
+                        return (await driver.Cancel(transaction.Value.Request))
                             .Then(transaction.Value.UpdateFromCancelResponse);
                     case PosTransactionType.PreAuthPayment:
-                        return (await driver.PreAuthPayment((IPreAuthPaymentRequest)transaction.Value.Request,
+                        return (await driver.PreAuthPayment(transaction.Value.Request,
                                 transaction.Value.Request.Extended ?? false))
                             .Then(transaction.Value.UpdateFromPreAuthPaymentResponse);
             
@@ -81,7 +79,7 @@ public class TransactionRepository(
                 }
             })
             .Else(transaction.Value.Failed)
-            .Then(response => FillWithRequest(response, request))
+            .Then(updatedTransaction => FillWithRequest(updatedTransaction, request))
             .Then(SetZUid)
             .ThenAsync(Update);
     }
@@ -91,10 +89,10 @@ public class TransactionRepository(
     /// is null. For example, a response with no amount and a request Value of 12.50 ends with
     /// Amount 12.50.
     /// </summary>
-    private ErrorOr<Transaction> FillWithRequest(Transaction response, TransactionRequest request)
+    private ErrorOr<Transaction> FillWithRequest(Transaction transaction, TransactionRequest request)
     {
-        response.Amount ??= request.Value;
-        return response;
+        transaction.Amount ??= request.Value;
+        return transaction;
     }
 
     private ErrorOr<Transaction> SetZUid(Transaction transaction)
