@@ -35,14 +35,14 @@ public class TransactionController : BaseRepositoryController<
         // Two mappers run in opposite directions: the incoming request DTO is built into a domain
         // TransactionRequest, and the started Transaction is projected back to TransactionDto.
         var mapper = _mapperResolver.GetMapper<TransactionRequest, TransactionRequestDto>();
-        var mapper2 = _mapperResolver.GetMapper<Transaction, TransactionDto>();
+        var transactionMapper = _mapperResolver.GetMapper<Transaction, TransactionDto>();
         var data = mapper.Build(dto);
         var result = await _repository.StartTransaction(data);
 
         // Then runs only on success and Else only on errors, so a failed start never reaches the
         // projection.
         return ErrorOrOkResponse(result
-            .Then(mapper2.Project)
+            .Then(transactionMapper.Project)
             .Else(errors => errors.Select(e => _errorTranslator.TranslateError(e)).ToList()));
     }
 
