@@ -263,29 +263,29 @@ public class Transaction : BaseEntity<string, Transaction>
     /// <summary>
     /// Like the payment update, but it also stores IdPreAuth from the response.
     /// </summary>
-    public ErrorOr<Transaction> UpdateFromPreAuthPaymentResponse(IPreAuthPaymentResponse value)
+    public ErrorOr<Transaction> UpdateFromPreAuthPaymentResponse(IPreAuthPaymentResponse preAuthPaymentResponse)
     {
-        Pan = value.Pan;
-        HostAuthCode = value.HostAuthCode;
-        Date = value.Date ?? DateTime.Now; 
-        Error = value.Error;
-        ActionCode = value.ActionCode;
-        IsCurrencyChange = value.IsCurrencyChange;
-        ConversionRate = value.ConversionRate;
-        CurrencyCode = value.CurrencyCode;
-        OutcomeDescription = value.OutcomeDescription;
-        DetailVoucher = value.DetailVoucher;
-        ProviderCode = value.ProviderCode;
-        ProviderName = value.ProviderName;
-        AdditionalInfo = value.AdditionalInfo;
-        Stan = value.Stan;
-        OnlineProgressive = value.OnlineProgressive;
-        IdAcquirer = value.IdAcquirer;
-        TerminalId = value.TerminalId;
-        Success = this.Error == null && value.Completed && value.Success;
-        Receipt = value.Receipt;
-        Amount = value.Value;
-        IdPreAuth = value.IdPreAuth;
+        Pan = preAuthPaymentResponse.Pan;
+        HostAuthCode = preAuthPaymentResponse.HostAuthCode;
+        Date = preAuthPaymentResponse.Date ?? DateTime.Now; 
+        Error = preAuthPaymentResponse.Error;
+        ActionCode = preAuthPaymentResponse.ActionCode;
+        IsCurrencyChange = preAuthPaymentResponse.IsCurrencyChange;
+        ConversionRate = preAuthPaymentResponse.ConversionRate;
+        CurrencyCode = preAuthPaymentResponse.CurrencyCode;
+        OutcomeDescription = preAuthPaymentResponse.OutcomeDescription;
+        DetailVoucher = preAuthPaymentResponse.DetailVoucher;
+        ProviderCode = preAuthPaymentResponse.ProviderCode;
+        ProviderName = preAuthPaymentResponse.ProviderName;
+        AdditionalInfo = preAuthPaymentResponse.AdditionalInfo;
+        Stan = preAuthPaymentResponse.Stan;
+        OnlineProgressive = preAuthPaymentResponse.OnlineProgressive;
+        IdAcquirer = preAuthPaymentResponse.IdAcquirer;
+        TerminalId = preAuthPaymentResponse.TerminalId;
+        Success = this.Error == null && preAuthPaymentResponse.Completed && preAuthPaymentResponse.Success;
+        Receipt = preAuthPaymentResponse.Receipt;
+        Amount = preAuthPaymentResponse.Value;
+        IdPreAuth = preAuthPaymentResponse.IdPreAuth;
 
         return this;
     }

@@ -11,7 +11,7 @@ namespace Valnotia.Net.Pay.Domain.Repositories;
 
 public interface ITransactionRepository : IRepository<string, Transaction>
 {
-    Task<ErrorOr<Transaction>> StartTransaction(TransactionRequest transaction);
+    Task<ErrorOr<Transaction>> StartTransaction(TransactionRequest request);
     Task<ErrorOr<IEnumerable<IClosureResponse>>> ZReport( string posId, string? terminalId = null);
     Task<ErrorOr<IEnumerable<ITotalsResponse>>> Totals(string posId, string? terminalId = null);
     Task<ErrorOr<IReceiptResponse>> ReprintReceipt( string posId, string? terminalId = null);

@@ -78,12 +78,12 @@ public class TransactionApiRepository :
             .Then(x => mapper.Build(x));
     }
 
-    public async Task<ErrorOr<Transaction>> StartTransaction(TransactionRequest transaction)
+    public async Task<ErrorOr<Transaction>> StartTransaction(TransactionRequest request)
     {
         var requestMapper = _mapperResolver.GetMapper<TransactionRequest, TransactionRequestDto>();
         var mapper = _mapperResolver.GetMapper<Transaction, TransactionDto>();
 
-        return await HttpPost<TransactionDto, TransactionRequestDto>($"api/transaction/start", requestMapper.Project(transaction))
+        return await HttpPost<TransactionDto, TransactionRequestDto>($"api/transaction/start", requestMapper.Project(request))
             .Then(x => mapper.Build(x));
     }
 
